@@ -1,0 +1,11 @@
+using System;
+
+namespace Evtalix.Framework.Infrastructure
+{
+    public class TimeAttribute : Attribute
+    {
+        public TimeAttribute()
+        {
+        }
+    }
+}

@@ -1,0 +1,29 @@
+namespace Evtalix.Framework.Ui.ViewModels.Common
+{
+    using Framework.Common;
+    using Framework.Core;
+    using Framework.Licensing;
+    using Framework.Settings;
+    using Resrces;
+
+    /// <summary>
+    /// Reuses LicenseViewModel unchanged, adding only the settings-tab title and position.
+    /// </summary>
+    public class LicenseDetailViewModel : LicenseViewModel, ISettingsTabViewModel
+    {
+        public LicenseDetailViewModel(IProductInfo info, 
+            IWebBrowserService webBrowserService, 
+            ISettingsProvider settingsProvider,
+            ILicenseService licenseService) 
+            : base(info, webBrowserService, settingsProvider, licenseService)
+        {
+            DisplayName = EpUiResx.SettingsView_LicenseViewModel_DisplayName;
+        }
+
+        /// <summary>
+        /// Constant position among settings tabs; choose it relative to the values other tabs
+        /// report.
+        /// </summary>
+        public int TabOrder => 999;
+    }
+}

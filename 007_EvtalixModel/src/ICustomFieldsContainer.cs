@@ -1,0 +1,11 @@
+using Evtalix.Model.Enums;
+using System.Collections.Generic;
+
+namespace Evtalix.Model
+{
+    // Reference for ICustomFieldsContainer on Task model
+    public interface ICustomFieldsContainer
+    {
+        List<CustomFieldValuePair> CustomFields { get; set; }
+    }
+}

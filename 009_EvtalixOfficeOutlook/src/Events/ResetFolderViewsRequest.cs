@@ -1,0 +1,11 @@
+using Evtalix.Framework.Events;
+
+namespace Evtalix.Office.Outlook.Events
+{
+    /// <summary>
+    /// Carries no data; the event type alone is the request.
+    /// </summary>
+    public class ResetFolderViewsRequest : EventBase
+    {
+    }
+}

@@ -1,0 +1,87 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading.Tasks;
+using Evtalix.Framework.Licensing;
+using Evtalix.Model;
+using Evtalix.Office.Common.Extensions;
+using Evtalix.Office.Outlook.Adapters;
+using Evtalix.Office.Outlook.Folders;
+using Evtalix.Office.Outlook.Repositories;
+using Evtalix.Services;
+using Outlook = Microsoft.Office.Interop.Outlook;
+using NLog;
+
+namespace Evtalix.Office.Outlook.Sync
+{
+    public class MessagesToPostRepository : OutlookWriteOnlyRepositoryBase<Message, PostAdapter>
+    {
+        private static readonly NLog.Logger Logger = NLog.LogManager.GetCurrentClassLogger();
+        private readonly IProductInfo _info;
+        private readonly IUrlService _urlService;
+
+        public MessagesToPostRepository(OutlookConnection outlookConnection, IProductInfo info, IUrlService urlService
+        ) : base(outlookConnection)
+        {
+            _info = info;
+            _urlService = urlService;
+            Logger.Trace("Initialized.");
+        }
+
+        protected override PostAdapter CreateAdapter(object item)
+        {
+            if (!(item is Outlook.PostItem task)
+             || task.MessageClass != _info.PostMessageClass)
+                return null;
+
+            return new PostAdapter(task);
+        }
+
+        protected override Task<List<object>> CreateItems(Message entity)
+        {
+            InboxFolder inbox = _outlookConnection.Store.RootFolder.Inbox;
+            Outlook.PostItem item = _outlookConnection.Store.CreateItem<Outlook.PostItem>(inbox, _info.PostMessageClass);
+            return Task.FromResult(new object[] { item }.ToList());
+        }
+
+        protected override void Map(Message message, PostAdapter adapter)
+        {
+            Outlook.PostItem postItem = adapter.PostItem;
+
+            postItem.TaskSubject = message.TaskName ?? message.ProjectName;
+            postItem.Subject = $"{message.UserName} posted new message to '{message.TaskName ?? message.ProjectName}'";
+            StringBuilder body = new StringBuilder();
+            body.AppendLine(message.MessageText);
+            body.AppendFormat("<br/>");
+            body.AppendFormat("<br/>");
+            body.AppendFormat("<hr style=\"border: 0 none;height:1px;\" />");
+            if (message.TaskId.IsNotEmptyOrNullId())
+                body.AppendFormat(
+                    "<small>Activity: <strong><a href=\"{0}\">{1}</a></strong></small><br/>",
+                    WebUtility.HtmlEncode(message.TaskLink),
+                    WebUtility.HtmlEncode(message.TaskName));
+
+            body.AppendFormat("<small>Project: <strong><a href=\"{0}\">{1}</a></strong></small><br/>",
+                WebUtility.HtmlEncode(message.ProjectLink), WebUtility.HtmlEncode(message.ProjectName));
+            body.AppendFormat("<small>Posted by <strong>{0}</strong></small><br/>",
+                WebUtility.HtmlEncode(message.UserName));
+            body.AppendFormat("<small>Posted on <strong>{0}</strong></small><br/>", message.PostDate.ToString("f"));
+
+            postItem.BodyFormat = Outlook.OlBodyFormat.olFormatHTML;
+            postItem.HTMLBody = body.ToString();
+            postItem.Importance = TaskAdapter.GetImportance(message.PriorityName);
+
+            adapter.Id = message.Id.ToId();
+            adapter.TaskName = message.TaskName;
+            adapter.TaskId = message.TaskId ?? 0;
+            adapter.ProjectId = message.ProjectId;
+            adapter.ProjectName = message.ProjectName;
+            adapter.CreatorName = message.UserName;
+            adapter.PostDate = message.PostDate;
+
+            postItem.Post();
+            postItem.UnRead = true;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Evtalix.Office.Outlook.Ui
+{
+	public enum BodyFormat
+	{
+		Unspecified,
+		Plain,
+		HTML,
+		RichText
+	}
+}

@@ -1,0 +1,16 @@
+using Newtonsoft.Json;
+
+namespace Evtalix.Redmine.ClientModel
+{
+    /// <summary>
+    /// Id is long here, while Ref and Identifier use int.
+    /// </summary>
+    public class Tracker
+    {
+        [JsonProperty("id")]
+        public long Id { get; set; }
+
+        [JsonProperty("name")]
+        public string Name { get; set; }
+    }
+}

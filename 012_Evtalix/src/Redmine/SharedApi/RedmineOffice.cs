@@ -1,0 +1,11 @@
+using System.Xml.Serialization;
+
+namespace Evtalix.Redmine.SharedApi
+{
+    [XmlRoot("outlook", Namespace = "")]
+    public class RedmineOffice
+    {
+        [XmlElement("sn")]
+        public string SerialNumber { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Evtalix.Services.Messages
+{
+    /// <summary>
+    /// Has no data; the type alone is the request.
+    /// </summary>
+    public class OpenSettingsWindowRequest
+    {
+        public OpenSettingsWindowRequest()
+        {
+        }
+    }
+}

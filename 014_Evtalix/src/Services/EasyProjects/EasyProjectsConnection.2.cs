@@ -1,0 +1,455 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Threading.Tasks;
+using Evtalix.EasyProjects.Client;
+using Evtalix.EasyProjects.Client.Model;
+using Evtalix.Framework;
+using Evtalix.Framework.Extensions.Collections;
+using Evtalix.Framework.Licensing;
+using Evtalix.Framework.Settings;
+using Evtalix.Model;
+using Evtalix.Model.Base;
+using Evtalix.Services.Events;
+using Caliburn.Micro;
+using Newtonsoft.Json;
+using NLog;
+using Event = Evtalix.EasyProjects.Client.Model.Event;
+using Project = Evtalix.Model.Project;
+using TaskStatus = Evtalix.Model.TaskStatus;
+
+namespace Evtalix.Services.EasyProjects
+{
+    public partial class EasyProjectsConnection : ConnectionBase, IConnection
+    {
+        #region attachments
+        public async Task<IList<Attachment>> GetAttachmentsFromProject(int projectId)
+        {
+            var attachments =
+                await
+                    Client.Query<ProjectAttachment>().FilterByEqual(x => x.ProjectID, projectId).Execute();
+
+            var users = (await EpAccount.GetUsers());
+
+            return attachments.Select((Func<ProjectAttachment, Attachment>)((a =>
+                                                                             MapAttachment(a, users)))).ToList();
+        }
+
+        public async Task<IList<Attachment>> GetAttachmentsFromTask(int taskId)
+        {
+            var attachments =
+                await
+                Client.Query<TaskAttachment>()
+                    .FilterByEqualIfNotNull(x => x.TaskID, taskId)
+                    .Execute();
+
+            var users = (await EpAccount.GetUsers());
+
+            return attachments.Select((Func<TaskAttachment, Attachment>)(a =>
+                                                                         MapAttachment(a, users))).ToList();
+        }
+
+        Attachment MapAttachment(TaskAttachment a, IList<User> users)
+        {
+            var result = new Attachment
+                             {
+                                 Id = a.TaskAttachmentID,
+                                 Description = a.Description,
+                                 ProjectId = a.ProjectID,
+                                 TaskId = a.TaskID,
+                                 PostDate = a.UploadDate,
+                                 UserId = a.UserID,
+                                 FileType = a.FileType,
+                                 FileName = a.FileName,
+                                 FileLength = (long)a.FileLength,
+                                 UserName = users.Single(u => u.Id == a.UserID).Name
+                             };
+
+            result.GetAsStream = async () => await GetAsStream(result);
+
+            return result;
+        }
+
+        Attachment MapAttachment(ProjectAttachment a, IList<User> users)
+        {
+            var result = new Attachment
+            {
+                Id = a.ProjectAttachmentID,
+                Description = a.Description,
+                ProjectId = a.ProjectID,
+                PostDate = a.UploadDate,
+                UserId = a.UserID,
+                FileType = a.FileType,
+                FileName = a.FileName,
+                FileLength = (long)a.FileLength,
+                UserName = users.Single(u => u.Id == a.UserID).Name
+            };
+
+            result.GetAsStream = async () => await GetAsStream(result);
+
+            return result;
+        }
+
+        #endregion
+
+        #region calendar
+
+        public async Task<Model.Event> Get(int eventId)
+        {
+            var result = await Client.Get<Event>(eventId);
+            return new Model.Event
+            {
+                Id = result.EventID,
+                Name = result.Name,
+                Description = result.Description,
+                StartDate = result.StartDate,
+                EndDate = result.EndDate,
+                CreatorId = result.CreatorID ?? -1
+            };
+        }
+
+        public async Task Insert(Model.Event @event)
+        {
+            var result = await Client.Post(new Event
+            {
+                EventID = @event.Id,
+                Name = @event.Name,
+                Description = @event.Description,
+                StartDate = @event.StartDate,
+                EndDate = @event.EndDate,
+                CreatorID = @event.CreatorId
+            });
+            @event.Id = result.EventID;
+        }
+
+        public Task Update(Model.Event @event)
+        {
+            return Client.Put(@event.Id, new Event
+            {
+                EventID = @event.Id,
+                Name = @event.Name,
+                Description = @event.Description,
+                StartDate = @event.StartDate,
+                EndDate = @event.EndDate,
+                CreatorID = @event.CreatorId
+            });
+        }
+
+        public async Task<IList<Model.Event>> AllEvents()
+        {
+            var result = await Client.Query<Event>().OrderBy(x => x.EventID).ExecutePaged(true);
+            return result.Select(e => new Model.Event
+                                          {
+                                              Id = e.EventID,
+                                              Name = e.Name,
+                                              Description = e.Description,
+                                              StartDate = e.StartDate,
+                                              EndDate = e.EndDate,
+                                              CreatorId = e.CreatorID ?? -1
+                                          }).ToList();
+        }
+
+        public Task DeleteEvent(int id)
+        {
+            return Client.Delete<Event>(id);
+        }
+
+        #endregion
+
+        public EasyProjectsConnection(ClientSettings settings,
+                                      IEventAggregator eventAggregator,
+                                      ISettingsProvider<ServiceSettings> tasksSettingsProvider,
+                                      IUrlService urlService,
+                                      ICredentials credentials,
+                                      ITelemetryProvider telemetryProvider)
+            : base(settings)
+        {
+            _eventAggregator = eventAggregator;
+            _tasksSettingsProvider = tasksSettingsProvider;
+            _urlService = urlService;
+            _credentials = credentials;
+            _telemetryProvider = telemetryProvider;
+
+            _logger.Trace("Constructed.");
+
+            try
+            {
+                var easyprojectsRootUrl = Settings;
+                if (easyprojectsRootUrl.EasyProjectsRoot.Host.ToLower().EndsWith("go.easyprojects.net"))
+                {
+                    if (easyprojectsRootUrl.EasyProjectsRoot.Scheme?.ToLower() == "http")
+                    {
+                        var s = easyprojectsRootUrl.EasyProjectsRoot.OriginalString;
+                        s = s.Remove(0, 4).Insert(0, "https");
+
+                        easyprojectsRootUrl.EasyProjectsRoot = new Uri(s);
+                        _logger.Debug("Forced to use https.");
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                _logger.Error(e, "An error while forcing EasyProjects HTTPS");
+            }
+
+            Invalidate();
+        }
+
+        internal virtual EasyProjectsConnection EpAccount => this;
+
+        internal EpRestApi Client => _client.Value;
+
+        public override ServiceProviders GetServiceProvider(Uri addressUri)
+        {
+            return ServiceProviders.EasyProjects;
+        }
+
+        protected override async Task Initialize()
+        {
+            var settings = Settings;
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3
+                                                   | SecurityProtocolType.Tls
+                                                   | SecurityProtocolType.Tls11
+                                                   | SecurityProtocolType.Tls12;
+            ServicePointManager.Expect100Continue = false;
+            ServicePointManager.MaxServicePointIdleTime = 100000;
+            ServicePointManager.DefaultConnectionLimit = 3;
+
+            var epSetting = new ClientSettings
+                                {
+                                    EasyProjectsRoot = settings.EasyProjectsRoot,
+                                    UserName = settings.UserName,
+                                    Password = settings.Password,
+                                    UseWindowsCredential = settings.UseWindowsCredential
+                                };
+
+            _client = new Lazy<EpRestApi>(() => new EpRestApi(epSetting, _credentials, _telemetryProvider));
+
+            await Client.IsConnected();
+
+            AccountInfo = await EpAccount.GetAccountInfo();
+
+            ReportABugAppender.Service = ServiceProviders.EasyProjects;
+            ReportABugAppender.ServiceVersion = AccountInfo.BuildVersion;
+
+            _telemetryProvider?.InitFromServiceVersion(ReportABugAppender.Service.ToString(),
+                AccountInfo.BuildVersion);
+
+            Metadata = new ConnectionMetadata
+            {
+                DesctiptionFormat = DesctiptionFormat.Html,
+                TaskHoursLeft = true,
+                SubTasksEstimatedHours = true,
+                TaskActualCompleted = true,
+                TaskDuration = true,
+                TaskActualHours = true,
+                TaskAssigneeRole = true,
+                TaskBillingSettingsIsSupported = true,
+                AutoAssigneedCurrentToProject = true,
+                UseProjectGeneratedIdentifier = false,
+                TimeLogsIsSupported = true,
+                TimeEntryActivityIsSupported = false,
+                IsBillableSupported = true,
+                ProjectCanChangeOnTaskDetails = false,
+                ProjectAttachmentsIsSupported = true,
+                ProjectDatesIsSupported = true,
+                ProjectStatusIsSupported = true,
+                ProjectParentIsSupported = false,
+                ProjectPublicIsSupported = false,
+                ProjectInheritMembersIsSupported = false,
+                ProjectTrackerAndModulesIsSupported = false
+            };
+
+            Cache = new CacheData
+            {
+                ActivityNames = new CachedListImpl<TaskNames>(GetTasksNames, async key => await GetTasksName(key)),
+                ProjectsNames =
+                    new CachedListImpl<ProjectNames>(GetProjectNames, async key => ProjectNames.MapFrom(await GetProject(key)))
+            };
+
+            Ui = new UiData
+            {
+                AccountInfo = AccountInfo,
+                Metadata = Metadata,
+                LoadDefaultNewActivity = LoadDefaultNewActivity,
+                LoadDefaultNewProject = LoadDefaultNewProject,
+                GetProjectDetails = GetProjectDetails,
+                GetActivityDetails = GetActivityDetails,
+                QbData = new QbData
+                {
+                    GetTimeLogs = (from, to) => GetTimeLogs(@from, to),
+                    AccountInfo = AccountInfo,
+                    GetCustomers = GetCustomers,
+                    Projects = new CachedListImpl<Project>(
+                                   async () => (await GetProjects()).Select(Map).ToList(),
+                                   GetProject),
+                    Tasks = new CachedListImpl<Activity>(async () => (await GetTasksModifiedFromSkipTop()).Item1,
+                                               GetActivity)
+                },
+                Cache = Cache,
+                InlineEditData = new InlineEditData
+                {
+                    AccountInfo = AccountInfo,
+                    GetActivity = GetActivity,
+                    InsertActivity = task => Insert(task),
+                    UpdateActivity = Update,
+                    DeleteActivity = Delete,
+                    GetProjectByName = async n => await Cache.ProjectsNames.GetByName(n),
+                    GetFromPredefined = async priority =>
+                    {
+                        var priorities = await GetTaskPriorities();
+                        var normal = await GetDefaultPriority();
+                        switch (priority)
+                        {
+                            case Priorities.Normal:
+                                return normal;
+                            case Priorities.Low:
+                                return priorities.FirstOrDefault(x => x.Name.ToLower() == "low") ?? normal;
+                            case Priorities.Medium:
+                                return normal;
+                            case Priorities.High:
+                                return priorities.FirstOrDefault(x => x.Name.ToLower() == "high") ?? normal;
+                            default:
+                                throw new ArgumentOutOfRangeException(nameof(priority), priorities, null);
+                        }
+                    },
+                    MarkAsDone = async id =>
+                    {
+                        await Client.SetActivityWorkIsDoneForCurrentUser(id, true);
+                        _eventAggregator.PublishOnBackgroundThread(new TaskNotifyEventBase(id, EntityEventType.Edit));
+                        return;
+                    }
+                }
+            };
+            Sync = new SyncData
+            {
+                GetTask = GetActivity,
+                GetCalendar = AllEvents,
+                GetNews = GetNews,
+                GetCustomers = GetCustomers,
+                GetUsers = GetUsers,
+                GetTasksModifiedFromSkipTop = async dt => await GetTasksModifiedFromSkipTop(dt, 50),
+                GetExistedTaskIds = GetTasksNames,
+                GetMessagesFromDate = GetMessagesFromDate,
+                GetTasksInProject = GetTasksInProject
+            };
+            Tests = new TestsData
+            {
+                Activities = new EntityData<Activity>
+                {
+                    All = async () => (await GetTasksModifiedFromSkipTop(null)).Item1,
+                    Get = GetActivity,
+                    Insert = task => Insert(task),
+                    Delete = Delete,
+                    Update = Update
+                },
+                Projects = new EntityData<Project>
+                {
+                    All = () => { throw new NotSupportedException("использовать GetAnyTestProject"); },
+                    Get = GetProject,
+                    Insert = Insert,
+                    Delete = Delete,
+                    Update = UpdateProject
+                },
+                AddMembers = AddMembers,
+                GetAnyTestProject = GetAnyTestProject,
+                CustomFields = new EntityData<CustomFieldMetadata>
+                {
+                    All = async () => await GetActivityCustomFields()
+                },
+                GetAllTaskStatuses = GetTaskStatuses
+            };
+
+            _logger.Debug("Connected.");
+        }
+
+        public async Task ReOpenClosedProject(Project project)
+        {
+            project.ProjectStatusId = (await GetDefaultProjectStatus()).Id;
+            await UpdateProject(project);
+        }
+
+        /// <summary>
+        /// Метод необходим, чтобы существующая задача запихнула себе уже заполненное описание по задаче.
+        /// </summary>
+        /// <param name="activityId">Id задачи</param>
+        /// <returns>Детальное описание задачи</returns>
+        protected async Task<ActivityDetails> GetActivityDetails(int activityId)
+        {
+            var activity = await GetActivity(activityId);
+            var project = await GetProject(activity.ProjectId);
+            var members = Task.Run((Func<Task<IList<ProjectMember>>>)GetEasyProjectMembers);
+            UpdateCustomFieldVisibilityForRestrict(activity.CustomFields, project.PortfolioId);
+            var details = new ActivityDetails
+            {
+                IsNew = false,
+                Activity = activity,
+                HasTimeTracking = true,
+                AccountInfo = AccountInfo,
+                AvailableTaskCategories = await GetTaskCategories(),
+                AvailableTaskTypes = (await GetTaskTypes()).ToList(),
+                AvailableTaskStatuses = await GetTaskStatuses(activity.TaskTypeId),
+                AvailablePriorities = await GetTaskPriorities(),
+                IsMultiAssigneeSupported = true,
+                IsTaskTypeModifySupported = true,
+                Assignees = new ActivityDetails.ActivityAssigneesData
+                {
+                    All = EpGetTaskAssignees,
+                    Available = GetMembers,
+                    Add = AddAssignee,
+                    Remove = RemoveAssignee,
+                    Done = () => EpAssigneesWorkIsDone(activity.Id, true),
+                    UnDone = () => EpAssigneesWorkIsDone(activity.Id, false)
+                },
+                Messages = new MessagesData
+                {
+                    All = EpGetTaskMessages,
+                    Post = EpPostMessage,
+                    Remove = EpRemoveMessage
+                },
+                Attachments = new SubEntityData<Attachment, Activity>(activity)
+                {
+                    All = EpGetTaskAttachments,
+                    Insert = EpPostAttachment,
+                    InsertChilds = InsertChilds,
+                    Delete = EpDeleteAttachment
+                },
+                CreateThisActivityWithAutoInserted = FunctionForCreateNewActivityWithAutoAndAssigneed,
+                UpdateActivity = () => Update(activity)
+            };
+            details.TimeLogs = new ActivityDetails.ActivityTimeLogsData(details)
+            {
+                All = new Func<Task<IList<TimeEntry>>>(async () =>
+                {
+                    var result = await Client
+                                       .Query<TimeEntry>()
+                                       .OrderByDescending(n => n.TimeEntryId)
+                                       .FilterByEqual(n => n.TaskID, activityId)
+                                       .Execute();
+                    return details.TimeLogs.AddAccumulates(result);
+                }), Insert = TimeEntryInsert,
+                    Delete = TimeEntryDelete
+            };
+
+            details.History = GetJournal;
+
+            activity.IfChanged(p => p.ProjectId)
+               .Do(a =>
+               {
+                   details.Assignees.Members = members;
+                   details.CustomFields.Data = GetEasyCustomFields(activity, project, members);
+                   details.RestrictCustomFields = () => GetRestrictedEasyCustomFields(project);
+                   details.Messages.Users = members;
+               });
+
+            activity.IfChanged(p => p.TaskTypeId)
+               .Do(async a => details.AvailableTaskStatuses = await GetTaskStatuses(a.TaskTypeId));
+
+            activity.IfChanged(p => p.BillingType)
+               .Do(a => details.CustomFields.Data = GetEasyCustomFields(a, project, members));
+
+            return details;
+        }
+    }
+}
