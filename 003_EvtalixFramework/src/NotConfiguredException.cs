@@ -1,4 +1,3 @@
-using Evtalix.Framework.Resources;
 
 namespace Evtalix.Framework
 {

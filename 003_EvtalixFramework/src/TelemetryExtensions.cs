@@ -52,15 +52,14 @@ namespace Evtalix.Framework
         {
             // Device.Id on the shared client's context is set to the product code so all reports
             // from this install are grouped under it.
-            EvtalixApplication.Telemetry.Context.Device.Id = productCode;
+            EvtalixApplication.Telemetry.InitFromProductCode(productCode);
         }
 
         public static void InitFromServiceVersion(string service, string version)
         {
             // These go on the shared client's context, so every later report from that client
             // carries them; calling again overwrites the previous values.
-            EvtalixApplication.Telemetry.Context.Properties["Service"] = service;
-            EvtalixApplication.Telemetry.Context.Properties["ServiceVersion"] = version;
+            EvtalixApplication.Telemetry.InitFromServiceVersion(service, version);
         }
 
         /// <summary>

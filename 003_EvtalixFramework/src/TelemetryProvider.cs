@@ -66,7 +66,7 @@ namespace Evtalix.Framework
         /// <summary>
         /// Timer which flushes the events.
         /// </summary>
-        private Timer _flushTimer;
+        private System.Threading.Timer _flushTimer;
 
         /// <summary>
         /// Provides generic process, machine, user data.

@@ -164,6 +164,28 @@ namespace Evtalix.Framework.Licensing
     public virtual string TaskDisplayName { get; set; }
 
     /// <summary>
+    /// Outlook message classes and user property names of the items a product keeps in its store;
+    /// an add-in's product info names them.
+    /// </summary>
+    public virtual string TaskMessageClass => null;
+    public virtual string TaskCalendarEventMessageClass => null;
+    public virtual string CustomerMessageClass => null;
+    public virtual string UserMessageClass => null;
+    public virtual string PostMessageClass => null;
+    public virtual string CalendarEventMessageClass => null;
+    public virtual string PropertyIDName => null;
+    public virtual string PropertyTaskPriorityName => null;
+    public virtual string PropertyTaskStatusName => null;
+    public virtual string PropertyTaskStatusIdName => null;
+    public virtual string PropertyTaskTypeName => null;
+    public virtual string PropertyTaskTypeIdName => null;
+    public virtual string PropertyNullableDueDateName => null;
+    public virtual string CustomPane_LinkedTask_Name => null;
+    public virtual string PropertyTaskVersion => null;
+    public virtual string PropertyTaskBilled => null;
+    public virtual string PropertyTaskAssignee => null;
+
+    /// <summary>
     /// Each Is* check compares only Product, which stays at the enum default until a derived
     /// constructor assigns it.
     /// </summary>

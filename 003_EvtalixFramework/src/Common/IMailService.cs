@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace Evtalix.Framework.Common
+{
+    public interface IMailService
+    {
+        Task SendToEvtalix(string from, string subject, string text, string[] attachments);
+
+        Task Send(string to, string from, string subject, string text, string[] attachments);
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace Evtalix.Framework.Core
+{
+    /// <summary>
+    /// Opens web pages in the user's default browser: a product link or any address.
+    /// </summary>
+    public interface IWebBrowserService
+    {
+        void Open(ProductLinks link);
+
+        void OpenUrlInDefaultBrowser(Uri uri);
+    }
+}

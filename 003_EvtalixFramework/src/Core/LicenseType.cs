@@ -1,0 +1,11 @@
+namespace Evtalix.Framework.Core
+{
+    public enum LicenseType
+    {
+        Free,
+        Trial,
+        Limited,
+        Professional,
+        Enterprise
+    }
+}

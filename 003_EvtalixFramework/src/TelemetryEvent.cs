@@ -1,0 +1,13 @@
+namespace Evtalix.Framework
+{
+    /// <summary>
+    /// Named usage events (TelemetryProvider.TrackEvent).
+    /// </summary>
+    public enum TelemetryEvent
+    {
+        ExplorerOpened,
+        PublishedEvent,
+        SettingServiceAdded,
+        SuccessfullyConnectedToBirdview
+    }
+}

@@ -1,0 +1,9 @@
+namespace Evtalix.Framework
+{
+    /// <summary>
+    /// Features whose use is tracked (TelemetryProvider.TrackFeature).
+    /// </summary>
+    public enum TelemetryFeatures
+    {
+    }
+}

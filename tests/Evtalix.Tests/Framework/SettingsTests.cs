@@ -1,0 +1,85 @@
+using System;
+using System.IO;
+using Autofac;
+using Caliburn.Micro;
+using Evtalix.Framework;
+using Evtalix.Framework.Licensing;
+using Evtalix.Framework.Settings;
+using Evtalix.Framework.Settings.Provider;
+using Xunit;
+
+namespace Evtalix.Tests.Framework
+{
+    /// <summary>The settings job: saved through the provider, kept as JSON under the app-data folder.</summary>
+    public class SettingsTests : IDisposable, IHandle<SettingChanged<ClientSettings>>
+    {
+        private readonly string _appData = Path.Combine(Path.GetTempPath(), "evtalix-tests-" + Guid.NewGuid().ToString("N"));
+        private SettingChanged<ClientSettings> _changed;
+
+        private class TestProductInfo : ProductInfo { }
+
+        public SettingsTests()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _appData);
+        }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(_appData)) Directory.Delete(_appData, true);
+        }
+
+        void IHandle<SettingChanged<ClientSettings>>.Handle(SettingChanged<ClientSettings> message) => _changed = message;
+
+        private IContainer BuildContainer(IEventAggregator aggregator)
+        {
+            var builder = new ContainerBuilder();
+            builder.RegisterInstance(aggregator).As<IEventAggregator>();
+            builder.RegisterInstance(new TestProductInfo()).As<IProductInfo>();
+            builder.UseJsonSettingsProvider();
+            return builder.Build();
+        }
+
+        [Fact]
+        public void SavedSettingsAreReadBackByANewProviderAndTheChangeIsPublished()
+        {
+            var aggregator = new EventAggregator();
+            aggregator.Subscribe(this);
+            var first = new EvtalixTypedSettingsProvider<ClientSettings>(BuildContainer(aggregator).Resolve<ISettingsProvider>());
+
+            first.UpdateSettings(s =>
+            {
+                s.UserName = "alice";
+                s.Password = "very-secret";
+                s.EasyProjectsRoot = new Uri("http://127.0.0.1:8080/");
+            });
+
+            Assert.Equal("alice", _changed.NewValue.UserName);
+            Assert.Equal("", _changed.OldValue.UserName);
+
+            var file = Path.Combine(_appData, EvtalixApplication.AppDataProductFolder, "ClientSettings.settings");
+            var json = File.ReadAllText(file);
+            Assert.Contains("alice", json);
+            Assert.DoesNotContain("very-secret", json);
+
+            var second = new EvtalixTypedSettingsProvider<ClientSettings>(BuildContainer(new EventAggregator()).Resolve<ISettingsProvider>());
+            var read = second.Get();
+            Assert.Equal("alice", read.UserName);
+            Assert.Equal("very-secret", read.Password);
+            Assert.Equal(new Uri("http://127.0.0.1:8080/"), read.EasyProjectsRoot);
+        }
+
+        [Fact]
+        public void UnsavedSettingsTakeTheirDefaultsAndTheProductsServiceUrl()
+        {
+            var provider = BuildContainer(new EventAggregator()).Resolve<ISettingsProvider>();
+
+            var client = provider.LoadSettings<ClientSettings>();
+            var common = provider.LoadSettings<CommonSettings>();
+
+            Assert.Equal(new Uri(new TestProductInfo().DefaultServiceUrl), client.EasyProjectsRoot);
+            Assert.True(client.IgnoreSslErrors);
+            Assert.Equal("en", common.Localization);
+            Assert.Null(common.DateOfDismissUpdateMessage);
+        }
+    }
+}
