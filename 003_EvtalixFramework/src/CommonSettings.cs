@@ -34,5 +34,11 @@ namespace Evtalix.Framework
 
         [DefaultValue("FingerPrint")]
         public string ProductCodeGenerator { get; set; }
+
+        /// <summary>
+        /// Address of the licence and update web service (EvtalixServicesClient).
+        /// </summary>
+        [DefaultValue("https://licensing.example")]
+        public string LicensingServiceUrl { get; set; }
     }
 }

@@ -17,9 +17,10 @@ namespace Evtalix.Framework.Common
     {
         private readonly IProductInfo _info;
 
-        public EvtalixServicesClient(IProductInfo info)
+        public EvtalixServicesClient(IProductInfo info, CommonSettings settings)
         {
             _info = info;
+            _serviceBase = settings.LicensingServiceUrl;
             _logger.DoAndHandleAsNonCriticalException(() =>
             {
                 // Set proxy Credentials
@@ -179,13 +180,13 @@ namespace Evtalix.Framework.Common
 
         private static readonly Logger _logger = LogManager.GetCurrentClassLogger();
 
-        private static readonly string _serviceBase = "https://licensing.example";
-        private static readonly string _uriActivate = _serviceBase + @"/Accounts/Activate?serialNumber={0}&productCode={1}&ver={2}";
-        private static readonly string _uriCheck = _serviceBase + @"/Accounts/Check?licId={0}&productCode={1}&ver={2}&clientEmail={3}&clientName={4}";
-        private static readonly string _uriCheckFreeSignal = _serviceBase + @"/Accounts/CheckFreeSignal?licId={0}&productCode={1}&ver={2}";
-        private static readonly string _uriCheckSignal = _serviceBase + @"/Accounts/CheckSignal?licId={0}&productCode={1}&ver={2}";
-        private static readonly string _uriGetTrial = _serviceBase + @"/Accounts/GetTrialLicense?productCode={0}&ver={1}";
-        private static readonly string _uriCheckForUpdates = _serviceBase + @"/Accounts/CheckForUpdates?productCode={0}&ver={1}";
-        private static readonly string _uriGetDownloadUrl = _serviceBase + @"/Accounts/GetProductDistribution?productCode={0}";
+        private readonly string _serviceBase;
+        private string _uriActivate => _serviceBase + @"/Accounts/Activate?serialNumber={0}&productCode={1}&ver={2}";
+        private string _uriCheck => _serviceBase + @"/Accounts/Check?licId={0}&productCode={1}&ver={2}&clientEmail={3}&clientName={4}";
+        private string _uriCheckFreeSignal => _serviceBase + @"/Accounts/CheckFreeSignal?licId={0}&productCode={1}&ver={2}";
+        private string _uriCheckSignal => _serviceBase + @"/Accounts/CheckSignal?licId={0}&productCode={1}&ver={2}";
+        private string _uriGetTrial => _serviceBase + @"/Accounts/GetTrialLicense?productCode={0}&ver={1}";
+        private string _uriCheckForUpdates => _serviceBase + @"/Accounts/CheckForUpdates?productCode={0}&ver={1}";
+        private string _uriGetDownloadUrl => _serviceBase + @"/Accounts/GetProductDistribution?productCode={0}";
     }
 }

@@ -3,8 +3,8 @@ using System;
 namespace Evtalix.Framework.Core
 {
     /// <summary>
-    /// The licence a product runs under (ProductInfo.License). Without a key the copy is not
-    /// licensed, and an unlicensed or expired copy is read-only.
+    /// The licence a product runs under. A copy without a licence is Limited: not licensed and
+    /// read-only, like a Free copy (an expired one).
     /// </summary>
     public class ExtraLicense
     {
@@ -14,16 +14,20 @@ namespace Evtalix.Framework.Core
 
         public LicenseType LicenseType { get; set; }
 
-        public DateTime? ExpiredDate { get; set; }
+        public DateTime ExpiredDate { get; set; }
+
+        public string Company { get; set; }
+
+        public int Quantity { get; set; }
+
+        public bool IsBeta { get; set; }
 
         public bool IsTrial => LicenseType == LicenseType.Trial;
 
         public bool IsFree => LicenseType == LicenseType.Free;
 
-        public bool IsNotLicensedVersion => string.IsNullOrEmpty(LicenseKey);
+        public bool IsNotLicensedVersion => LicenseType == LicenseType.Limited;
 
-        public bool IsExpired => ExpiredDate.HasValue && ExpiredDate.Value < DateTime.Now;
-
-        public bool IsReadOnly => IsNotLicensedVersion || IsExpired;
+        public bool IsReadOnly => IsFree || IsNotLicensedVersion;
     }
 }

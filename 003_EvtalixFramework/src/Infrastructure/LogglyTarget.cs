@@ -63,7 +63,7 @@ namespace Evtalix.Framework.Infrastructure
 
             try
             {
-                var settings = IoC.Get<IEpClientSettingsManager>().LoadSettings();
+                var settings = IoC.Get<ISettingsManager>().LoadSettings();
                 if (settings.EasyProjectsRoot != null)
                 {
                     pObject["ep url"] = settings.EasyProjectsRoot.AbsoluteUri;
