@@ -57,13 +57,13 @@ public class ActivityDetails : NotifyObjectBase
     private List<Attachment> attachsToSubmit = new List<Attachment>();
     private List<User> watchersToSubmit = new List<User>();
     private Func<Task<IList<JournalItem>>> history;
-    private Func<Task> updateActivity;
-    private Func<Task> createThisActivity;
+    private Func<System.Threading.Tasks.Task> updateActivity;
+    private Func<System.Threading.Tasks.Task> createThisActivity;
     /// <summary>
     /// The outer function receives a callback that takes an int. The shown code only fixes that
     /// signature, not when the callback runs or what the int means.
     /// </summary>
-    private Func<Func<int, Task>, Task> createThisActivityWithAutoInserted;
+    private Func<Func<int, System.Threading.Tasks.Task>, System.Threading.Tasks.Task> createThisActivityWithAutoInserted;
     /// <summary>
     /// The function returns the PDF bytes. The field's declared type, Byte[], is the same type as
     /// byte[] on the public property.
@@ -551,7 +551,7 @@ public class ActivityDetails : NotifyObjectBase
         }
     }
 
-    public Func<Task> UpdateActivity
+    public Func<System.Threading.Tasks.Task> UpdateActivity
     {
         get => updateActivity;
         set
@@ -568,7 +568,7 @@ public class ActivityDetails : NotifyObjectBase
         }
     }
 
-    public Func<Task> CreateThisActivity
+    public Func<System.Threading.Tasks.Task> CreateThisActivity
     {
         get => createThisActivity;
         set
@@ -583,7 +583,7 @@ public class ActivityDetails : NotifyObjectBase
         }
     }
 
-    public Func<Func<int, Task>, Task> CreateThisActivityWithAutoInserted
+    public Func<Func<int, System.Threading.Tasks.Task>, System.Threading.Tasks.Task> CreateThisActivityWithAutoInserted
     {
         get => createThisActivityWithAutoInserted;
         set
@@ -637,10 +637,10 @@ public class ActivityDetails : NotifyObjectBase
         /// Takes an array, so several members can be added in one call. An empty array is passed
         /// straight through to whatever function is stored.
         /// </summary>
-        private Func<ProjectMember[], Task> add;
-        private Func<TaskAssignee, Task> remove;
-        private Func<Task> done;
-        private Func<Task> unDone;
+        private Func<ProjectMember[], System.Threading.Tasks.Task> add;
+        private Func<TaskAssignee, System.Threading.Tasks.Task> remove;
+        private Func<System.Threading.Tasks.Task> done;
+        private Func<System.Threading.Tasks.Task> unDone;
 
         public Func<Task<IList<TaskAssignee>>> All
         {
@@ -672,7 +672,7 @@ public class ActivityDetails : NotifyObjectBase
             }
         }
 
-        public Func<ProjectMember[], Task> Add
+        public Func<ProjectMember[], System.Threading.Tasks.Task> Add
         {
             get => add;
             set
@@ -687,7 +687,7 @@ public class ActivityDetails : NotifyObjectBase
             }
         }
 
-        public Func<TaskAssignee, Task> Remove
+        public Func<TaskAssignee, System.Threading.Tasks.Task> Remove
         {
             get => remove;
             set
@@ -702,7 +702,7 @@ public class ActivityDetails : NotifyObjectBase
             }
         }
 
-        public Func<Task> Done
+        public Func<System.Threading.Tasks.Task> Done
         {
             get => done;
             set
@@ -717,7 +717,7 @@ public class ActivityDetails : NotifyObjectBase
             }
         }
 
-        public Func<Task> UnDone
+        public Func<System.Threading.Tasks.Task> UnDone
         {
             get => unDone;
             set
@@ -768,8 +768,8 @@ public class ActivityDetails : NotifyObjectBase
         /// <summary>
         /// Batch add, matching the array-taking Add on the assignees type.
         /// </summary>
-        private Func<User[], Task> add;
-        private Func<User, Task> remove;
+        private Func<User[], System.Threading.Tasks.Task> add;
+        private Func<User, System.Threading.Tasks.Task> remove;
 
         public Func<Task<IList<User>>> All
         {
@@ -801,7 +801,7 @@ public class ActivityDetails : NotifyObjectBase
             }
         }
 
-        public Func<User[], Task> Add
+        public Func<User[], System.Threading.Tasks.Task> Add
         {
             get => add;
             set
@@ -816,7 +816,7 @@ public class ActivityDetails : NotifyObjectBase
             }
         }
 
-        public Func<User, Task> Remove
+        public Func<User, System.Threading.Tasks.Task> Remove
         {
             get => remove;
             set

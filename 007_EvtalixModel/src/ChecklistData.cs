@@ -13,7 +13,7 @@ namespace Evtalix.Model
     {
         Func<Task<IList<Checklist>>> _all;
         Func<Checklist, Task<Checklist>> _add;
-        Func<Checklist, Task > _remove;
+        Func<Checklist, System.Threading.Tasks.Task > _remove;
         Func<Checklist, Task<Checklist>> _update;
 
         public Func<Task<IList<Checklist>>> All
@@ -42,7 +42,7 @@ namespace Evtalix.Model
         /// Remove returns no checklist, so callers drop the item from their own list after the task
         /// completes.
         /// </summary>
-        public Func<Checklist, Task > Remove
+        public Func<Checklist, System.Threading.Tasks.Task > Remove
         {
             get => _remove;
             set

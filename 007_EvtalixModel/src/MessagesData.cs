@@ -12,8 +12,8 @@ namespace Evtalix.Model
     public class MessagesData : NotifyObjectBase
     {
         Func<Task<IList<Message>>> _all;
-        Func<Message, Task> _post;
-        Func<Message, Task> _remove;
+        Func<Message, System.Threading.Tasks.Task> _post;
+        Func<Message, System.Threading.Tasks.Task> _remove;
 
         public Func<Task<IList<Message>>> All
         {
@@ -28,7 +28,7 @@ namespace Evtalix.Model
             }
         }
 
-        public Func<Message, Task> Post
+        public Func<Message, System.Threading.Tasks.Task> Post
         {
             get => _post;
             set
@@ -39,7 +39,7 @@ namespace Evtalix.Model
             }
         }
 
-        public Func<Message, Task> Remove
+        public Func<Message, System.Threading.Tasks.Task> Remove
         {
             get => _remove;
             set

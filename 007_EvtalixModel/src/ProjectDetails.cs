@@ -33,8 +33,8 @@ namespace Evtalix.Model
         IList<CustomField> _customFields;
         MessagesData _messages;
         ProjectMembersData _members;
-        Func<Task> _updateProject;
-        Func<Task> _createThisProject;
+        Func<System.Threading.Tasks.Task> _updateProject;
+        Func<System.Threading.Tasks.Task> _createThisProject;
 
         public Project Project
         {
@@ -245,7 +245,7 @@ namespace Evtalix.Model
         /// Saves the current Project; the delegate captures whatever context the loader chose, so
         /// it is replaced whenever a different project is loaded.
         /// </summary>
-        public Func<Task> UpdateProject
+        public Func<System.Threading.Tasks.Task> UpdateProject
         {
             get => _updateProject;
             set
@@ -260,7 +260,7 @@ namespace Evtalix.Model
         /// Creates the Project on the server; expected only for new projects, alongside
         /// CanCreateNewProjects.
         /// </summary>
-        public Func<Task> CreateThisProject
+        public Func<System.Threading.Tasks.Task> CreateThisProject
         {
             get => _createThisProject;
             set
@@ -279,8 +279,8 @@ namespace Evtalix.Model
         {
             Func<Task<IList<ProjectMember>>> _all;
             Func<Task<IList<User>>> _available;
-            Func<User[], Task> _add;
-            Func<ProjectMember, Task> _remove;
+            Func<User[], System.Threading.Tasks.Task> _add;
+            Func<ProjectMember, System.Threading.Tasks.Task> _remove;
 
             public Func<Task<IList<ProjectMember>>> All
             {
@@ -308,7 +308,7 @@ namespace Evtalix.Model
             /// Takes an array so several users can be added in one call; an empty array is passed
             /// straight to the delegate.
             /// </summary>
-            public Func<User[], Task> Add
+            public Func<User[], System.Threading.Tasks.Task> Add
             {
                 get => _add;
                 set
@@ -319,7 +319,7 @@ namespace Evtalix.Model
                 }
             }
 
-            public Func<ProjectMember, Task> Remove
+            public Func<ProjectMember, System.Threading.Tasks.Task> Remove
             {
                 get => _remove;
                 set

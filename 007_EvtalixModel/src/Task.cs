@@ -68,7 +68,7 @@ namespace Evtalix.Model
         /// <summary>
         /// Id mirrors TaskId, so it stays 0 until a TaskId is assigned.
         /// </summary>
-        public override int Id { get { return TaskId; } }
+        public override string Id { get { return TaskId.ToIdString(); } }
 
         public override int TaskId
         {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Evtalix.Model.Adapters;
-using ReactiveUI;
+using Evtalix.Model.Base;
 
 namespace Evtalix.Model
 {
@@ -9,7 +9,7 @@ namespace Evtalix.Model
     /// Base for tasks that implements the sync adapter contract; subclasses supply the data
     /// properties.
     /// </summary>
-    public abstract class TaskModelAdapter : EntityBase, ITaskAdapter
+    public abstract class TaskModelAdapter : EntityBase
     {
         private string _entryId;
         private bool _unRead;
@@ -147,6 +147,12 @@ namespace Evtalix.Model
         #endregion
 
         #region Methods
+
+        /// <summary>
+        /// The name the task setters call to raise PropertyChanged; it forwards to
+        /// NotifyOfPropertyChange, which drops the notice while IsNotifying is off.
+        /// </summary>
+        protected void raisePropertyChanged(string propertyName) => NotifyOfPropertyChange(propertyName);
 
         /// <summary>
         /// Dispose, Save, Display and SafeDelete all do nothing here, so calling them has no remote

@@ -16,7 +16,7 @@ namespace Evtalix.Model
         /// A public field rather than a property, so assigning it raises no change notice and
         /// bindings do not see new values.
         /// </summary>
-        public Func<ProjectNames, Task> ReOpenClosedProject;
+        public Func<ProjectNames, System.Threading.Tasks.Task> ReOpenClosedProject;
 
         Evtalix.Services.ConnectionMetadata _metadata;
         Func<string, Task<ActivityDetails>> _getActivityDetails;

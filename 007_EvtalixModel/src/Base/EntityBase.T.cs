@@ -1,4 +1,3 @@
-using Evtalix.Model.Extensions;
 using System.Diagnostics;
 
 namespace Evtalix.Model.Base {
