@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace Caliburn.Micro
@@ -58,7 +59,8 @@ namespace Caliburn.Micro
             marshal(() =>
             {
                 var messageType = message.GetType();
-                var dead = toNotify.Where(h => !h.Handle(messageType, message)).ToList();
+                var tasks = new List<Task>();
+                var dead = toNotify.Where(h => !h.Handle(messageType, message, tasks)).ToList();
                 if (dead.Count > 0)
                 {
                     lock (_handlers)
@@ -66,6 +68,12 @@ namespace Caliburn.Micro
                         dead.ForEach(d => _handlers.Remove(d));
                     }
                 }
+
+                // IHandleWithTask handlers are awaited where the delivery thread may block: off a
+                // UI thread (no synchronization context), so their errors reach the publisher's
+                // marshal like those of IHandle handlers. On a UI thread blocking could deadlock.
+                if (tasks.Count > 0 && SynchronizationContext.Current == null)
+                    Task.WhenAll(tasks).GetAwaiter().GetResult();
             });
         }
 
@@ -89,8 +97,8 @@ namespace Caliburn.Micro
 
             public bool Matches(object instance) => _reference.Target == instance;
 
-            /// <summary>Returns false once the subscriber is collected.</summary>
-            public bool Handle(Type messageType, object message)
+            /// <summary>Returns false once the subscriber is collected; adds the tasks of IHandleWithTask handlers.</summary>
+            public bool Handle(Type messageType, object message, List<Task> tasks)
             {
                 var target = _reference.Target;
                 if (target == null) return false;
@@ -99,7 +107,8 @@ namespace Caliburn.Micro
                 {
                     try
                     {
-                        pair.Value.Invoke(target, new[] { message });
+                        if (pair.Value.Invoke(target, new[] { message }) is Task task)
+                            tasks.Add(task);
                     }
                     catch (TargetInvocationException e)
                     {
@@ -120,7 +129,19 @@ namespace Caliburn.Micro
 
         public static void PublishOnBackgroundThread(this IEventAggregator eventAggregator, object message)
         {
-            eventAggregator.Publish(message, action => Task.Factory.StartNew(action));
+            eventAggregator.Publish(message, action => Task.Factory.StartNew(action, CancellationToken.None, TaskCreationOptions.None, TaskScheduler.Default));
+        }
+
+        /// <summary>Delivers on the UI thread and returns when the handlers have run.</summary>
+        public static void PublishOnUIThread(this IEventAggregator eventAggregator, object message)
+        {
+            eventAggregator.Publish(message, action => PlatformProvider.Current.OnUIThread(action));
+        }
+
+        /// <summary>Queues the delivery on the UI thread and returns at once.</summary>
+        public static void BeginPublishOnUIThread(this IEventAggregator eventAggregator, object message)
+        {
+            eventAggregator.Publish(message, action => PlatformProvider.Current.BeginOnUIThread(action));
         }
     }
 }

@@ -1,0 +1,39 @@
+// Stand-in for Caliburn.Micro 2.x: the platform provider (IPlatformProvider, PlatformProvider.Current, DefaultPlatformProvider).
+using System;
+using System.Collections.Generic;
+
+namespace Caliburn.Micro
+{
+    /// <summary>What the framework needs of the UI platform: its thread, view loading and view closing.</summary>
+    public interface IPlatformProvider
+    {
+        void BeginOnUIThread(Action action);
+
+        void OnUIThread(Action action);
+
+        void ExecuteOnFirstLoad(object view, Action<object> handler);
+
+        Action GetViewCloseAction(object viewModel, ICollection<object> views, bool? dialogResult);
+    }
+
+    public static class PlatformProvider
+    {
+        public static IPlatformProvider Current { get; set; } = new DefaultPlatformProvider();
+    }
+
+    /// <summary>
+    /// The provider with no UI: work runs at once on the calling thread, views count as loaded, and
+    /// closing a screen deactivates it.
+    /// </summary>
+    public class DefaultPlatformProvider : IPlatformProvider
+    {
+        public void BeginOnUIThread(Action action) => action();
+
+        public void OnUIThread(Action action) => action();
+
+        public void ExecuteOnFirstLoad(object view, Action<object> handler) => handler(view);
+
+        public Action GetViewCloseAction(object viewModel, ICollection<object> views, bool? dialogResult) =>
+            () => (viewModel as IScreen)?.Deactivate(true);
+    }
+}
