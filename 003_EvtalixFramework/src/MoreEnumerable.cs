@@ -7,6 +7,15 @@ namespace Evtalix.Framework
     public static class MoreEnumerable
     {
         /// <summary>
+        /// Runs the action on each element of the source, in order.
+        /// </summary>
+        public static void ForEach<TSource>(this IEnumerable<TSource> source, Action<TSource> action)
+        {
+            foreach (var item in source)
+                action(item);
+        }
+
+        /// <summary>
         /// Returns all distinct elements of the given source, where "distinctness"
         /// is determined via a projection and the default equality comparer for the projected type.
         /// </summary>

@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using Evtalix.EasyProjects.Client.Model;
 
 using Evtalix.Services.EasyProjects.Client.Model.MessageBoard;

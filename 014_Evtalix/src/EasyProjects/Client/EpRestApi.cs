@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using Evtalix.EasyProjects.Client.Model;
 using Evtalix.Framework;
 using Evtalix.Framework.Core;
