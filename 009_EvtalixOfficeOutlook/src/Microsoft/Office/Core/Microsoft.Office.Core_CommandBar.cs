@@ -117,6 +117,9 @@ namespace Microsoft.Office.Core
     [TypeIdentifier]
     public interface IRibbonControl
     {
+        [DispId(1)]
+        string Id { [DispId(1)][MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)][return: MarshalAs(UnmanagedType.BStr)] get; }
+
         /// <summary>
         /// Returned as IDispatch, so callers cast it to the host window type they expect.
         /// </summary>
