@@ -598,6 +598,13 @@ public class ActivityDetails : NotifyObjectBase
         }
     }
 
+    public ActivityCustomFieldsData CustomFields { get; } = new ActivityCustomFieldsData();
+
+    /// <summary>
+    /// The activity's custom fields restricted away from the project's portfolio.
+    /// </summary>
+    public Func<Task<IList<CustomField>>> RestrictCustomFields { get; set; }
+
     public Func<Task<byte[]>> GetDetailsAsPdf
     {
         get => getDetailsAsPdf;
@@ -622,6 +629,28 @@ public class ActivityDetails : NotifyObjectBase
         public ActivityTimeLogsData(ActivityDetails parent) : base(parent)
         {
         }
+
+        /// <summary>
+        /// Returns the entries read from the service and sets the activity's actual hours to
+        /// their total.
+        /// </summary>
+        public IList<TimeEntry> AddAccumulates(IEnumerable<TimeEntry> entries)
+        {
+            var list = new List<TimeEntry>(entries);
+            decimal total = 0;
+            foreach (var entry in list) total += entry.Duration;
+            if (Parent?.Activity != null) Parent.Activity.ActualHours = total;
+            return list;
+        }
+    }
+
+    /// <summary>
+    /// The activity's custom fields as the details show them (Data), read again when the project
+    /// changes.
+    /// </summary>
+    public class ActivityCustomFieldsData : NotifyObjectBase
+    {
+        public Task<IList<CustomField>> Data { get; set; }
     }
 
     /// <summary>
@@ -633,6 +662,11 @@ public class ActivityDetails : NotifyObjectBase
     {
         private Func<Task<IList<TaskAssignee>>> all;
         private Func<Task<IList<ProjectMember>>> available;
+
+        /// <summary>
+        /// The members of the activity's project, as read for the details.
+        /// </summary>
+        public Task<IList<ProjectMember>> Members { get; set; }
         /// <summary>
         /// Takes an array, so several members can be added in one call. An empty array is passed
         /// straight through to whatever function is stored.

@@ -120,5 +120,17 @@ namespace Evtalix.Model
             get => _isVisible;
             set { if (_isVisible == value) return; _isVisible = value; NotifyOfPropertyChange(nameof(IsVisible)); }
         }
+
+        /// <summary>
+        /// The value slots a service writes the field's values to: the first five of Values, null
+        /// past the last one.
+        /// </summary>
+        public string Field1 => ValueAt(0);
+        public string Field2 => ValueAt(1);
+        public string Field3 => ValueAt(2);
+        public string Field4 => ValueAt(3);
+        public string Field5 => ValueAt(4);
+
+        private string ValueAt(int index) => Values != null && Values.Count > index ? Values[index] : null;
     }
 }

@@ -75,6 +75,11 @@ namespace Evtalix.Model
         /// <summary>
         /// Computed property.
         /// </summary>
-        Computed
+        Computed,
+
+        /// <summary>
+        /// A decimal number (Integer holds whole numbers).
+        /// </summary>
+        Decimal
     }
 }

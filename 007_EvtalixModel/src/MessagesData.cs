@@ -15,6 +15,11 @@ namespace Evtalix.Model
         Func<Message, System.Threading.Tasks.Task> _post;
         Func<Message, System.Threading.Tasks.Task> _remove;
 
+        /// <summary>
+        /// Who may read and post the messages: the members of the owner's project.
+        /// </summary>
+        public Task<IList<ProjectMember>> Users { get; set; }
+
         public Func<Task<IList<Message>>> All
         {
             get => _all;

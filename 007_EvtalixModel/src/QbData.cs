@@ -7,8 +7,8 @@ namespace Evtalix.Model
 {
     /// <summary>
     /// What an accounting export reads from the service: the account, the time logs of a date
-    /// range and the customers. Each member is a delegate the connection sets and is null until
-    /// then.
+    /// range, the customers, projects and tasks. Each member is set by the connection and is null
+    /// until then.
     /// </summary>
     public class QbData : NotifyObjectBase
     {
@@ -18,6 +18,8 @@ namespace Evtalix.Model
         /// </summary>
         Func<DateTime?, DateTime?, Task<IList<TimeEntry>>> _getTimeLogs;
         Func<Task<IList<Customer>>> _getCustomers;
+        CachedListImpl<Project> _projects;
+        CachedListImpl<Activity> _tasks;
 
         public AccountInfo AccountInfo
         {
@@ -49,6 +51,28 @@ namespace Evtalix.Model
                 if (Equals(GetCustomers, value)) return;
                 _getCustomers = value;
                 NotifyOfPropertyChange(nameof(GetCustomers));
+            }
+        }
+
+        public CachedListImpl<Project> Projects
+        {
+            get => _projects;
+            set
+            {
+                if (Equals(_projects, value)) return;
+                _projects = value;
+                NotifyOfPropertyChange(nameof(Projects));
+            }
+        }
+
+        public CachedListImpl<Activity> Tasks
+        {
+            get => _tasks;
+            set
+            {
+                if (Equals(_tasks, value)) return;
+                _tasks = value;
+                NotifyOfPropertyChange(nameof(Tasks));
             }
         }
     }

@@ -130,7 +130,8 @@ namespace Evtalix.Tests.Framework
         {
             var memory = new MemoryTarget { Layout = "${message}" };
             var config = new LoggingConfiguration();
-            config.AddRuleForAllLevels(memory);
+            // Only the mail service's logger: tests running beside this one log too.
+            config.AddRuleForAllLevels(memory, "Evtalix.Framework.Common.MailService");
             LogManager.Configuration = config;
 
             var mail = Resolve<IMailService>(p => p.UpdateSettings<MailSettings>(s =>

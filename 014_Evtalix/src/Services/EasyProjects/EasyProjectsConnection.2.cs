@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Evtalix.EasyProjects.Client;
 using Evtalix.EasyProjects.Client.Model;
 using Evtalix.Framework;
-using Evtalix.Framework.Extensions.Collections;
 using Evtalix.Framework.Licensing;
 using Evtalix.Framework.Settings;
 using Evtalix.Model;
@@ -18,6 +17,16 @@ using NLog;
 using Event = Evtalix.EasyProjects.Client.Model.Event;
 using Project = Evtalix.Model.Project;
 using TaskStatus = Evtalix.Model.TaskStatus;
+using Task = System.Threading.Tasks.Task;
+using Attachment = Evtalix.Model.Attachment;
+using User = Evtalix.Model.User;
+using ProjectMember = Evtalix.Model.ProjectMember;
+using TaskAssignee = Evtalix.Model.TaskAssignee;
+using Message = Evtalix.Model.Message;
+using TimeEntry = Evtalix.Model.TimeEntry;
+using CustomField = Evtalix.Model.CustomField;
+using TaskAttachment = Evtalix.EasyProjects.Client.Model.TaskAttachment;
+using ProjectAttachment = Evtalix.EasyProjects.Client.Model.ProjectAttachment;
 
 namespace Evtalix.Services.EasyProjects
 {
@@ -54,16 +63,16 @@ namespace Evtalix.Services.EasyProjects
         {
             var result = new Attachment
                              {
-                                 Id = a.TaskAttachmentID,
+                                 Id = a.TaskAttachmentID.ToStringId(),
                                  Description = a.Description,
-                                 ProjectId = a.ProjectID,
-                                 TaskId = a.TaskID,
+                                 ProjectId = a.ProjectID.ToStringId(),
+                                 TaskId = a.TaskID.ToStringId(),
                                  PostDate = a.UploadDate,
                                  UserId = a.UserID,
                                  FileType = a.FileType,
                                  FileName = a.FileName,
                                  FileLength = (long)a.FileLength,
-                                 UserName = users.Single(u => u.Id == a.UserID).Name
+                                 UserName = users.Single(u => u.Id == a.UserID.ToStringId()).Name
                              };
 
             result.GetAsStream = async () => await GetAsStream(result);
@@ -75,15 +84,15 @@ namespace Evtalix.Services.EasyProjects
         {
             var result = new Attachment
             {
-                Id = a.ProjectAttachmentID,
+                Id = a.ProjectAttachmentID.ToStringId(),
                 Description = a.Description,
-                ProjectId = a.ProjectID,
+                ProjectId = a.ProjectID.ToStringId(),
                 PostDate = a.UploadDate,
                 UserId = a.UserID,
                 FileType = a.FileType,
                 FileName = a.FileName,
                 FileLength = (long)a.FileLength,
-                UserName = users.Single(u => u.Id == a.UserID).Name
+                UserName = users.Single(u => u.Id == a.UserID.ToStringId()).Name
             };
 
             result.GetAsStream = async () => await GetAsStream(result);
@@ -100,7 +109,7 @@ namespace Evtalix.Services.EasyProjects
             var result = await Client.Get<Event>(eventId);
             return new Model.Event
             {
-                Id = result.EventID,
+                Id = result.EventID.ToStringId(),
                 Name = result.Name,
                 Description = result.Description,
                 StartDate = result.StartDate,
@@ -113,21 +122,21 @@ namespace Evtalix.Services.EasyProjects
         {
             var result = await Client.Post(new Event
             {
-                EventID = @event.Id,
+                EventID = @event.Id.ToId(),
                 Name = @event.Name,
                 Description = @event.Description,
                 StartDate = @event.StartDate,
                 EndDate = @event.EndDate,
                 CreatorID = @event.CreatorId
             });
-            @event.Id = result.EventID;
+            @event.Id = result.EventID.ToStringId();
         }
 
         public Task Update(Model.Event @event)
         {
             return Client.Put(@event.Id, new Event
             {
-                EventID = @event.Id,
+                EventID = @event.Id.ToId(),
                 Name = @event.Name,
                 Description = @event.Description,
                 StartDate = @event.StartDate,
@@ -141,7 +150,7 @@ namespace Evtalix.Services.EasyProjects
             var result = await Client.Query<Event>().OrderBy(x => x.EventID).ExecutePaged(true);
             return result.Select(e => new Model.Event
                                           {
-                                              Id = e.EventID,
+                                              Id = e.EventID.ToStringId(),
                                               Name = e.Name,
                                               Description = e.Description,
                                               StartDate = e.StartDate,
@@ -238,7 +247,7 @@ namespace Evtalix.Services.EasyProjects
 
             Metadata = new ConnectionMetadata
             {
-                DesctiptionFormat = DesctiptionFormat.Html,
+                DesctiptionFormat = DesctiptionFormat.ForceHtml,
                 TaskHoursLeft = true,
                 SubTasksEstimatedHours = true,
                 TaskActualCompleted = true,
@@ -263,10 +272,12 @@ namespace Evtalix.Services.EasyProjects
 
             Cache = new CacheData
             {
-                ActivityNames = new CachedListImpl<TaskNames>(GetTasksNames, async key => await GetTasksName(key)),
+                ActivityNames = new CachedListImpl<TaskNames>(GetTasksNames, async key => await GetTasksName(key.ToId())),
                 ProjectsNames =
-                    new CachedListImpl<ProjectNames>(GetProjectNames, async key => ProjectNames.MapFrom(await GetProject(key)))
+                    new CachedListImpl<ProjectNames>(GetProjectNames, async key => ProjectNames.MapFrom(await GetProject(key.ToId())))
             };
+            // The project names read are already those the settings show.
+            Cache.VisibleProjectsNames = Cache.ProjectsNames;
 
             Ui = new UiData
             {
@@ -274,8 +285,9 @@ namespace Evtalix.Services.EasyProjects
                 Metadata = Metadata,
                 LoadDefaultNewActivity = LoadDefaultNewActivity,
                 LoadDefaultNewProject = LoadDefaultNewProject,
-                GetProjectDetails = GetProjectDetails,
-                GetActivityDetails = GetActivityDetails,
+                GetProjectDetails = id => GetProjectDetails(id.ToId()),
+                GetActivityDetails = id => GetActivityDetails(id.ToId()),
+                ReOpenClosedProject = async p => await ReOpenClosedProject(await GetProject(p.Id.ToId())),
                 QbData = new QbData
                 {
                     GetTimeLogs = (from, to) => GetTimeLogs(@from, to),
@@ -283,15 +295,15 @@ namespace Evtalix.Services.EasyProjects
                     GetCustomers = GetCustomers,
                     Projects = new CachedListImpl<Project>(
                                    async () => (await GetProjects()).Select(Map).ToList(),
-                                   GetProject),
-                    Tasks = new CachedListImpl<Activity>(async () => (await GetTasksModifiedFromSkipTop()).Item1,
-                                               GetActivity)
+                                   key => GetProject(key.ToId())),
+                    Tasks = new CachedListImpl<Activity>(async () => (await GetTasksModifiedFromSkipTop(null)).Item1,
+                                               key => GetActivity(key.ToId()))
                 },
                 Cache = Cache,
                 InlineEditData = new InlineEditData
                 {
                     AccountInfo = AccountInfo,
-                    GetActivity = GetActivity,
+                    GetActivity = id => GetActivity(id.ToId()),
                     InsertActivity = task => Insert(task),
                     UpdateActivity = Update,
                     DeleteActivity = Delete,
@@ -306,7 +318,7 @@ namespace Evtalix.Services.EasyProjects
                                 return normal;
                             case Priorities.Low:
                                 return priorities.FirstOrDefault(x => x.Name.ToLower() == "low") ?? normal;
-                            case Priorities.Medium:
+                            case Priorities.Default:
                                 return normal;
                             case Priorities.High:
                                 return priorities.FirstOrDefault(x => x.Name.ToLower() == "high") ?? normal;
@@ -324,15 +336,15 @@ namespace Evtalix.Services.EasyProjects
             };
             Sync = new SyncData
             {
-                GetTask = GetActivity,
+                GetTask = id => GetActivity(id.ToId()),
                 GetCalendar = AllEvents,
-                GetNews = GetNews,
+                GetNews = lastId => GetNews(lastId.ToNullableId()),
                 GetCustomers = GetCustomers,
                 GetUsers = GetUsers,
                 GetTasksModifiedFromSkipTop = async dt => await GetTasksModifiedFromSkipTop(dt, 50),
                 GetExistedTaskIds = GetTasksNames,
                 GetMessagesFromDate = GetMessagesFromDate,
-                GetTasksInProject = GetTasksInProject
+                GetTasksInProject = id => GetTasksInProject(id.ToId())
             };
             Tests = new TestsData
             {
@@ -378,7 +390,7 @@ namespace Evtalix.Services.EasyProjects
         protected async Task<ActivityDetails> GetActivityDetails(int activityId)
         {
             var activity = await GetActivity(activityId);
-            var project = await GetProject(activity.ProjectId);
+            var project = await GetProject(activity.ProjectId.ToId());
             var members = Task.Run((Func<Task<IList<ProjectMember>>>)GetEasyProjectMembers);
             UpdateCustomFieldVisibilityForRestrict(activity.CustomFields, project.PortfolioId);
             var details = new ActivityDetails
@@ -389,7 +401,7 @@ namespace Evtalix.Services.EasyProjects
                 AccountInfo = AccountInfo,
                 AvailableTaskCategories = await GetTaskCategories(),
                 AvailableTaskTypes = (await GetTaskTypes()).ToList(),
-                AvailableTaskStatuses = await GetTaskStatuses(activity.TaskTypeId),
+                AvailableTaskStatuses = await GetTaskStatuses(activity.TaskTypeId.ToId()),
                 AvailablePriorities = await GetTaskPriorities(),
                 IsMultiAssigneeSupported = true,
                 IsTaskTypeModifySupported = true,
@@ -422,11 +434,9 @@ namespace Evtalix.Services.EasyProjects
             {
                 All = new Func<Task<IList<TimeEntry>>>(async () =>
                 {
-                    var result = await Client
-                                       .Query<TimeEntry>()
-                                       .OrderByDescending(n => n.TimeEntryId)
-                                       .FilterByEqual(n => n.TaskID, activityId)
-                                       .Execute();
+                    var result = (await GetTimeLogs(null, null, activityId))
+                                       .OrderByDescending(n => n.Id.ToId())
+                                       .ToList();
                     return details.TimeLogs.AddAccumulates(result);
                 }), Insert = TimeEntryInsert,
                     Delete = TimeEntryDelete
@@ -444,12 +454,51 @@ namespace Evtalix.Services.EasyProjects
                });
 
             activity.IfChanged(p => p.TaskTypeId)
-               .Do(async a => details.AvailableTaskStatuses = await GetTaskStatuses(a.TaskTypeId));
+               .Do(async a => details.AvailableTaskStatuses = await GetTaskStatuses(a.TaskTypeId.ToId()));
 
             activity.IfChanged(p => p.BillingType)
                .Do(a => details.CustomFields.Data = GetEasyCustomFields(a, project, members));
 
             return details;
+
+            // What the details above reach the server with, for this activity.
+            Task<IList<ProjectMember>> GetEasyProjectMembers() => this.GetMembers(activity.ProjectId.ToId());
+            Task<IList<ProjectMember>> GetMembers() => members;
+            Task<IList<TaskAssignee>> EpGetTaskAssignees() => GetAssignees(activity.Id.ToId(), members);
+            Task AddAssignee(ProjectMember[] x) => AddAssignees(activity.Id.ToId(), activity.ProjectId.ToId(), x);
+            Task RemoveAssignee(TaskAssignee x) => DeleteAssignee(x);
+            Task EpAssigneesWorkIsDone(string id, bool done) => Client.SetActivityWorkIsDoneForCurrentUser(id.ToId(), done);
+            async Task<IList<Message>> EpGetTaskMessages() => (await GetMessages(activity)).ToList();
+            Task EpPostMessage(Message x) => PostMessage(activity, x.MessageText);
+            Task EpRemoveMessage(Message x) => DeleteMessage(x);
+            Task<IList<Attachment>> EpGetTaskAttachments() => GetAttachmentsFromTask(activity.Id.ToId());
+            Task EpPostAttachment(Attachment x)
+            {
+                x.TaskId = activity.Id;
+                return Insert(x);
+            }
+            Task InsertChilds(string id, List<Attachment> childs)
+            {
+                childs.ForEach(x => x.TaskId = id);
+                return InsertAll(childs.ToArray());
+            }
+            Task EpDeleteAttachment(Attachment x) => Delete(x);
+            Task FunctionForCreateNewActivityWithAutoAndAssigneed(Func<int, Task> afterInserted) => Insert(activity, afterInserted);
+            Task TimeEntryInsert(TimeEntry x) => PostTimeLog(activity.Id.ToId(), x);
+            Task TimeEntryDelete(TimeEntry x) => DeleteTimeLog(x);
+            Task<IList<JournalItem>> GetJournal() => GetActivityJournal(activity);
+            // The activity's fields as shown for its task type and the project's portfolio.
+            Task<IList<CustomField>> GetEasyCustomFields(Activity a, Project p, Task<IList<ProjectMember>> m)
+            {
+                UpdateCustomFieldVisibilityForTaskType(a.CustomFields, (Evtalix.Model.Enums.TaskTypeID?)a.TaskTypeId.ToNullableId());
+                UpdateCustomFieldVisibilityForRestrict(a.CustomFields, p.PortfolioId);
+                return Task.FromResult<IList<CustomField>>(a.CustomFields);
+            }
+            // The activity's fields restricted to other portfolios than the project's.
+            Task<IList<CustomField>> GetRestrictedEasyCustomFields(Project p) =>
+                Task.FromResult<IList<CustomField>>(activity.CustomFields
+                    .Where(x => x.IsRestricted && (p.PortfolioId.IsEmptyOrNullId() || !x.RestrictedValues.Contains(p.PortfolioId.Value)))
+                    .ToList());
         }
     }
 }

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Evtalix.Model;
 using Evtalix.Model.Base;
 using Evtalix.EasyProjects.Client;
-using Evtalix.EasyProjects.Client.BaseModels;
 using Evtalix.Framework;
 using Evtalix.Framework.Core;
 using Evtalix.Framework.Infrastructure;
@@ -22,6 +21,7 @@ using EpProjectStatus = Evtalix.EasyProjects.Client.Model.ProjectStatus;
 using EpTimeEntry = Evtalix.EasyProjects.Client.Model.TimeEntry;
 using EpUser = Evtalix.EasyProjects.Client.Model.User;
 using EpActivityType = Evtalix.EasyProjects.Client.Model.TaskType;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.Services.EasyProjects
 {
@@ -61,7 +61,7 @@ namespace Evtalix.Services.EasyProjects
 					{
 						// Attachments are bound to this project before insert, overriding any
 						// ProjectId already set.
-						x.ProjectId = projectId;
+						x.ProjectId = projectId.ToStringId();
 						await Insert(x);
 					},
 					Delete = x => Delete(x)
@@ -135,7 +135,7 @@ namespace Evtalix.Services.EasyProjects
 
 				AvailableTaskCategories = await GetTaskCategories(),
 				AvailablePriorities = await GetTaskPriorities(),
-				AvailableTaskStatuses = await GetTaskStatuses(activity.TaskTypeId),
+				AvailableTaskStatuses = await GetTaskStatuses(activity.TaskTypeId.ToId()),
 				AvailableTaskTypes = (await GetTaskTypes()).ToList(),
 
 				HasTimeTracking = true,
@@ -147,8 +147,8 @@ namespace Evtalix.Services.EasyProjects
 				Assignees = new ActivityDetails.ActivityAssigneesData
 				{
 					All = () => Task.FromResult<IList<TaskAssignee>>(new List<TaskAssignee>()),
-					Available = async () => (await GetAvailableMembers(activity.ProjectId)).ToList(),
-					Add = x => AddAssignees(activity.Id, activity.ProjectId, x),
+					Available = async () => (await GetAvailableMembers(activity.ProjectId.ToId())).ToList(),
+					Add = x => AddAssignees(activity.Id.ToId(), activity.ProjectId.ToId(), x),
 					Remove = x => DeleteAssignee(x)
 				},
 
@@ -172,7 +172,7 @@ namespace Evtalix.Services.EasyProjects
 						// Child attachments get the id passed in by the caller instead of
 						// activity.Id, for use right after the activity is inserted.
 						childs.ForEach(x => x.TaskId = id);
-						await InsertAll(childs);
+						await InsertAll(childs.ToArray());
 					},
 					Delete = x => Delete(x)
 				},
@@ -187,7 +187,7 @@ namespace Evtalix.Services.EasyProjects
 			details.TimeLogs = new ActivityDetails.ActivityTimeLogsData(details)
 			{
 				All = () => Task.FromResult<IList<TimeEntry>>(new List<TimeEntry>()),
-				Insert = x => PostTimeLog(details.Activity.Id, x),
+				Insert = x => PostTimeLog(details.Activity.Id.ToId(), x),
 				Delete = x => DeleteTimeLog(x)
 			};
 
@@ -199,7 +199,7 @@ namespace Evtalix.Services.EasyProjects
 			// status to the type's default, overwriting any status the user picked.
 			activity.IfChanged(p => p.TaskTypeId).Do(async x =>
 			{
-				details.AvailableTaskStatuses = await GetTaskStatuses(x.TaskTypeId);
+				details.AvailableTaskStatuses = await GetTaskStatuses(x.TaskTypeId.ToId());
 
 				var defaultTastStatus = await AccountInfo.DefaultTaskStatus(x.TaskTypeId);
 				// defaultTastStatus is dereferenced without a null check, unlike the null-guarded
@@ -216,7 +216,7 @@ namespace Evtalix.Services.EasyProjects
 			{
 				details.AvailableTaskTypes = await GetTaskTypes();
 				details.AvailableTaskCategories = await GetTaskCategories();
-				var project = await GetProject(x.ProjectId);
+				var project = await GetProject(x.ProjectId.ToId());
 				UpdateCustomFieldVisibilityForRestrict(activity.CustomFields, project.PortfolioId);
 			});
 
@@ -252,7 +252,7 @@ namespace Evtalix.Services.EasyProjects
 
 			var portfolios = (await Client.All<EpPortfolio>()).Select(it => new Portfolio
 			{
-				Id = it.PortfolioID,
+				Id = it.PortfolioID.ToStringId(),
 				Name = it.Name,
 				Description = it.Description
 			}).ToList();
@@ -272,7 +272,7 @@ namespace Evtalix.Services.EasyProjects
 
 				Members = new ProjectDetails.ProjectMembersData
 				{
-					Add = x => AddMembers(projectItem.Id, x)
+					Add = x => AddMembers(projectItem.Id.ToId(), x)
 				},
 
 				Messages = new MessagesData(),
@@ -302,7 +302,7 @@ namespace Evtalix.Services.EasyProjects
 			// entries, and only member records are selected.
 			return from usrs in users
 				   join members in projectMembers
-						on usrs.Id equals members.UserId into ms
+						on usrs.Id equals members.UserId.ToStringId() into ms
 				   from members in ms.DefaultIfEmpty()
 				   select members;
 		}
@@ -340,12 +340,12 @@ namespace Evtalix.Services.EasyProjects
 			// This projection is deferred, so it is evaluated once by the foreach below.
 			var modelList = list.Select(m => new Message
 			{
-				Id = m.MessageID,
+				Id = m.MessageID.ToStringId(),
 				MessageText = m.MessageText,
 				ProjectId = m.ProjectID,
 				TaskId = m.TaskID,
 				UserId = m.UserID,
-				UserName = users.SingleOrDefault(u => u.Id == m.UserID)?.Name,
+				UserName = users.SingleOrDefault(u => u.Id == m.UserID.ToStringId())?.Name,
 				PostDate = m.PostDate
 			});
 			var defaultPriority = await GetDefaultPriority();
@@ -361,9 +361,9 @@ namespace Evtalix.Services.EasyProjects
 						continue;
 
 					message.TaskName = taskName.Name;
-					message.PriorityId = taskName.PriorityId;
+					message.PriorityId = taskName.PriorityId.ToStringId();
 					message.PriorityName = taskName.PriorityName;
-					message.TaskLink = _urlService.GetTaskUrl(message.TaskId.Value);
+					message.TaskLink = _urlService.GetTaskUrl(message.TaskId.Value).ToString();
 					// The task's project replaces the message's own ProjectId, so the project
 					// lookup below follows the task.
 					message.ProjectId = taskName.ProjectId;
@@ -378,7 +378,7 @@ namespace Evtalix.Services.EasyProjects
 						continue;
 
 					message.ProjectName = projectName.Name;
-					message.ProjectLink = _urlService.GetProjectUrl(message.ProjectId.Value);
+					message.ProjectLink = _urlService.GetProjectUrl(message.ProjectId.Value).ToString();
 
 					if (message.PriorityId.IsEmptyId())
 					{
@@ -391,7 +391,7 @@ namespace Evtalix.Services.EasyProjects
 
 				// UserName is recomputed from the same user list as in the projection;
 				// SingleOrDefault throws if two users share an id.
-				message.UserName = users.SingleOrDefault(u => u.Id == message.UserId)?.Name;
+				message.UserName = users.SingleOrDefault(u => u.Id == message.UserId.ToStringId())?.Name;
 
 				ret.Add(message);
 			}

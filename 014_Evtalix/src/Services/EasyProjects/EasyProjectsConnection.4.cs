@@ -8,7 +8,6 @@ using Evtalix.Framework;
 using Caliburn.Micro;
 using Evtalix.Framework.Settings;
 using Evtalix.Model;
-using Evtalix.Services.AppCache;
 using Evtalix.Services.Events;
 using Evtalix.Services.Exceptions;
 using Message = Evtalix.EasyProjects.Client.Model.Message;
@@ -20,6 +19,7 @@ using User = Evtalix.Model.User;
 using Role = Evtalix.Model.Role;
 using CustomField = Evtalix.Model.CustomField;
 using NLog;
+using Task = System.Threading.Tasks.Task;
 using CustomFieldForType = Evtalix.EasyProjects.Client.Model.CustomFieldForType;
 using CustomFieldValue = Evtalix.EasyProjects.Client.Model.CustomFieldValue;
 
@@ -31,8 +31,8 @@ namespace Evtalix.Services.EasyProjects
         {
             var user = AccountInfo.CurrentUser;
             // With no post date given, the local time is used.
-            var msg = await Client.Post(new Message { PostDate = postDate ?? DateTime.Now, MessageText = text, ProjectID = project.Id, UserID = user.Id });
-            return new Model.Message { Id = msg.MessageID, MessageText = msg.MessageText, ProjectId = msg.ProjectID, UserId = msg.UserID, PostDate = msg.PostDate, UserName = user.Name };
+            var msg = await Client.Post(new Message { PostDate = postDate ?? DateTime.Now, MessageText = text, ProjectID = project.Id.ToNullableId(), UserID = user.Id.ToId() });
+            return new Model.Message { Id = msg.MessageID.ToStringId(), MessageText = msg.MessageText, ProjectId = msg.ProjectID, UserId = msg.UserID, PostDate = msg.PostDate, UserName = user.Name };
         }
 
         /// <summary>
@@ -60,8 +60,8 @@ namespace Evtalix.Services.EasyProjects
             return (await this.GetProjects()).Select(x => new ProjectNames
             {
                 Name = x.Name,
-                Id = x.ProjectID,
-                ProjectStatusTreatAsCompleted = (bool)projectStatuses[x.ProjectStatusID].TreatAsCompleted
+                Id = x.ProjectID.ToStringId(),
+                ProjectStatusTreatAsCompleted = (bool)projectStatuses[x.ProjectStatusID.ToStringId()].TreatAsCompleted
             }).ToList();
         }
 
@@ -85,15 +85,15 @@ namespace Evtalix.Services.EasyProjects
         {
             return new Model.Project
             {
-                Id = p.ProjectID,
+                Id = p.ProjectID.ToStringId(),
                 Name = p.Name,
                 Progress = p.Progress,
                 CreationDate = p.CreationDate,
                 CreatorId = p.CreatorID ?? -1,
                 Description = p.Description,
                 CustomerId = p.CustomerID,
-                ProjectStatusId = p.ProjectStatusID,
-                PriorityId = p.PriorityID,
+                ProjectStatusId = p.ProjectStatusID.ToStringId(),
+                PriorityId = p.PriorityID.ToStringId(),
                 PortfolioId = p.PortfolioId,
                 EndDate = p.EndDate,
                 StartDate = p.StartDate,
@@ -125,18 +125,18 @@ namespace Evtalix.Services.EasyProjects
                 EndDate = project.EndDate,
                 IsEndDateSelected = project.IsEndDateSelected,
                 Description = project.Description,
-                ProjectStatusID = project.ProjectStatusId,
-                PriorityID = project.PriorityId,
+                ProjectStatusID = project.ProjectStatusId.ToId(),
+                PriorityID = project.PriorityId.ToId(),
                 Progress = project.Progress,
                 CustomerID = project.CustomerId,
                 PortfolioId = project.PortfolioId,
                 BillingType = 1
             };
-            project.CreatorId = AccountInfo.CurrentUser.Id;
+            project.CreatorId = AccountInfo.CurrentUser.Id.ToId();
             var newProject = await Client.Post(p);
-            project.Id = newProject.ProjectID;
+            project.Id = newProject.ProjectID.ToStringId();
             await Cache.ProjectsNames.AddVal(project);
-            _eventAggregator.PublishOnCurrentThread(new ProjectCreatedEvent { ProjectId = project.Id, ProjectName = project.Name });
+            _eventAggregator.PublishOnCurrentThread(new ProjectCreatedEvent { ProjectId = project.Id.ToId(), ProjectName = project.Name });
 
             return newProject.ProjectID;
         }
@@ -146,14 +146,14 @@ namespace Evtalix.Services.EasyProjects
             // Unlike insert, customer and portfolio are not sent on update.
             var p = new Project
             {
-                ProjectID = project.Id,
+                ProjectID = project.Id.ToId(),
                 Name = project.Name,
                 StartDate = project.StartDate,
                 EndDate = project.EndDate,
                 IsEndDateSelected = project.IsEndDateSelected,
                 Description = project.Description,
-                ProjectStatusID = project.ProjectStatusId,
-                PriorityID = project.PriorityId,
+                ProjectStatusID = project.ProjectStatusId.ToId(),
+                PriorityID = project.PriorityId.ToId(),
                 Progress = project.Progress
             };
             await Client.Put(p.ProjectID, p);
@@ -172,7 +172,7 @@ namespace Evtalix.Services.EasyProjects
         public async Task<IEnumerable<ProjectMember>> AddMembers(int projectId, params User[] users)
         {
             var result = new List<ProjectMember>();
-            foreach (var m in users.Select(u => new ProjectMember { ProjectID = projectId, UserID = u.Id, RoleID = u.RoleId }))
+            foreach (var m in users.Select(u => new ProjectMember { ProjectID = projectId, UserID = u.Id.ToId(), RoleID = u.RoleId }))
                 result.Add(await Client.Post(m));
 
             return result;
@@ -199,14 +199,14 @@ namespace Evtalix.Services.EasyProjects
             var roles = await EpAccount.GetRoles();
             return mewbers.Select(p =>
             {
-                var u = users.SingleOrDefault(x => x.Id == p.UserID);
+                var u = users.SingleOrDefault(x => x.Id == p.UserID.ToStringId());
                 if (u == null)
-                    u = new User { Id = p.UserID, Name = "N/A", EMail = "N/A" };
-                var role = roles.SingleOrDefault(r => r.Id == p.RoleID);
-                if (role == null) role = new Role { Id = p.RoleID, Name = "N/A" };
+                    u = new User { Id = p.UserID.ToStringId(), Name = "N/A", EMail = "N/A" };
+                var role = roles.SingleOrDefault(r => r.Id == p.RoleID.ToStringId());
+                if (role == null) role = new Role { Id = p.RoleID.ToStringId(), Name = "N/A" };
                 return new Model.ProjectMember
                 {
-                    Id = p.ProjectMemberID,
+                    Id = p.ProjectMemberID.ToStringId(),
                     UserId = p.UserID,
                     ProjectId = p.ProjectID,
                     RoleId = p.RoleID,
@@ -233,14 +233,14 @@ namespace Evtalix.Services.EasyProjects
             // author must appear exactly once in the user list, or Single throws.
             return
                 (from m in await Client.Query<Message>(null).FilterByEqual(x => x.TaskID, activity.Id).FilterBy(x => x.MessageText, null, FilterOperator.NotEqual).FilterBy(x => x.MessageText, string.Empty, FilterOperator.NotEqual).Execute()
-                    select new Model.Message { Id = m.MessageID, MessageText = m.MessageText, ProjectId = m.ProjectID, TaskId = m.TaskID, UserId = m.UserID, PostDate = m.PostDate, UserName = users.Single(u => u.Id == m.UserID).Name });
+                    select new Model.Message { Id = m.MessageID.ToStringId(), MessageText = m.MessageText, ProjectId = m.ProjectID, TaskId = m.TaskID, UserId = m.UserID, PostDate = m.PostDate, UserName = users.Single(u => u.Id == m.UserID.ToStringId()).Name });
         }
         public async Task<Model.Message> PostMessage(Model.Activity activity, string text)
         {
             var user = AccountInfo.CurrentUser;
-            var message = new Message { PostDate = DateTime.Now, MessageText = text, TaskID = activity.Id, UserID = user.Id };
+            var message = new Message { PostDate = DateTime.Now, MessageText = text, TaskID = activity.Id.ToNullableId(), UserID = user.Id.ToId() };
             var msg = await Client.Post(message);
-            return new Model.Message { Id = msg.MessageID, MessageText = msg.MessageText, ProjectId = msg.ProjectID, TaskId = msg.TaskID, UserId = msg.UserID, PostDate = msg.PostDate, UserName = user.Name };
+            return new Model.Message { Id = msg.MessageID.ToStringId(), MessageText = msg.MessageText, ProjectId = msg.ProjectID, TaskId = msg.TaskID, UserId = msg.UserID, PostDate = msg.PostDate, UserName = user.Name };
         }
         public async Task DeleteMessage(Model.Message message)
         {
@@ -259,7 +259,7 @@ namespace Evtalix.Services.EasyProjects
         /// </summary>
         public Task PostTimeLog(int actId, TimeEntry t)
         {
-            var userId = AccountInfo.CurrentUser.Id;
+            var userId = AccountInfo.CurrentUser.Id.ToId();
             var epTimeLog = new TimeLog
             {
                 TaskID = actId,
@@ -303,7 +303,7 @@ namespace Evtalix.Services.EasyProjects
 
             var toUpdateTask = task ?? new ClientTask();
 
-            toUpdateTask.TaskID = activity.Id;
+            toUpdateTask.TaskID = activity.Id.ToId();
             toUpdateTask.Name = activity.Name;
             toUpdateTask.StartDate = activity.StartDate;
             toUpdateTask.EndDate = activity.EndDate;
@@ -320,15 +320,15 @@ namespace Evtalix.Services.EasyProjects
             toUpdateTask.BillingType = activity.BillingType;
             toUpdateTask.BillingAmount = activity.BillingAmount;
             toUpdateTask.Budget = activity.Budget;
-            toUpdateTask.Billed = activity.Billed;
-            toUpdateTask.ProjectID = activity.ProjectId;
-            toUpdateTask.ParentID = activity.ParentId;
+            toUpdateTask.Billed = activity.Billed.GetValueOrDefault();
+            toUpdateTask.ProjectID = activity.ProjectId.ToNullableId();
+            toUpdateTask.ParentID = activity.ParentId.ToNullableId();
             // Convert.ToInt32 rounds to the nearest integer, with halves going to the even
             // neighbour: a progress of 42.5 becomes 42 and 43.5 becomes 44.
             toUpdateTask.Progress = Convert.ToInt32(activity.Progress);
-            toUpdateTask.PriorityID = activity.PriorityId;
-            toUpdateTask.TaskStatusID = activity.TaskStatusId;
-            toUpdateTask.TaskTypeID = activity.TaskTypeId;
+            toUpdateTask.PriorityID = activity.PriorityId.ToNullableId();
+            toUpdateTask.TaskStatusID = activity.TaskStatusId.ToNullableId();
+            toUpdateTask.TaskTypeID = activity.TaskTypeId.ToNullableId();
             toUpdateTask.CategoryID = activity.CategoryId;
             toUpdateTask.CreatorID = activity.CreatorId;
 
@@ -337,7 +337,7 @@ namespace Evtalix.Services.EasyProjects
             // than an empty list.
             toUpdateTask.CustomFields = activity.CustomFields?.Select(f => new CustomFieldValue
             {
-                CustomFieldID = f.Id,
+                CustomFieldID = f.Id.ToId(),
                 Field1 = f.Field1,
                 Field2 = f.Field2,
                 Field3 = f.Field3,
@@ -358,13 +358,13 @@ namespace Evtalix.Services.EasyProjects
             try
             {
                 await this.Client.Delete<ClientTask>(activity.Id);
-                _eventAggregator.PublishOnBackgroundThread(new TaskNotifyEventBase(activity.Id, EntityEventType.Deleted));
+                _eventAggregator.PublishOnBackgroundThread(new TaskNotifyEventBase(activity.Id.ToId(), EntityEventType.Deleted));
                 _logger.Info("Activity {0} deleted", activity);
                 _logger.Debug("Activity ID:{0} deleted", activity.Id);
             }
             catch (EntityNotFoundException)
             {
-                _eventAggregator.PublishOnBackgroundThread(new TaskNotifyEventBase(activity.Id, EntityEventType.RemovedFromServer));
+                _eventAggregator.PublishOnBackgroundThread(new TaskNotifyEventBase(activity.Id.ToId(), EntityEventType.RemovedFromServer));
                 throw new InvalidOperationException($"Activity {activity} not found on server");
             }
             catch (ForbiddenException ex)
@@ -386,11 +386,11 @@ namespace Evtalix.Services.EasyProjects
                 _logger.Trace("ParentId --> {0}", activity.ParentId);
                 // Rejects a name already used under the same project and parent before anything is
                 // posted.
-                if (await CheckTaskName(activity.ProjectId, activity.ParentId, activity.Name))
+                if (await CheckTaskName(activity.ProjectId.ToId(), activity.ParentId.ToNullableId(), activity.Name))
                     throw new Exception(string.Format("Activity named '{0}' already exists.", activity.Name));
                 var newTask = await Client.Post(await MapModelToTask(activity));
                 _logger.Debug("ParentId <-- {0}", newTask.ParentID);
-                activity.Id = newTask.TaskID;
+                activity.Id = newTask.TaskID.ToStringId();
                 if (afterInserted != null)
                     await afterInserted(newTask.TaskID);
             }
@@ -401,12 +401,12 @@ namespace Evtalix.Services.EasyProjects
 
             // The Inserted event goes out only after afterInserted has finished, so listeners
             // never see a task whose follow-up work is still pending.
-            _eventAggregator.PublishOnBackgroundThread(new TaskNotifyEventBase(activity.Id, EntityEventType.Inserted));
+            _eventAggregator.PublishOnBackgroundThread(new TaskNotifyEventBase(activity.Id.ToId(), EntityEventType.Inserted));
 
             _logger.Info("Activity {0} created", activity);
             _logger.Debug("Activity ID:{0} created", activity.Id);
 
-            return activity.Id;
+            return activity.Id.ToId();
         }
 
         /// <summary>
@@ -426,7 +426,7 @@ namespace Evtalix.Services.EasyProjects
             }
             catch (EntityNotFoundException)
             {
-                _eventAggregator.PublishOnBackgroundThread(new TaskNotifyEventBase(activity.Id, EntityEventType.RemovedFromServer));
+                _eventAggregator.PublishOnBackgroundThread(new TaskNotifyEventBase(activity.Id.ToId(), EntityEventType.RemovedFromServer));
                 throw new InvalidOperationException($"Activity {activity} not found on server");
             }
             catch (ForbiddenException ex)
@@ -436,7 +436,7 @@ namespace Evtalix.Services.EasyProjects
 
             // Published only after a successful Put; every failure above throws before reaching
             // this point.
-            _eventAggregator.PublishOnBackgroundThread(new TaskNotifyEventBase(activity.Id, EntityEventType.Updated));
+            _eventAggregator.PublishOnBackgroundThread(new TaskNotifyEventBase(activity.Id.ToId(), EntityEventType.Updated));
 
             _logger.Info("Activity {0} uploaded", activity);
             _logger.Debug("Activity ID:{0} uploaded", activity.Id);

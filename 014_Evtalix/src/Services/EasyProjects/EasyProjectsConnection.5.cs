@@ -10,6 +10,7 @@ namespace Evtalix.Services.EasyProjects
     using Evtalix.Model;
 
     using Ep = Evtalix.EasyProjects.Client.Model;
+    using Task = System.Threading.Tasks.Task;
 
     public partial class EasyProjectsConnection : ConnectionBase, IConnection
     {
@@ -20,7 +21,7 @@ namespace Evtalix.Services.EasyProjects
             var existingMembers =
                        from m in members
                        where m.Id.IsEmptyId()
-                       join usrs in await this._users on m.UserId equals usrs.Id
+                       join usrs in await this._users on m.UserId.ToStringId() equals usrs.Id
                        select usrs;
 
 
@@ -33,7 +34,7 @@ namespace Evtalix.Services.EasyProjects
 
             // Members that already have an id are assigned directly by their existing
             // project-member id.
-            foreach (var task in from x in members where x.Id.IsNotEmptyId() select new Ep.TaskAssignee { TaskID = taskId, ProjectMemberID = x.Id })
+            foreach (var task in from x in members where x.Id.IsNotEmptyId() select new Ep.TaskAssignee { TaskID = taskId, ProjectMemberID = x.Id.ToId() })
             {
                 await this.Client.Post(task);
             }
@@ -56,10 +57,10 @@ namespace Evtalix.Services.EasyProjects
             return assignee.Select(it => {
                 // SingleOrDefault throws if two members share the id; an unmatched member leaves
                 // user and role as placeholder values.
-                var pm = members.SingleOrDefault(m => m.Id == it.ProjectMemberID);
+                var pm = members.SingleOrDefault(m => m.Id == it.ProjectMemberID.ToStringId());
                 return new TaskAssignee
                 {
-                    Id = it.TaskAssigneeID,
+                    Id = it.TaskAssigneeID.ToStringId(),
                     TaskId = it.TaskID,
                     ProjectMemberId = it.ProjectMemberID,
                     WorkIsDone = it.WorkIsDone ?? false,
@@ -104,7 +105,7 @@ namespace Evtalix.Services.EasyProjects
 
             return timeLogs.Select(t => new TimeEntry
             {
-                Id = t.TimeEntryID,
+                Id = t.TimeEntryID.ToStringId(),
                 EntryDate = t.EntryDate,
                 Description = t.Description,
                 Billable = t.Billable,
@@ -112,7 +113,7 @@ namespace Evtalix.Services.EasyProjects
                 TaskId = t.TaskID,
                 UserId = t.UserID,
                 CanEditEntity = t.CanEdit,
-                UserName = team.Single(u => u.Id == t.UserID).Name,
+                UserName = team.Single(u => u.Id == t.UserID.ToStringId()).Name,
             }).ToList();
         }
 
@@ -173,7 +174,7 @@ namespace Evtalix.Services.EasyProjects
             // to it or created it, and when the my-projects restriction is off or the user is a
             // project member.
             var tasks = tasksEnumerable.Where(x => 
-            (settings.IsDisplayOnlyAssigneedActivities == false || x.IsCurrentUserAssignee == 1 || x.TaskCreatorUser_UserID == currentUser.Id) &&
+            (settings.IsDisplayOnlyAssigneedActivities == false || x.IsCurrentUserAssignee == 1 || x.TaskCreatorUser_UserID == currentUser.Id.ToId()) &&
             (settings.IsDisplayOnlyMyProjects == false || x.IsProjectMember == true)).Select<Ep.APITaskList,TaskNames>(taskList => this.Mapping(taskList, projects));
             return tasks.ToList();
         }
@@ -193,12 +194,12 @@ namespace Evtalix.Services.EasyProjects
 
             return new TaskNames
             {
-                Id = task.Task_TaskID,
+                Id = task.Task_TaskID.ToStringId(),
                 Name = task.Task_Name,
                 ProjectId = task.Task_ProjectID,
                 ProjectName = project?.Name,
                 CreatorId = task.TaskCreatorUser_UserID,
-                ParentId = task.Task_ParentID,
+                ParentId = task.Task_ParentID.ToStringId(),
                 PriorityId = task.Task_PriorityID,
                 PriorityName = task.TaskPriority_Name,
                 TaskStatusId = task.Task_TaskStatusID

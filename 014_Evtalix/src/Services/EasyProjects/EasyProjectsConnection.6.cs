@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Evtalix.EasyProjects.Client.Model;
-using Evtalix.Expressions.FilterCache;
 using Evtalix.Framework;
 using Evtalix.Framework.Settings;
 using Evtalix.Model;
@@ -177,7 +176,7 @@ namespace Evtalix.Services.EasyProjects
                 {
 
                     var proj = await projQuery;
-                    projects[proj.Id] = proj;
+                    projects[proj.Id.ToId()] = proj;
                 }
             }
 
@@ -200,10 +199,10 @@ namespace Evtalix.Services.EasyProjects
                 actList = activities[taskItem.TaskID].First()
             }).Where(a =>
                 !(settings.IsDisplayOnlyAssigneedActivities &&
-                  !(a.actList.IsCurrentUserAssignee == 1 || a.taskItem.CreatorID == currentUser.Id))).Where(a =>
+                  !(a.actList.IsCurrentUserAssignee == 1 || a.taskItem.CreatorID == currentUser.Id.ToId()))).Where(a =>
                 !settings.IsDisplayOnlyMyProjects || a.actList.IsProjectMember).Select(a => new { a.actList, a.taskItem, project = projects[a.taskItem.ProjectID] })
                 .Select(a => new { a.actList, a.taskItem, a.project, parent = a.taskItem.ParentID.IsEmptyOrNullId() ? null : activities[a.taskItem.ParentID.Value].FirstOrDefault() })
-                .Select(a => MapActivityData(a.actList, a.project, a.taskItem, a.parent?.Task_Name, users.FirstOrDefault(x => x.Id == a.taskItem.CreatorID)?.Name, customFields))
+                .Select(a => MapActivityData(a.actList, a.project, a.taskItem, a.parent?.Task_Name, users.FirstOrDefault(x => x.Id == a.taskItem.CreatorID.ToStringId())?.Name, customFields))
                 .ToList();
 
             // If the settings filtered out the whole batch, the next batch is read straight away,
@@ -238,7 +237,7 @@ namespace Evtalix.Services.EasyProjects
             {
                 try
                 {
-                    var parent = await Cache.ActivityNames.GetById(activity.ParentID.Value);
+                    var parent = await Cache.ActivityNames.GetById(activity.ParentID.Value.ToStringId());
                     parentName = parent.Name;
                 }
                 catch (EntityNotFoundException)
@@ -260,7 +259,7 @@ namespace Evtalix.Services.EasyProjects
             var customFields = await GetActivityCustomFields();
 
             var taskListItem = taskListData.First();
-            return MapActivityData(taskListItem, await Cache.ProjectsNames.GetById(taskListItem.Task_ProjectID), activity, parentName, (await GetUsers()).FirstOrDefault(x => x.Id == activity.CreatorID)?.Name, customFields);
+            return MapActivityData(taskListItem, await Cache.ProjectsNames.GetById(taskListItem.Task_ProjectID.ToStringId()), activity, parentName, (await GetUsers()).FirstOrDefault(x => x.Id == activity.CreatorID.ToStringId())?.Name, customFields);
         }
     }
 }

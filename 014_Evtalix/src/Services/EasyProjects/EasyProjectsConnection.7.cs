@@ -1,11 +1,9 @@
 using Evtalix.EasyProjects.Client;
 using Evtalix.EasyProjects.Client.Model;
 using Evtalix.Framework.Infrastructure;
-using Evtalix.Framework.Services;
 using Evtalix.Model;
 using Evtalix.Model.Base;
 using Evtalix.Services.EasyProjects.Client.Model;
-using Evtalix.Services.Infrastructure;
 using Caliburn.Micro;
 using NLog;
 using System;
@@ -16,6 +14,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using Evtalix.Model.Enums;
 using Evtalix.Framework;
+using Activity = Evtalix.Model.Activity;
+using CustomFieldDataType = Evtalix.EasyProjects.Client.Model.CustomFieldDataType;
 
 namespace Evtalix.Services.EasyProjects
 {
@@ -58,7 +58,7 @@ namespace Evtalix.Services.EasyProjects
                                 : activities_lookup[a.taskItem.ParentID.Value].FirstOrDefault()
                 })
                 .Select(a =>
-                    MapActivityData(a.actList, project, a.taskItem, a.parent?.Task_Name, users.FirstOrDefault(u => u.Id == a.actList.TaskCreatorUser_UserID)?.Name, customFields))
+                    MapActivityData(a.actList, project, a.taskItem, a.parent?.Task_Name, users.FirstOrDefault(u => u.Id == a.actList.TaskCreatorUser_UserID.ToStringId())?.Name, customFields))
                 ;
 
             return result.ToList();
@@ -115,7 +115,7 @@ namespace Evtalix.Services.EasyProjects
                     }
                     return new CustomFieldMetadata
                     {
-                        Id = fm.FieldID,
+                        Id = fm.FieldID.ToStringId(),
                         DisplayName = fm.DisplayName,
                         Description=fm.Description,
                         Name = fm.FieldName,
@@ -139,21 +139,21 @@ namespace Evtalix.Services.EasyProjects
         {
             var fts = new Activity
             {
-                Id = taskListData.Task_TaskID,
+                Id = taskListData.Task_TaskID.ToStringId(),
                 IsNew = false,
                 Description = activity.Description,
                 Name = taskListData.Task_Name,
-                TaskTypeId = taskListData.Task_TaskTypeID,
+                TaskTypeId = taskListData.Task_TaskTypeID.ToStringId(),
                 TaskTypeName = taskListData.TaskType_Name,
-                ParentId = taskListData.Task_ParentID,
+                ParentId = taskListData.Task_ParentID.ToStringId(),
                 ParentName =parentName,
-                ProjectId = taskListData.Task_ProjectID,
+                ProjectId = taskListData.Task_ProjectID.ToStringId(),
                 ProjectName = project.Name,
                 ProjectStatusTreatAsCompleted = project.ProjectStatusTreatAsCompleted,
-                TaskStatusId = taskListData.Task_TaskStatusID,
+                TaskStatusId = taskListData.Task_TaskStatusID.ToStringId(),
                 TaskStatusName = taskListData.TaskStatus_Name,
                 TaskStatusCompleted = taskListData.TaskStatus_TreatAsCompleted,
-                PriorityId = taskListData.Task_PriorityID,
+                PriorityId = taskListData.Task_PriorityID.ToStringId(),
                 PriorityName = taskListData.TaskPriority_Name,
                 CategoryId = taskListData.Task_CategoryID,
                 CategoryName = taskListData.Category_Name,
@@ -185,7 +185,7 @@ namespace Evtalix.Services.EasyProjects
                 CanDelete = taskListData.CanDelete,
                 CanCreateTimeEntries = taskListData.CanCreateTimeEntries,
                 CanViewMembersAndAssignees = taskListData.CanViewMembersAndAssignees,
-                HomePageTab = (taskListData.IsCurrentUserAssignee != null && taskListData.IsCurrentUserAssignee == 1) ? HomePageTab.MyTasks : HomePageTab.NotMyTasks,
+                HomePageTab = (taskListData.IsCurrentUserAssignee != null && taskListData.IsCurrentUserAssignee == 1) ? HomePageTab.MyWork : HomePageTab.Absent,
                 
                 CustomFields = customFields
                 .OrderBy(x=>x.Order)
@@ -193,7 +193,7 @@ namespace Evtalix.Services.EasyProjects
                 {
                     // A field with no value on this task yields a null value, and none of the
                     // conversions below touch it.
-                    var fv = activity.CustomFields.FirstOrDefault(cf => cf.Field.FieldID.ToId() == field.Id);
+                    var fv = activity.CustomFields.FirstOrDefault(cf => cf.Field.FieldID.ToStringId() == field.Id);
                     // Visibility is decided from the task's own TaskTypeID, not from the list row.
                     var isVisibleForTaskType =field.TaskTypeIds != null && field.TaskTypeIds.Contains(activity.TaskTypeID);
                     var value = fv?.Value;
@@ -286,13 +286,13 @@ namespace Evtalix.Services.EasyProjects
                 // Entity 8 applies to all three task types. Any id not listed returns an empty
                 // list.
                 case 8:
-                        return new List<TaskTypeID>{ TaskTypeID.Standard, TaskTypeID.Ticket, TaskTypeID.Knowledge };
+                        return new List<TaskTypeID>{ TaskTypeID.Task, TaskTypeID.Issue, TaskTypeID.Request };
                 case 2:
-                        return new List<TaskTypeID>{ TaskTypeID.Standard} ;
+                        return new List<TaskTypeID>{ TaskTypeID.Task} ;
                 case 3:
-                        return new List<TaskTypeID>{ TaskTypeID.Knowledge} ;
+                        return new List<TaskTypeID>{ TaskTypeID.Request} ;
                 case 4:
-                        return new List<TaskTypeID>{ TaskTypeID.Ticket} ;
+                        return new List<TaskTypeID>{ TaskTypeID.Issue} ;
                 default:
                         return new List<TaskTypeID>();
             }

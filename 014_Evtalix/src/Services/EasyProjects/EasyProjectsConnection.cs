@@ -16,6 +16,8 @@ using Caliburn.Micro;
 using EpServiceClient = Evtalix.EasyProjects.Client;
 using EpStatus = Evtalix.EasyProjects.Client.Model;
 using NLog;
+using Nito.AsyncEx;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.Services.EasyProjects
 {
@@ -67,7 +69,7 @@ namespace Evtalix.Services.EasyProjects
 
                 var users = await _users;
 
-                return users.Single(x => x.Id == currentUser.UserID);
+                return users.Single(x => x.Id == currentUser.UserID.ToStringId());
             });
         }
 
@@ -134,8 +136,8 @@ namespace Evtalix.Services.EasyProjects
                 CurrentUser = await GetCurrentUser(),
                 GetUsers = GetUsers,
                 GetCustomers = GetCustomers,
-                DefaultTaskStatus = s => GetDefaultTaskStatus(s),
-                DefaultClosedTaskStatus = s => GetDefaultClosedTaskStatus(s),
+                DefaultTaskStatus = (s, w) => GetDefaultTaskStatus(s.ToId()),
+                DefaultClosedTaskStatus = (s, w) => GetDefaultClosedTaskStatus(s.ToId()),
             };
         }
 
@@ -174,7 +176,7 @@ namespace Evtalix.Services.EasyProjects
             return statuses.Select(s => new ProjectStatus
             {
                 Name = s.Name,
-                Id = s.ProjectStatusID,
+                Id = s.ProjectStatusID.ToStringId(),
                 InternalProjectStatusId = s.InternalProjectStatusID,
                 LastModificationDate = s.LastModificationDate,
                 TreatAsCompleted = s.TreatAsCompleted
@@ -193,7 +195,7 @@ namespace Evtalix.Services.EasyProjects
             if (taskTypeId.IsEmptyId())
             {
                 var firstType = (await GetTaskTypes()).FirstOrDefault();
-                taskTypeId = (firstType?.Id).GetValueOrDefault();
+                taskTypeId = (firstType?.Id).ToId();
             }
 
             return (await _taskStatuses).Where(x => x.TaskTypeId == taskTypeId).ToList();
@@ -205,7 +207,7 @@ namespace Evtalix.Services.EasyProjects
 
             return statuses.Select(it => new Model.TaskStatus
             {
-                Id = it.TaskStatusID, 
+                Id = it.TaskStatusID.ToStringId(), 
                 Name = it.Name,
                 TreatAsCompleted = it.TreatAsCompleted,
                 TreatAsHold = it.TreatAsHold,
@@ -248,7 +250,7 @@ namespace Evtalix.Services.EasyProjects
                 .OrderBy(priority => priority.PriorityOrder)            
                 .Select(it => new Priority
                 {
-                    Id = it.PriorityID, 
+                    Id = it.PriorityID.ToStringId(), 
                     Name = it.Name, 
                     PriorityOrder = it.PriorityOrder,
                     InternalPriorityId = it.InternalPriorityID,
@@ -261,7 +263,7 @@ namespace Evtalix.Services.EasyProjects
 
             return portfolios.Select(it => new Portfolio
             {
-                Id = it.PortfolioID,
+                Id = it.PortfolioID.ToStringId(),
                 Name = it.Name,
                 Description = it.Description
             }).ToList();
@@ -278,7 +280,7 @@ namespace Evtalix.Services.EasyProjects
 
             return types.Select(it => new TaskType
             {
-                Id = it.TaskTypeID,
+                Id = it.TaskTypeID.ToStringId(),
                 Name = it.Name
             }).ToList();
         }
@@ -294,7 +296,7 @@ namespace Evtalix.Services.EasyProjects
 
             return categories.Select(it => new Category
             {
-                Id = it.CategoryID, 
+                Id = it.CategoryID.ToStringId(), 
                 Name = it.Name
             }).ToList();
         }
@@ -321,7 +323,7 @@ namespace Evtalix.Services.EasyProjects
 
             return roles.Select(role => new Role
             {
-                Id = role.RoleID,
+                Id = role.RoleID.ToStringId(),
                 Name = role.Name,
                 Description = role.Description
             })
@@ -332,7 +334,7 @@ namespace Evtalix.Services.EasyProjects
         {
             return new Customer
             {
-                Id = customer.CustomerID,
+                Id = customer.CustomerID.ToStringId(),
                 Name = customer.Name,
                 Enabled = customer.Enabled,
                 Description = customer.Description,
@@ -371,14 +373,14 @@ namespace Evtalix.Services.EasyProjects
 
             var models = users.Select(user => new User
             {
-                Id = user.UserID,
+                Id = user.UserID.ToStringId(),
                 Name = user.Name,
                 Login = user.Login,
                 EMail = user.EMail,
                 IsAvatarEmpty = user.IsAvatarEmpty,
                 CustomerId = user.CustomerID,
                 RoleId = user.RoleID,
-                RoleName = roles.FirstOrDefault(x => x.Id == user.RoleID)?.Name
+                RoleName = roles.FirstOrDefault(x => x.Id == user.RoleID.ToStringId())?.Name
             })
                 .ToList();
 
@@ -392,7 +394,7 @@ namespace Evtalix.Services.EasyProjects
                 }
 
                 // Get avatars in background
-                Task.Run(async () => user.Avatar = GetUserAvatarById(user.Id)).ConfigureAwait(false);
+                Task.Run(async () => user.Avatar = GetUserAvatarById(user.Id.ToId())).ConfigureAwait(false);
             }
 
             return models;
@@ -452,7 +454,7 @@ namespace Evtalix.Services.EasyProjects
                 // before the upload and stay set even if it fails.
                 User user = Ui.AccountInfo.CurrentUser;
 
-                attachment.UserId = user.Id;
+                attachment.UserId = user.Id.ToId();
                 attachment.UserName = user.Name;
                 var postedId = "";
                 // Task id is checked first, so an attachment carrying both ids is uploaded as a
@@ -462,7 +464,7 @@ namespace Evtalix.Services.EasyProjects
                 {
                     var taskUploadRequest = new EpStatus.TaskAttachmentUpload
                     {
-                        TaskID = (int) attachment.TaskId,
+                        TaskID = attachment.TaskId.Value.ToId(),
                         Stream = memmoryStream,
                         FileName = attachment.FileName,
                         ContentType = attachment.FileName.GetContentType()
@@ -478,7 +480,7 @@ namespace Evtalix.Services.EasyProjects
                 {
                     var projectUploadRequest = new EpStatus.ProjectAttachmentUpload
                     {
-                        ProjectID = (int) attachment.ProjectId,
+                        ProjectID = attachment.ProjectId.Value.ToId(),
                         Stream = memmoryStream,
                         FileName = attachment.FileName,
                         ContentType = attachment.FileName.GetContentType()

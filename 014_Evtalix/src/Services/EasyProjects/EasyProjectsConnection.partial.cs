@@ -24,7 +24,7 @@ namespace Evtalix.Services.EasyProjects
                 var i = 1;
                 var messages = model.Messages.Select(msg => new JournalItem
                 {
-                    Id = (i++).ToId(),
+                    Id = (i++).ToStringId(),
                     CreatedOn = msg.Date,
                     Note = msg.Text,
                     UserId = msg.UserId,
@@ -41,12 +41,12 @@ namespace Evtalix.Services.EasyProjects
                 // A missing TaskId or UserId becomes 0. Missing Changes become an empty list.
                 var events = model.Events.Select(ev => new JournalItem
                 {
-                    Id = (i++).ToId(),
+                    Id = (i++).ToStringId(),
                     CreatedOn = ev.Date,
                     Name = ev.Type,
                     Note = ev.Text,
                     TaskId = model.TaskId ?? 0,
-                    ProjectId = activity.ProjectId,
+                    ProjectId = activity.ProjectId.ToId(),
                     UserId = ev.UserId ?? 0,
                     UserName = ev.UserName,
                     Changes = ev.Changes?.Select(ch => new JournalPropertyChange

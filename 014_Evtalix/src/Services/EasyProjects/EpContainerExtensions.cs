@@ -1,4 +1,5 @@
 using Evtalix.Framework.Settings;
+using Evtalix.Framework.Settings.Provider;
 using Autofac;
 using Autofac.Builder;
 
@@ -23,6 +24,12 @@ namespace Evtalix.Services.EasyProjects
             builder.RegisterType<ConnectionManager<EasyProjectsConnection>>()
                 .As<IConnectionManager>()
                 .InstancePerLifetimeScope();
+
+            // What the sync services and windows ask for: the scope's connected connection.
+            builder.Register(c => c.Resolve<IConnectionManager>().GetConnection());
+
+            builder.RegisterType<EvtalixTypedSettingsProvider<ServiceSettings>>()
+                .As<ISettingsProvider<ServiceSettings>>();
 
             return builder;
         }

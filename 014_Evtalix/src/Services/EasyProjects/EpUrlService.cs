@@ -24,7 +24,7 @@ namespace Evtalix.Services.EasyProjects
             _webBrowserService.OpenUrlInDefaultBrowser(GetUri(null));
         }
                
-        public void OpenProject(int projectId)
+        public void OpenProject(int projectId, string projectKey = null)
         {
             if (projectId.IsEmptyId())
                 throw new ArgumentOutOfRangeException(nameof(projectId));
@@ -32,7 +32,7 @@ namespace Evtalix.Services.EasyProjects
             _webBrowserService.OpenUrlInDefaultBrowser(GetProjectUrl(projectId));
         }
                
-        public void OpenTask(int taskId)
+        public void OpenTask(int taskId, string taskKey = null)
         {
             if (taskId.IsEmptyId())
                 throw new ArgumentOutOfRangeException(nameof(taskId));
@@ -40,12 +40,12 @@ namespace Evtalix.Services.EasyProjects
             _webBrowserService.OpenUrlInDefaultBrowser(GetTaskUrl(taskId));
         }
                
-        public Uri GetProjectUrl(int projectId)
+        public Uri GetProjectUrl(int projectId, string projectKey = null)
         {
             return GetUri($"/ProjectDetails.aspx?ID={projectId}");
         }
                
-        public Uri GetTaskUrl(int taskId)
+        public Uri GetTaskUrl(int taskId, string taskKey = null)
         {
             return GetUri($"/TaskDetails.aspx?ID={taskId}");
         }
