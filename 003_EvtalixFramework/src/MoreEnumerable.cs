@@ -71,5 +71,14 @@ namespace Evtalix.Framework
                         yield return element;
             }
         }
+
+        /// <summary>
+        /// Runs action on each element of the sequence, in order.
+        /// </summary>
+        public static void ForEach<T>(this IEnumerable<T> source, Action<T> action)
+        {
+            foreach (var element in source)
+                action(element);
+        }
     }
 }

@@ -31,7 +31,7 @@ namespace Evtalix.Framework.Ui
 		private static readonly MethodInfo[] _viewModelBaseMethodInfos;
 		public static readonly Func<IEnumerable<System.Windows.FrameworkElement>, Type, IEnumerable<System.Windows.FrameworkElement>> BindActions;
 		private static readonly NLog.Logger _logger;
-		private static readonly Caliburn.Micro.ILog ViewModelBinderLog;
+		private static readonly NLog.Logger ViewModelBinderLog;
 		#endregion
 
 		#region Ctor
@@ -106,7 +106,7 @@ namespace Evtalix.Framework.Ui
 			});
 
 			_viewModelBaseMethodInfos = typeof(ViewModelBase).GetMethods();
-			ViewModelBinderLog = Caliburn.Micro.LogManager.GetLog(typeof (ViewModelBinder));
+			ViewModelBinderLog = NLog.LogManager.GetLogger(typeof (ViewModelBinder).FullName);
 			// Error handlers are installed once per process, through the static constructor. This
 			// needs Application.Current to exist before the first bootstrapper is created.
 			ExecuteExtensions.DoWithTiming(_logger, HandleUnobservedExceptions, ".cctor");

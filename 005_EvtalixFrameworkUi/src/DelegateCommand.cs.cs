@@ -16,7 +16,7 @@ namespace Evtalix.Framework.Ui
         {
         }
 
-        public DelegateCommand(Expression<Func<bool>> canExecute, bool isExpression) : base(canExecute)
+        public DelegateCommand(Expression<Func<bool>> canExecute, bool isExpression) : this(canExecute.Compile())
         {
         }
 
@@ -32,7 +32,7 @@ namespace Evtalix.Framework.Ui
             _executeMethods.Add(o => { func(); });
         }
 
-        public DelegateCommand(Action func, Expression<Func<bool>> canExecute, bool isExpression): base(canExecute)
+        public DelegateCommand(Action func, Expression<Func<bool>> canExecute, bool isExpression): this(canExecute.Compile())
         {
             _executeMethods.Add(o => { func(); });
         }

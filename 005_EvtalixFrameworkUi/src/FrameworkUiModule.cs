@@ -27,6 +27,7 @@ namespace Evtalix.Framework.Ui
 			builder.RegisterType<Events.OpenGetTrialActiovationRequest>().AsImplementedInterfaces().PropertiesAutowired().SingleInstance();
 			builder.RegisterType<ReportABugListener>().AsImplementedInterfaces().SingleInstance();
 			builder.WithViewModels(ThisAssembly);
+			builder.RegisterModule<EventAggregationAutoSubscriptionModule>();
 		}
 	}
 }

@@ -1,6 +1,8 @@
 using System.Linq;
 using System;
+using System.IO;
 using Evtalix.Framework.Infrastructure;
+using NLog;
 using NLog.Config;
 using NLog.Targets;
 
@@ -32,6 +34,23 @@ namespace Evtalix.Framework.Ui
             catch (Exception)
             {
             }
+        }
+
+        /// <summary>
+        /// Logging for code that runs before the add-in configures its own (the installer): every
+        /// level from Debug up goes to log.txt in the product folder, the file a bug report
+        /// attaches.
+        /// </summary>
+        public static LoggingConfiguration GetDefaultConfiguration(string name)
+        {
+            var config = new LoggingConfiguration();
+            var file = new FileTarget(name)
+            {
+                FileName = Path.Combine(EvtalixApplication.GetProductFolder(), "log.txt"),
+                Layout = "${longdate} ${level:uppercase=true} ${logger} ${message} ${exception:format=tostring}"
+            };
+            config.AddRule(LogLevel.Debug, LogLevel.Fatal, file);
+            return config;
         }
     }
 }

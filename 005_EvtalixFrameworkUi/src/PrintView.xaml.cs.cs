@@ -5,7 +5,7 @@ using System.Linq.Expressions;
 
 namespace Evtalix.Framework.Ui
 {
-    public class PrintViewModel : ViewModelBase
+    public class PrintViewModel : DevExpress.Mvvm.ViewModelBase
     {
         private LinkPreviewModel printModel;
         public LinkPreviewModel PrintModel

@@ -12,14 +12,11 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using Evtalix.Framework.Extensions;
-using Evtalix.Framework.Helpers;
 using Evtalix.Framework.Settings;
-using Evtalix.Framework.Ui.Enums;
 using Evtalix.Framework.Ui.Helpers;
 using Evtalix.Framework.Ui.ViewModels.Framework;
 using Autofac;
 using Caliburn.Micro;
-using Caliburn.Micro.Autofac;
 using NLog;
 
 namespace Evtalix.Framework.Ui
@@ -201,7 +198,7 @@ namespace Evtalix.Framework.Ui
             }
         }
 
-        public static bool IsInDesignMode => DesignerProperties.GetIsInDesignMode(new DependencyObject());
+        public static bool IsInDesignMode => Execute.InDesignMode;
 
         /// <summary>
 		/// Gets/sets whether this view model is activ

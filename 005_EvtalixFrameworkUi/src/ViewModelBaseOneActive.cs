@@ -1,6 +1,5 @@
 using Evtalix.Framework.Ui.Helpers;
 using Caliburn.Micro;
-using Caliburn.Micro.Autofac;
 
 namespace Evtalix.Framework.Ui
 {

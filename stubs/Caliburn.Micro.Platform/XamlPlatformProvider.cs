@@ -1,6 +1,7 @@
 // Stand-in for Caliburn.Micro 2.x: XamlPlatformProvider, the platform provider of WPF (dispatcher, view loading, window closing).
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
@@ -11,6 +12,8 @@ namespace Caliburn.Micro
     public class XamlPlatformProvider : IPlatformProvider
     {
         private readonly Dispatcher _dispatcher = Dispatcher.CurrentDispatcher;
+
+        public bool InDesignMode => DesignerProperties.GetIsInDesignMode(new DependencyObject());
 
         /// <summary>Non-public on purpose: the project's NonBlockingExecuteOnUI calls it by reflection.</summary>
         protected bool CheckAccess() => _dispatcher.CheckAccess();

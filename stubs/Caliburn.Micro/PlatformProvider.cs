@@ -1,4 +1,4 @@
-// Stand-in for Caliburn.Micro 2.x: the platform provider (IPlatformProvider, PlatformProvider.Current, DefaultPlatformProvider).
+// Stand-in for Caliburn.Micro 2.x: the platform provider (IPlatformProvider, PlatformProvider.Current, DefaultPlatformProvider) and Execute.InDesignMode.
 using System;
 using System.Collections.Generic;
 
@@ -7,6 +7,8 @@ namespace Caliburn.Micro
     /// <summary>What the framework needs of the UI platform: its thread, view loading and view closing.</summary>
     public interface IPlatformProvider
     {
+        bool InDesignMode { get; }
+
         void BeginOnUIThread(Action action);
 
         void OnUIThread(Action action);
@@ -21,12 +23,21 @@ namespace Caliburn.Micro
         public static IPlatformProvider Current { get; set; } = new DefaultPlatformProvider();
     }
 
+    public static class Execute
+    {
+        /// <summary>Whether the code runs in a designer, as the platform provider tells.</summary>
+        public static bool InDesignMode => PlatformProvider.Current.InDesignMode;
+    }
+
     /// <summary>
     /// The provider with no UI: work runs at once on the calling thread, views count as loaded, and
     /// closing a screen deactivates it.
     /// </summary>
     public class DefaultPlatformProvider : IPlatformProvider
     {
+        /// <summary>With no UI there is no designer.</summary>
+        public bool InDesignMode => false;
+
         public void BeginOnUIThread(Action action) => action();
 
         public void OnUIThread(Action action) => action();

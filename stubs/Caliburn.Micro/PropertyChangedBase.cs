@@ -36,6 +36,11 @@ namespace Caliburn.Micro
             NotifyOfPropertyChange(NameOf(property));
         }
 
+        protected void OnPropertyChanged(PropertyChangedEventArgs e)
+        {
+            PropertyChanged?.Invoke(this, e);
+        }
+
         protected void OnPropertyChanged(string propertyName)
         {
             NotifyOfPropertyChange(propertyName);

@@ -67,6 +67,22 @@ namespace DevExpress.Mvvm
             foreach (var name in propertyNames)
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
         }
+
+        protected void RaisePropertyChanged(string propertyName) => RaisePropertiesChanged(propertyName);
+
+        /// <summary>Stores value and raises the change of the property expression names, when it differs.</summary>
+        protected bool SetProperty<T>(ref T storage, T value, Expression<Func<T>> expression)
+        {
+            if (Equals(storage, value)) return false;
+            storage = value;
+            RaisePropertyChanged(expression);
+            return true;
+        }
+    }
+
+    /// <summary>A view model with the change notification of BindableBase.</summary>
+    public abstract class ViewModelBase : BindableBase
+    {
     }
 }
 

@@ -4,7 +4,7 @@ namespace Evtalix.Framework.Common
 {
     public interface IMailService
     {
-        Task SendToEvtalix(string from, string subject, string text, string[] attachments);
+        Task SendToEvtalix(string from, string subject, string text, string[] attachments = null);
 
         Task Send(string to, string from, string subject, string text, string[] attachments);
     }

@@ -37,9 +37,13 @@ namespace Evtalix.Framework.Common
                     IsBodyHtml = false,
                     Priority = MailPriority.High,
                 };
-                message.CC.Add(from);
-                message.ReplyToList.Add(new MailAddress(from));
-                message.Headers.Add("Return-Path", from);
+                // A mail with no sender address (suggest a feature) gets no copy and no reply-to.
+                if (!string.IsNullOrEmpty(from))
+                {
+                    message.CC.Add(from);
+                    message.ReplyToList.Add(new MailAddress(from));
+                    message.Headers.Add("Return-Path", from);
+                }
 
                 if (attachments != null)
                 {

@@ -11,4 +11,15 @@ namespace Evtalix.Framework.Core
 
         void OpenUrlInDefaultBrowser(Uri uri);
     }
+
+    public static class WebBrowserServiceExtensions
+    {
+        /// <summary>
+        /// Opens the product's help page.
+        /// </summary>
+        public static void OpenProductHelpPage(this IWebBrowserService service)
+        {
+            service.Open(ProductLinks.ProductHelpLink);
+        }
+    }
 }

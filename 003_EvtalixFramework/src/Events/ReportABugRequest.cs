@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -13,6 +14,42 @@ namespace Evtalix.Framework.Events
     /// </summary>
     public class ReportABugRequest : EventBase
     {
+        /// <summary>
+        /// Appenders of product details (for example the connection settings): each adds its lines
+        /// to every report body.
+        /// </summary>
+        public static IList<Action<StringBuilder>> AppendReportActions { get; } = new List<Action<StringBuilder>>();
+
+        /// <summary>
+        /// The text of a bug report: a greeting and a place for the steps, the environment
+        /// (version, OS), what the appenders add, then the details of exception when there is one.
+        /// </summary>
+        public static StringBuilder BuildBody(Exception exception)
+        {
+            var sb = new StringBuilder();
+            sb.AppendLine("Hello,");
+            sb.AppendLine();
+            sb.AppendLine("Steps for reproduce:");
+            sb.AppendLine();
+            sb.AppendLine("This report also contains technical information about the state of the application.");
+            sb.AppendLine();
+            sb.AppendLine("Environment:");
+            sb.AppendLine("Version: " + EvtalixApplication.GetVersionString());
+            sb.AppendLine("OS Version: " + EvtalixApplication.GetOSVersion());
+            foreach (var append in AppendReportActions)
+            {
+                append(sb);
+            }
+
+            if (exception != null)
+            {
+                sb.AppendLine();
+                AppendExceptionDetails(sb, exception);
+            }
+
+            return sb;
+        }
+
         /// <summary>
         /// Appends type, message and stack trace of the exception and of each inner exception.
         /// </summary>

@@ -1,5 +1,4 @@
 using Evtalix.Framework.Common;
-using Evtalix.Framework.Helpers;
 using Evtalix.Framework.Licensing;
 using Evtalix.Framework.Settings;
 using System;

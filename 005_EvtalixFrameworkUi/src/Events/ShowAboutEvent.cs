@@ -1,4 +1,3 @@
-using Evtalix.Framework.Ui.Utils;
 using Evtalix.Framework.Ui.ViewModels.Common;
 
 namespace Evtalix.Framework.Ui.Events

@@ -4,6 +4,7 @@ namespace Evtalix.Framework.Ui.Events
 
     using Evtalix.EasyProjects.Ui.ViewModels;
     using Evtalix.Framework.Common;
+    using Evtalix.Framework.Core;
     using Evtalix.Framework.Ui.Events;
 
     using Caliburn.Micro;

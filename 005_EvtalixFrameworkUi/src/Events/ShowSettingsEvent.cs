@@ -1,7 +1,6 @@
 using Evtalix.EasyProjects.Ui.ViewModels.Settings;
 using Evtalix.Framework.Ui.Controls;
 using Evtalix.Framework.Ui.Helpers;
-using Evtalix.Framework.Ui.Utils;
 using Caliburn.Micro;
 
 namespace Evtalix.Framework.Ui.Events

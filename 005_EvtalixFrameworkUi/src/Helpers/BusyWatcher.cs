@@ -9,14 +9,6 @@ namespace Evtalix.Framework.Ui.Helpers
     /// <summary>
     /// Reference-counted busy flag: the state is busy while at least one watch is open.
     /// </summary>
-    public interface IBusyWatcher
-    {
-        bool IsBusy { get; }
-
-        void AddWatch();
-        void RemoveWatch();
-        BusyWatcher.BusyWatcherTicket GetTicket();
-    }
     [DebuggerNonUserCode]
     public class BusyWatcher : NotifyObjectBase, IBusyWatcher
     {

@@ -3,7 +3,7 @@ using Evtalix.Framework.Ui;
 using Evtalix.Framework.Ui.ViewModels.Framework;
 using Caliburn.Micro;
 
-namespace Evtalix.TimeSpent.Ui.ViewModels
+namespace Evtalix.Framework.Ui.Code
 {
     /// <summary>
     /// Enhanced Grid View Model

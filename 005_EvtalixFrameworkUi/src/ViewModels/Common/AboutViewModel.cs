@@ -5,9 +5,9 @@ namespace Evtalix.Framework.Ui.ViewModels.Common
     using System.IO;
     using System.Threading.Tasks;
     using System.Windows;
-    using Framework.Common;
-    using Framework.Core;
-    using Framework.Licensing;
+    using Evtalix.Framework.Common;
+    using Evtalix.Framework.Core;
+    using Evtalix.Framework.Licensing;
     using Resrces;
 
     /// <summary>

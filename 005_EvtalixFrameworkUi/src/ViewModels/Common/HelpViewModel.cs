@@ -4,7 +4,7 @@ namespace Evtalix.Framework.Ui.ViewModels.Common
     using System.IO;
     using System.Windows.Documents;
     using System.Windows.Xps.Packaging;
-    using Framework.Licensing;
+    using Evtalix.Framework.Licensing;
     using NLog;
     using Resrces;
 

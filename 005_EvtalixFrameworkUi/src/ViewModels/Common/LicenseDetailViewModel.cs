@@ -1,9 +1,9 @@
 namespace Evtalix.Framework.Ui.ViewModels.Common
 {
-    using Framework.Common;
-    using Framework.Core;
-    using Framework.Licensing;
-    using Framework.Settings;
+    using Evtalix.Framework.Common;
+    using Evtalix.Framework.Core;
+    using Evtalix.Framework.Licensing;
+    using Evtalix.Framework.Settings;
     using Resrces;
 
     /// <summary>

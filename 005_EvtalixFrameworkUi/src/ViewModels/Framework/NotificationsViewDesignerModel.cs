@@ -10,7 +10,7 @@ namespace Evtalix.Framework.Ui.ViewModels.Framework
         {
             // Design-time sample data: one Warn, one Error and one Info entry, all stamped with
             // the current time, so the notifications list can be previewed.
-            Events = new ObservableCollection<NotificationData>
+            Events = new Caliburn.Micro.BindableCollection<NotificationData>
             {
                 new NotificationData() { NotifyDate = DateTime.Now, Level = NLog.LogLevel.Warn, Message = "Warning: blablabla" },
                 new NotificationData() { NotifyDate = DateTime.Now, Level = NLog.LogLevel.Error, Message = "Error: blablabla" },

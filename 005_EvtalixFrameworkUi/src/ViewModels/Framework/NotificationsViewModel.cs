@@ -7,7 +7,6 @@ using Evtalix.Framework.Common;
 using Evtalix.Framework.Core;
 using Evtalix.Framework.Licensing;
 using Evtalix.Framework.Settings;
-using Evtalix.Framework.Ui.Controls.Notifications;
 using Evtalix.Framework.Ui.Events;
 using Evtalix.Framework.Ui.Helpers;
 using Evtalix.Resrces;

@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using Evtalix.Framework.Core;
 using Evtalix.Framework.Settings;
 using Evtalix.Framework.Settings.Meta;
-using Evtalix.Framework.Ui.Extras.ViewModels;
 using Evtalix.Resrces;
 using Caliburn.Micro;
 using Caliburn.Micro.Extras;

@@ -54,7 +54,7 @@ namespace Evtalix.Framework.Ui.ViewModels.Settings
         /// <summary>
         /// Attribute must be set before this is read. CheckBox settings get an empty header.
         /// </summary>
-        public string HeaderLabel => Attribute.DataType != SettingModelDataType.CheckBox
+        public string HeaderLabel => Attribute.DataType != SettingModelDataType.Checkbox
             ? Attribute.DisplayName
             : string.Empty;
 

@@ -1,4 +1,3 @@
-using Evtalix.Framework.Utilities;
 using System.Windows;
 using System.Windows.Controls;
 

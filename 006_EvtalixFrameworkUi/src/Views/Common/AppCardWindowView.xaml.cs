@@ -2,11 +2,9 @@ using System.Windows;
 using System.Windows.Controls;
 using Evtalix.Framework.Ui.Controls;
 using Evtalix.Framework.Ui.ViewModels.Common;
-using Evtalix.Framework.Ui.Views.Behaviors;
 using Caliburn.Micro;
 using NLog;
 using System.Globalization;
-using NameScope = Caliburn.Micro.NameScope;
 using System.Windows.Markup;
 
 namespace Evtalix.Framework.Ui.Views.Common

@@ -14,7 +14,7 @@ namespace Evtalix.Framework.Infrastructure
     {
         private static readonly Logger _logger = LogManager.GetCurrentClassLogger();
 
-        protected override void AttachToComponentRegistration(IComponentRegistryBuilder componentRegistry,
+        protected override void AttachToComponentRegistration(IComponentRegistry componentRegistry,
             IComponentRegistration registration)
         {
             registration.Preparing += (s, e) =>

@@ -1,0 +1,18 @@
+using System;
+using System.ComponentModel;
+using System.Reflection;
+
+namespace Evtalix.Framework.Extensions
+{
+    public static class EnumExtensions
+    {
+        /// <summary>
+        /// The text of the value's [Description], or its name when it has none.
+        /// </summary>
+        public static string GetEnumDescription(this Enum value)
+        {
+            var field = value.GetType().GetField(value.ToString());
+            return field?.GetCustomAttribute<DescriptionAttribute>()?.Description ?? value.ToString();
+        }
+    }
+}
