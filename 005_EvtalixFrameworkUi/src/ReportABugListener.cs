@@ -1,4 +1,5 @@
 using System;
+using Autofac;
 using Evtalix.Framework.Events;
 using Evtalix.Framework.Ui.ViewModels.Common;
 using Caliburn.Micro;
@@ -9,9 +10,10 @@ namespace Evtalix.Framework.Ui
     /// <summary>
     /// Opens the bug report window: on a ReportABugRequest (the ribbon's Report a bug), and for an
     /// exception nothing else handled (CommonBootstrapper, Notificator). The window's view model
-    /// mails the report with the log file attached.
+    /// mails the report with the log file attached. Started with the container, like the other
+    /// event handlers, so the event aggregator has it subscribed.
     /// </summary>
-    public class ReportABugListener : IHandle<ReportABugRequest>
+    public class ReportABugListener : IHandle<ReportABugRequest>, IStartable
     {
         private static readonly Logger _logger = LogManager.GetCurrentClassLogger();
 
@@ -19,6 +21,8 @@ namespace Evtalix.Framework.Ui
         /// Subject of the bug report mail.
         /// </summary>
         public static string MailSubject => $"{EvtalixApplication.ProductName} bug report";
+
+        void IStartable.Start() { }
 
         public void Handle(ReportABugRequest message)
         {
