@@ -34,6 +34,14 @@ namespace Evtalix.Framework
             return methodCallExpression.Method;
         }
 
+        /// <summary>
+        /// The name of the member the expression reads, e.g. "Entries" for x => x.Entries.
+        /// </summary>
+        public static string GetMemberName<T, TProperty>(T source, Expression<Func<T, TProperty>> expression)
+        {
+            return expression.GetMemberInfo().Name;
+        }
+
         public static MemberInfo GetMemberInfo(this Expression expression)
         {
             LambdaExpression lambda = (LambdaExpression)expression;

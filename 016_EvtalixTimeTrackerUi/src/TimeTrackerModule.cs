@@ -75,8 +75,12 @@ namespace Evtalix.TimeTracker.Ui
                 .PropertiesAutowired()
                 .SingleInstance();
 
-            // MakeInvoiceWindowEvent is not registered in this module.
             builder.RegisterType<OpenInvoicesWindowEvent>()
+                .AsImplementedInterfaces()
+                .PropertiesAutowired()
+                .SingleInstance();
+
+            builder.RegisterType<MakeInvoiceWindowEvent>()
                 .AsImplementedInterfaces()
                 .PropertiesAutowired()
                 .SingleInstance();

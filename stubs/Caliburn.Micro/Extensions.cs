@@ -1,4 +1,4 @@
-// Stand-in for Caliburn.Micro 2.x: ScreenExtensions.ConductWith and EnumerableExtensions.Apply.
+// Stand-in for Caliburn.Micro 2.x: ScreenExtensions.ConductWith/DeactivateWith and EnumerableExtensions.Apply.
 using System;
 using System.Collections.Generic;
 
@@ -24,6 +24,20 @@ namespace Caliburn.Micro
                 screen.Deactivated -= deactivated;
             };
             screen.Activated += activated;
+            screen.Deactivated += deactivated;
+        }
+
+        /// <summary>The child is deactivated each time the parent is, and let go of when the parent closes.</summary>
+        public static void DeactivateWith(this IScreen child, IScreen parent)
+        {
+            if (!(parent is Screen screen)) return;
+
+            Action<bool> deactivated = null;
+            deactivated = close =>
+            {
+                child.Deactivate(close);
+                if (close) screen.Deactivated -= deactivated;
+            };
             screen.Deactivated += deactivated;
         }
     }

@@ -101,6 +101,12 @@ namespace DevExpress.Xpf.Grid
                 _columnsChanged = true;
                 if (!_addingColumns) OnDataChanged();
             };
+            Grid.SelectionChanged += (s, e) =>
+            {
+                if (SelectedItems == null) return;
+                SelectedItems.Clear();
+                foreach (var row in Grid.SelectedItems) SelectedItems.Add(row);
+            };
             Grid.CellEditEnding += (s, e) => (View as TableView)?.OnCellValueChanging(Columns.FirstOrDefault(c => c.FieldName == e.Column.SortMemberPath));
             _search.TextChanged += (s, e) =>
             {
@@ -117,6 +123,16 @@ namespace DevExpress.Xpf.Grid
         {
             get => (IEnumerable)GetValue(ItemsSourceProperty);
             set => SetValue(ItemsSourceProperty, value);
+        }
+
+        public static readonly DependencyProperty SelectedItemsProperty = DependencyProperty.Register(nameof(SelectedItems), typeof(IList),
+            typeof(DataControlBase));
+
+        /// <summary>The selected rows: the bound list is refilled each time the selection changes.</summary>
+        public IList SelectedItems
+        {
+            get => (IList)GetValue(SelectedItemsProperty);
+            set => SetValue(SelectedItemsProperty, value);
         }
 
         /// <summary>AddNew adds a column for each property of the row type that no column shows yet.</summary>

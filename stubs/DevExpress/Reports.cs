@@ -173,6 +173,32 @@ namespace DevExpress.XtraPrinting
 namespace DevExpress.XtraPrinting.Drawing
 {
     public enum DirectionMode { ForwardDiagonal }
+
+    /// <summary>Text printed across a report's pages; the stand-in prints it above the report's tables.</summary>
+    public class Watermark
+    {
+        public string Text { get; set; }
+
+        public DirectionMode TextDirection { get; set; }
+
+        public System.Drawing.Color ForeColor { get; set; }
+
+        public System.Drawing.Font Font { get; set; }
+
+        /// <summary>0 (opaque) to 255 (invisible).</summary>
+        public int TextTransparency { get; set; }
+    }
+}
+
+namespace DevExpress.XtraReports.Parameters
+{
+    /// <summary>A value the report is built with, such as the dates of its period.</summary>
+    public class Parameter
+    {
+        public string Name { get; set; }
+
+        public object Value { get; set; }
+    }
 }
 
 namespace DevExpress.XtraReports
@@ -198,6 +224,8 @@ namespace DevExpress.XtraReports.UI
         /// <summary>Whether to ask for parameter values first; the stand-in has no parameter prompt.</summary>
         public bool RequestParameters { get; set; } = true;
 
+        public DevExpress.XtraPrinting.Drawing.Watermark Watermark { get; } = new DevExpress.XtraPrinting.Drawing.Watermark();
+
         List<DocTable> IDocumentSource.Tables => _tables;
 
         event Action IDocumentSource.Created { add => _created += value; remove => _created -= value; }
@@ -206,6 +234,8 @@ namespace DevExpress.XtraReports.UI
         {
             var rows = DataSource is IEnumerable list && !(DataSource is string) ? list.Cast<object>() : new[] { DataSource };
             _tables = rows.Where(r => r != null).SelectMany(DocTable.Describe).ToList();
+            if (!string.IsNullOrEmpty(Watermark.Text))
+                _tables.Insert(0, new DocTable { Title = Watermark.Text, Headers = new string[0], Rows = new List<string[]>() });
             _created?.Invoke();
         }
     }

@@ -10,6 +10,17 @@ namespace Evtalix.Framework.Ui.Code
     /// </summary>
     public abstract class EnhGridViewModelBase<T> : GridViewModel<T> 
     {
+        protected EnhGridViewModelBase()
+        {
+        }
+
+        /// <summary>
+        /// For the designer: throws outside it when assertDesignMode is true.
+        /// </summary>
+        protected EnhGridViewModelBase(bool assertDesignMode) : base(assertDesignMode)
+        {
+        }
+
         private DelegateAsyncCommand _deleteItemCommand;
         private DelegateCommand _addItemCommand;
         private DelegateCommand<T> _openItemCommand;

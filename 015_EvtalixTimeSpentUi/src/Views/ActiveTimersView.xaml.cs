@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace Evtalix.TimeSpent.Ui.Views
+namespace Evtalix.TimeTracker.Ui.Views
 {
     /// <summary>
     /// Interaction logic for ActiveTimersView.xaml

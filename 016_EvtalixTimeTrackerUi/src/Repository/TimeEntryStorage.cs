@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using NLog;
 
 using Evtalix.Framework;
-using Evtalix.Resource;
 using Evtalix.TimeTracker.Ui.Model;
 
 namespace Evtalix.TimeTracker.Ui.Repository

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Windows;
 using Evtalix.TimeTracker.Ui.Model;
 using Autofac;
-using Evtalix.TimeTracker.Ui.Events;
 using Caliburn.Micro;
 
 namespace Evtalix.TimeTracker.Ui.ViewModels
@@ -23,7 +22,7 @@ namespace Evtalix.TimeTracker.Ui.ViewModels
                 // again.
                 if (Equals(Entries, value)) return;
                 entries = value;
-                OnPropertyChanged(p => Entries);
+                OnPropertyChanged(() => Entries);
             }
         }
 

@@ -12,7 +12,6 @@ using System.ComponentModel;
 using System.Threading.Tasks;
 using System.Windows;
 using DevExpress.Xpf.Printing;
-using DevExpress.XtraReports.Extensions;
 
 namespace Evtalix.TimeTracker.Ui.ViewModels
 {
@@ -122,7 +121,7 @@ namespace Evtalix.TimeTracker.Ui.ViewModels
 		/// <summary>
 		/// This constructor wires no change handlers, so edits never refresh the preview.
 		/// </summary>
-		public TimeSheetReportViewModel() : base(simpleForm: true)
+		public TimeSheetReportViewModel() : base(assertDesignMode: true)
 		{
 		}
 

@@ -2,7 +2,6 @@ using System;
 using Evtalix.Framework.Events;
 using Evtalix.Framework.Ui;
 using Evtalix.Framework.Ui.ViewModels.Common;
-using Evtalix.Resource;
 using Caliburn.Micro;
 
 namespace Evtalix.TimeTracker.Ui.ViewModels 

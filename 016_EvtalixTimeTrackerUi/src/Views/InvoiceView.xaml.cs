@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using Evtalix.TimeTracker.Ui.Helpers;
 using Evtalix.TimeTracker.Ui.ViewModels;
 
 namespace Evtalix.TimeTracker.Ui.Views

@@ -41,6 +41,18 @@ namespace Evtalix.Tests.FrameworkUi
             });
             _smtp.OutputDataReceived += (s, e) => { lock (_received) _received.AppendLine(e.Data); };
             _smtp.BeginOutputReadLine();
+            // The server takes a moment to listen: the mails below are sent once it does.
+            for (var i = 0; i < 100; i++)
+            {
+                try
+                {
+                    using (new TcpClient("127.0.0.1", _port)) break;
+                }
+                catch (SocketException)
+                {
+                    Thread.Sleep(100);
+                }
+            }
         }
 
         public void Dispose()
