@@ -56,6 +56,7 @@ namespace Evtalix.Model
         private int? _timeEntryActivityId;
         private int? _workflowId;
         private string _queryName;
+        private int _queryId;
         private HomePageTab _homePageTab;
         private List<string> _assignees;
         private User _singleAssignee;
@@ -339,6 +340,15 @@ namespace Evtalix.Model
         {
             get => _workflowId;
             set { if (_workflowId == value) return; _workflowId = value; NotifyOfPropertyChange(nameof(WorkflowId)); }
+        }
+
+        /// <summary>
+        /// Id of the query the activity was synced from; 0 for other activities.
+        /// </summary>
+        public int QueryId
+        {
+            get => _queryId;
+            set { if (_queryId == value) return; _queryId = value; NotifyOfPropertyChange(nameof(QueryId)); }
         }
 
         /// <summary>

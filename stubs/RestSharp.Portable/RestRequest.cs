@@ -85,6 +85,12 @@ namespace RestSharp.Portable
             return AddParameter(new Parameter { Value = body, Type = ParameterType.RequestBody, ContentType = "application/json" });
         }
 
+        /// <summary>The object goes as the JSON body (the Redmine client's name for AddBody).</summary>
+        public RestRequest AddJsonBody(object body)
+        {
+            return AddBody(body);
+        }
+
         /// <summary>The stream goes as a part of a multipart/form-data body.</summary>
         public RestRequest AddFile(string name, Stream stream, string fileName, string contentType)
         {

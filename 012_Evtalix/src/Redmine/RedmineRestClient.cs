@@ -217,7 +217,7 @@ namespace Evtalix.Redmine
 
             if (type == typeof(EasyCrmCaseItem))
             {
-                return string.Format("easy_crm_cases/{0}.json");
+                return "easy_crm_cases/{0}.json";
             }
 
             if (type == typeof(IssueNamesList))
@@ -227,7 +227,7 @@ namespace Evtalix.Redmine
 
             if (type == typeof(IssueNamesItem))
             {
-                return string.Format("issues/{0}.json");
+                return "issues/{0}.json";
             }
 
             if (type == typeof(ChecklistList))
@@ -237,7 +237,7 @@ namespace Evtalix.Redmine
 
             if (type == typeof(ChecklistItem))
             {
-                return string.Format("checklists/{0}.json");
+                return "checklists/{0}.json";
             }
 
             if (type == typeof(ChecklistItemRelated))
@@ -263,7 +263,7 @@ namespace Evtalix.Redmine
 
             if (type == typeof(ProjectItem))
             {
-                return string.Format("projects/{0}.json");
+                return "projects/{0}.json";
             }
             throw new NotImplementedException();
         }

@@ -1,3 +1,6 @@
+using Evtalix.Framework.Settings;
+using Evtalix.Framework.Settings.Provider;
+using Evtalix.Redmine.SharedApi;
 using Evtalix.Services;
 using Autofac;
 using NLog;
@@ -20,6 +23,10 @@ namespace Evtalix.Redmine
             builder.RegisterType(typeof(RedmineRestClient))
                    .InstancePerLifetimeScope();
 
+            // The shared API client the REST client and the connection of a scope share.
+            builder.RegisterType<SharedApiClient>()
+                   .InstancePerLifetimeScope();
+
 
             // The later InstancePerLifetimeScope call overrides SingleInstance, so each lifetime
             // scope gets its own URL service.
@@ -28,12 +35,15 @@ namespace Evtalix.Redmine
                    .SingleInstance()
                    .InstancePerLifetimeScope();
 
-            // Built automatically when the container is built, and only once.
-            builder.RegisterType<AutoActivateLicenseByRedmineOffice>().AutoActivate().SingleInstance();
-
             builder.RegisterType<ConnectionManager<Evtalix.Services.Redmine.RedmineConnection>>()
                    .As<IConnectionManager>()
                    .InstancePerLifetimeScope();
+
+            // What the sync services and windows ask for: the scope's connected connection.
+            builder.Register(c => c.Resolve<IConnectionManager>().GetConnection());
+
+            builder.RegisterType<EvtalixTypedSettingsProvider<ServiceSettings>>()
+                   .As<ISettingsProvider<ServiceSettings>>();
         }
     }
 }

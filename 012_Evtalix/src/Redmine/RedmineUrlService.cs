@@ -16,12 +16,11 @@ namespace Evtalix.Redmine
         private ClientSettings _clientSettings;
         private readonly IWebBrowserService _webBrowserService;
 
-        public RedmineUrlService(ISettingsProvider settingsProvider, ClientSettings clientSettings, IWebBrowserService webBrowserService)
+        public RedmineUrlService(ISettingsProvider settingsProvider, IWebBrowserService webBrowserService)
         {
             _settingsProvider = settingsProvider;
             _webBrowserService = webBrowserService;
-            // Settings are loaded from the provider; the injected ClientSettings argument is not
-            // used.
+            // Settings are loaded from the provider.
             _clientSettings = _settingsProvider.LoadSettings<ClientSettings>();
         }
 

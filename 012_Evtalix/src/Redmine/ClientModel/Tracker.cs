@@ -12,5 +12,11 @@ namespace Evtalix.Redmine.ClientModel
 
         [JsonProperty("name")]
         public string Name { get; set; }
+
+        /// <summary>
+        /// The status a new issue of this tracker starts in.
+        /// </summary>
+        [JsonProperty("default_status")]
+        public Identifier DefaultStatus { get; set; }
     }
 }

@@ -4,10 +4,8 @@ using Evtalix.Framework.Extensions;
 using Evtalix.Framework.Infrastructure;
 using Evtalix.Model;
 using Evtalix.Model.Base;
-using Evtalix.Model.Service;
 using Evtalix.Redmine.ClientModel;
 using Evtalix.Redmine.SharedApi;
-using Evtalix.Redmine.SharedApi.SharedApiClient;
 using Evtalix.Resrces;
 using Evtalix.Services;
 using Evtalix.Services.Exceptions;
@@ -15,6 +13,7 @@ using Evtalix.Services.Redmine;
 using Evtalix.SimpleAvatar;
 using Gravimage;
 using NLog;
+using Nito.AsyncEx;
 using Redmine.Net.Api;
 using Redmine.Net.Api.Types;
 using System;
@@ -37,6 +36,7 @@ using Tracker = Evtalix.Redmine.ClientModel.Tracker;
 using TrackerList = Evtalix.Redmine.ClientModel.TrackerList;
 using Version = Redmine.Net.Api.Types.Version;
 using User = Evtalix.Model.User;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.Redmine.Services
 {
@@ -75,8 +75,8 @@ namespace Evtalix.Redmine.Services
             // from the server; readers already awaiting an old value still get the old result.
             _users = new AsyncLazy<IList<User>>(async () => await GetUserData());
             _userGroups = new AsyncLazy<IList<UserGroup>>(async () => await GetUserGroupsData());
-            _avatar = new AsyncLazy<Avatar>(() => Avatar.NewAvatar.AsRectangle());
-            _projectStatuses = new AsyncLazy<IList<ProjectStatus>>(() => GetProjectStatusesByEnum());
+            _avatar = new AsyncLazy<Avatar>(async () => Avatar.NewAvatar.AsRectangle());
+            _projectStatuses = new AsyncLazy<IList<ProjectStatus>>(async () => GetProjectStatusesByEnum());
             _taskStatuses = new AsyncLazy<IList<TaskStatus>>(async () => await GetTaskStatusesInternal());
             _priorities = new AsyncLazy<IList<Priority>>(async () => await GetTaskPrioritiesInternal());
             _taskTypes = new AsyncLazy<IList<TaskType>>(async () => await GetTaskTypesInternal());
@@ -151,7 +151,7 @@ namespace Evtalix.Redmine.Services
         {
             using (var memoryStream = new MemoryStream())
             {
-                using (var avatarStream = ResourcesHelper.GetResourceAsStreamByUri(ImagesLibrary.Usergroup_Uri))
+                using (var avatarStream = ResourcesHelper.GetResourceAsStreamByUri(IconLibrary.Usergroup_Uri))
                 {
                     avatarStream.CopyTo(memoryStream);
                     var groupAvatar = memoryStream.ToArray();
@@ -327,7 +327,7 @@ namespace Evtalix.Redmine.Services
             return await Task.Run(() => NotSupportedList<Portfolio>.GetEmpty());
         }
 
-        public async Task<IList<TaskType>> GetTaskTypes(string projectId)
+        public async Task<IList<TaskType>> GetTaskTypes(string projectId = null)
         {
             // Without a project, all trackers from the server are returned; with a project, only
             // that project's trackers, and these lack a default status.
@@ -359,7 +359,7 @@ namespace Evtalix.Redmine.Services
             var result = array.Trackers.Select(x =>
                 new TaskType()
                 {
-                    Id = x.Id.ToStringId(),
+                    Id = x.Id.ToString(),
                     Name = x.Name,
                     DefaultStatusId = x.DefaultStatus?.Id ?? 0,
                     DefaultStatusName = x.DefaultStatus?.Name
@@ -585,7 +585,7 @@ namespace Evtalix.Redmine.Services
             // library's query list.
             if (_connection.IsEasyRedmine)
             {
-                var easyresult = (await _connection.RestClient.GetAll<EasyRedmineQueries, EasyRedmineQuery>(null)).ToList();
+                var easyresult = (await _connection.RestClient.GetAll<EasyRedmineQueries, EasyRedmineQuery>()).ToList();
                 result.AddRange(easyresult);
             }
             else
@@ -838,7 +838,7 @@ namespace Evtalix.Redmine.Services
             return result;
         }
 
-        public IList<ProjectModule> GetModules(IEnumerable<string> other)
+        public IList<ProjectModule> GetModules(IEnumerable<string> other = null)
         {
             var list = new List<ProjectModule>
             {

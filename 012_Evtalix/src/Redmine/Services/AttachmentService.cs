@@ -9,6 +9,8 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using System.Threading.Tasks;
+using Nito.AsyncEx;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.Redmine.Services
 {

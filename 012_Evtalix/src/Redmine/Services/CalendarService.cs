@@ -5,6 +5,8 @@ using Evtalix.Model;
 using Evtalix.Model.Base;
 using Evtalix.Services;
 using Redmine.Net.Api;
+using Nito.AsyncEx;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.Redmine.Services
 {

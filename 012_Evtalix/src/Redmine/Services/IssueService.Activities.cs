@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Evtalix.Extensions;
 using Evtalix.Model;
 using Evtalix.Model.Base;
 using Evtalix.Services;

@@ -1,9 +1,7 @@
 using Evtalix.Framework;
 using Evtalix.Framework.Common;
 using Evtalix.Framework.Core;
-using Evtalix.Framework.Core.Dependency;
 using Evtalix.Framework.Infrastructure;
-using Evtalix.Framework.ProjectExplorer.Factories;
 using Evtalix.Framework.Settings;
 using Evtalix.Model;
 using Evtalix.Redmine.ClientModel;
@@ -23,6 +21,10 @@ using System.Linq;
 using System.Threading.Tasks;
 using static Evtalix.Framework.ObjectExtensions;
 using ClientTypes = Redmine.Net.Api.Types;
+using Nito.AsyncEx;
+using Task = System.Threading.Tasks.Task;
+using User = Evtalix.Model.User;
+using ReadOnlyLicenseException = Evtalix.Framework.ReadOnlyLicenseException;
 
 namespace Evtalix.Redmine.Services
 {
@@ -894,15 +896,15 @@ namespace Evtalix.Redmine.Services
 			if (settings.IsSyncRestrictPeriodEnabled)
 			{
 				filterRestrict = DateTime.Today.AddYears(-1);
-				if (settings.SyncRestrictPeriod == Framework.Settings.SyncRestrictPeriod.Last1Month)
+				if (settings.SyncRestrictPeriod == Framework.Settings.SyncRestrictPeriod.OneMonth)
 				{
 					filterRestrict = DateTime.Today.AddMonths(-1);
 				}
-				else if (settings.SyncRestrictPeriod == Framework.Settings.SyncRestrictPeriod.Last6Month)
+				else if (settings.SyncRestrictPeriod == Framework.Settings.SyncRestrictPeriod.SixMonths)
 				{
 					filterRestrict = DateTime.Today.AddMonths(-6);
 				}
-				else if (settings.SyncRestrictPeriod == Framework.Settings.SyncRestrictPeriod.Last3Month)
+				else if (settings.SyncRestrictPeriod == Framework.Settings.SyncRestrictPeriod.ThreeMonths)
 				{
 					filterRestrict = DateTime.Today.AddMonths(-3);
 				}
@@ -1164,7 +1166,7 @@ namespace Evtalix.Redmine.Services
 					// at the end so they are not lost.
 					fieldsValue.Remove(customField.Id);
 
-					if (customField.FieldTypeEnum == FieldType.UserField)
+					if (customField.FieldTypeEnum == FieldType.User)
 					{
 						// For user fields, each task value is matched to an available value after
 						// conversion; values with no match are dropped.
@@ -1270,7 +1272,7 @@ namespace Evtalix.Redmine.Services
 
 			if (activity.IsCurrentUserAssignee && status != null && !status.TreatAsCompleted)
 			{
-				activity.HomePageTab = Model.HomePageTab.Assigned;
+				activity.HomePageTab = Model.HomePageTab.MyWork;
 			}
 			else
 			{
@@ -1520,7 +1522,7 @@ namespace Evtalix.Redmine.Services
 					return DateTime.Parse(value).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
 				}
 			}
-			else if (field.FieldTypeEnum == FieldType.BoolField)
+			else if (field.FieldTypeEnum == FieldType.Boolean)
 			{
 				if (bool.TryParse(value, out bool res))
 				{
@@ -1534,7 +1536,7 @@ namespace Evtalix.Redmine.Services
 					_logger.Warn("Can't parse boolean field " + field.DisplayName + " value " + value);
 				}
 			}
-			else if (field.FieldTypeEnum == FieldType.Float)
+			else if (field.FieldTypeEnum == FieldType.Decimal)
 			{
 				if (value.IsNotNullOrEmpty())
 				{
@@ -1561,7 +1563,7 @@ namespace Evtalix.Redmine.Services
 
 			var issueFields = fields.Where(x => x.Metadata.Entity == "issue").ToList();
 
-			var fieldUsers = issueFields.Where(x => x.FieldTypeEnum == FieldType.UserField && x.IsVisible).ToList();
+			var fieldUsers = issueFields.Where(x => x.FieldTypeEnum == FieldType.User && x.IsVisible).ToList();
 
 			if (fieldUsers.Count > 0)
 			{
@@ -1816,10 +1818,10 @@ namespace Evtalix.Redmine.Services
 				case "email":
 					return FieldType.String;
 				case "int":
-					return FieldType.Int;
+					return FieldType.Integer;
 				case "float":
 				case "easy_percent":
-					return FieldType.Float;
+					return FieldType.Decimal;
 				case "date":
 					return FieldType.Date;
 				case "list":
@@ -1827,17 +1829,17 @@ namespace Evtalix.Redmine.Services
 				case "enumeration":
 					return FieldType.List;
 				case "bool":
-					return FieldType.BoolField;
+					return FieldType.Boolean;
 				case "text":
-					return FieldType.Text;
+					return FieldType.TextArea;
 				case "link":
-					return FieldType.LinkField;
+					return FieldType.Hyperlink;
 				case "version":
-					return FieldType.VersionField;
+					return FieldType.Version;
 				case "user":
-					return FieldType.UserField;
+					return FieldType.User;
 				case "attachment":
-					return FieldType.AttachField;
+					return FieldType.File;
 				default:
 					_logger.Error($"Incorrect Custom Field format: '{redmineFieldFormat}'");
 					return FieldType.String;

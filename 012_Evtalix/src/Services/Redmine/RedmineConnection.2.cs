@@ -43,7 +43,7 @@ namespace Evtalix.Services.Redmine
                 {
                     case Priorities.Default:
                         return await lr.Account.GetDefaultPriority();
-                    case Priorities.LowerThanNormal:
+                    case Priorities.Low:
                         // First throws InvalidOperationException when no priority is named exactly
                         // "Low"; the string comparison is ordinal and case-sensitive, so
                         // server-side renames break this lookup.
@@ -52,7 +52,7 @@ namespace Evtalix.Services.Redmine
                     case Priorities.Normal:
                         return (await lr.Account.GetTaskPriorities())
                             .First(x => x.Name == "Normal");
-                    case Priorities.HigheThanNormal:
+                    case Priorities.High:
                         return (await lr.Account.GetTaskPriorities())
                             .First(x => x.Name == "High");
                     default:
@@ -63,7 +63,7 @@ namespace Evtalix.Services.Redmine
             }
 
             async Task<ActivityDetails> GetMapping(
-                Inspection ins)
+                Activity ins)
             {
                 // A null inspection yields null instead of throwing, so callers must check the
                 // result.
@@ -71,15 +71,16 @@ namespace Evtalix.Services.Redmine
                     return null;
                 // Each lookup is awaited before the next starts, in the listed order; categories,
                 // versions and time activities are limited to the inspection's project.
-                return new ActivityDetails(ins, this)
+                return new ActivityDetails
                 {
-                    Types =  await this.lr.Tasks.GetTypes(),
-                    Statuses = await this.lr.Tasks.GetStatuses(),
-                    Categories = await this.lr.Tasks.GetCategories(ins.Project),
-                    Priorities = await this.lr.Account.GetTaskPriorities(),
-                    Versions = await this.lr.Tasks.GetVersions(ins.Project),
-                    TimeActivities = await this.lr.Tasks.GetActivities(ins.Project)
-                }.SetName("UseR.Task");
+                    Activity = ins,
+                    AvailableTaskTypes = await this.lr.Account.GetTaskTypes(ins.ProjectId),
+                    AvailableTaskStatuses = await this.lr.Tasks.GetNewTaskStatuses(ins.ProjectId, ins.TaskStatusId, ins.TaskTypeId),
+                    AvailableTaskCategories = await this.lr.Account.GetTaskCategories(ins.ProjectId),
+                    AvailablePriorities = await this.lr.Account.GetTaskPriorities(),
+                    AvailableTaskVersions = (await this.lr.Account.GetItemVersions(ins.ProjectId)).Item1,
+                    AvailableTimeActivities = await this.lr.Account.GetTimeEntryActivities()
+                };
             }
         }
     }

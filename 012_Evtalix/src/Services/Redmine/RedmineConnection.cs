@@ -1,20 +1,11 @@
 using System;
 using System.Threading.Tasks;
 using Evtalix.Model;
-using Evtalix.Redmine.Api;
 using Evtalix.Redmine.Services;
-using Evtalix.Services.AccountInfo;
-using Evtalix.Services.Attachments;
-using Evtalix.Services.Cache;
-using Evtalix.Services.Checklists;
-using Evtalix.Services.Connection;
-using Evtalix.Services.Tasks;
-using IdExtensions = Evtalix.Model.IdExtensions;
-using Evtalix.Services.Handlers;
+using IdExtensions = Evtalix.Services.IdExtensions;
 using System.Linq;
-using Evtalix.Services.Projects;
 using System.Collections.Generic;
-using Evtalix.Model.ServiceAgents;
+using Task = System.Threading.Tasks.Task;
 
 
 
@@ -60,11 +51,11 @@ namespace Evtalix.Services.Redmine
 		/// <summary>
 		/// This does the same as InsertActivity; both send the activity to Tasks.Insert.
 		/// </summary>
-		public Task InsertNewActivity(Activity x) => Tasks.Insert(x);
+		public Task InsertNewActivity(Activity x) => Tasks.Insert(x, null, null);
 
 		public Task<ProjectNames> GetProjectByName(string n) => Cache.ProjectsNames.GetByName(n);
 
-		public Task<Priority> GetPriorityByName(Priorities priorities) => Cache.Issues.Priority.GetByName(priorities);
+		public Task<Priority> GetPriorityByName(Priorities priorities) => TasksDetails.GetPriority(priorities);
 
 		/// <summary>
 		/// This reads the activityId field rather than a parameter, so it returns details for
@@ -83,9 +74,9 @@ namespace Evtalix.Services.Redmine
 		/// This depends on the projectId field being set beforehand; use
 		/// GetProjectDetailsWithProjectId to pass the id directly.
 		/// </summary>
-		public Task<ProjectDetails> GetProjectDetailsById() => Projects.GetProjectDetails(projectId.ToIntId());
+		public Task<ProjectDetails> GetProjectDetailsById() => GetProjectDetailsAsync(projectId);
 
-		public Task<ProjectDetails> GetProjectDetailsWithProjectId(string projectId) => Projects.GetProjectDetails(projectId.ToIntId());
+		public Task<ProjectDetails> GetProjectDetailsWithProjectId(string projectId) => GetProjectDetailsAsync(projectId);
 
 		public Task DeleteProjectMember(ProjectMember x) => Projects.DeleteMember(x);
 
@@ -99,7 +90,7 @@ namespace Evtalix.Services.Redmine
 
 		public Task DeleteActivity(Activity x) => Tasks.DeleteActivity(x);
 
-		public Task<ActivityDetails> GetActivityDetails(string activityId) => Tasks.GetActivityDetails(activityId.ToId());
+		public Task<ActivityDetails> GetActivityDetails(string activityId) => TasksDetails.GetActivityDetails(activityId.ToId());
 
 		public Task DeleteActivityMessage(Message x) => Tasks.DeleteMessage(x);
 
@@ -115,7 +106,7 @@ namespace Evtalix.Services.Redmine
 
 		public Task<Activity> GetActivityById(string act) => TasksDetails.GetActivity(act.ToId());
 
-		public Task InsertActivity(Activity activity) => Tasks.Insert(activity);
+		public Task InsertActivity(Activity activity) => Tasks.Insert(activity, null, null);
 
 		public async Task<IList<TaskNames>> GetAllTasks()
 		{
@@ -126,7 +117,7 @@ namespace Evtalix.Services.Redmine
 		public async Task<TaskNames> GetTaskNames(string key)
 		{
 			// The static call goes through the IdExtensions alias, so it always uses
-			// Evtalix.Model.IdExtensions even if another ToId extension is in scope.
+			// Evtalix.Services.IdExtensions even if another ToId extension is in scope.
 			var names = await Tasks.GetTaskName(IdExtensions.ToId(key));
 			return names;
 		}
@@ -164,7 +155,7 @@ namespace Evtalix.Services.Redmine
 			return Tasks.GetTasksModifiedFromSkipTop(p.Item1, p.Item2);
 		}
 
-		public Task<IList<CustomFieldMetadata>> GetCustomFields() => Tasks.GetCustomFields();
+		public async Task<IList<CustomFieldMetadata>> GetCustomFields() => (await Tasks.GeIssueCustomFields(null, null)).Select(x => x.Metadata).ToList();
 		#endregion
 	}
 }
