@@ -34,6 +34,9 @@ namespace Evtalix.Framework.Ui
         public string ToolTip { get; set; }
 
         public string Glyph { get; set; }
+
+        /// <summary>Shown at the far (right) end of its bar.</summary>
+        public bool AlignFar { get; set; }
     }
 
     /// <summary>A bar button with a drop-down menu.</summary>

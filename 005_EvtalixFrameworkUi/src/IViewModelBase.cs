@@ -13,7 +13,7 @@ namespace Evtalix.Framework.Ui
         /// The screen that holds this one; Notificator walks up this chain to find a notifications
         /// panel.
         /// </summary>
-        IViewModelBase Parent { get; }
+        IViewModelBase Parent { get; set; }
 
         Notificator Notificator { get; }
 

@@ -26,13 +26,13 @@ namespace Evtalix.Framework.Ui
     /// RefreshData/DataBind, saved through SubmitModelAsync, and IsDataChanged goes back to false
     /// after each successful load or submit.
     /// </summary>
-    public class ViewModelBase : Conductor<IViewModelBase>.Collection.AllActive, IDataErrorInfo, IViewModelBase, IDoNotAutoSubscribeOnEvents, IDisposable
+    public class ViewModelBase : Conductor<IViewModelBase>.Collection.AllActive, IDataErrorInfo, IViewModelBase, IChild<IViewModelBase>, IDoNotAutoSubscribeOnEvents, IDisposable
     {
         private static readonly ILogger _logger = NLog.LogManager.GetCurrentClassLogger();
 
         #region fields
 
-        internal bool _isDataBinded;
+        protected internal bool _isDataBinded;
         private bool _isDataBinding;
         private bool _isDataChanged;
         private bool _isEnabled = true;
@@ -182,7 +182,7 @@ namespace Evtalix.Framework.Ui
         /// <summary>
         /// Gets parent.
         /// </summary>
-        public virtual new IViewModelBase Parent => base.Parent as IViewModelBase;
+        public virtual new IViewModelBase Parent { get => base.Parent as IViewModelBase; set => base.Parent = value; }
 
         public bool HasParent => base.Parent is IViewModelBase;
 

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 using Evtalix.Framework;
+using Evtalix.Framework.Ui.Code;
 using Evtalix.Model.Base;
 
 namespace Evtalix.Model
@@ -9,7 +10,7 @@ namespace Evtalix.Model
     /// <summary>
     /// An attachment, contains a document or image.
     /// </summary>
-    public class Attachment : EntityBase, IAttachment
+    public class Attachment : EntityBase, IAttachment, IRichTextInlineSource
     {
 
         /// <summary>

@@ -852,6 +852,15 @@ namespace Evtalix.Resrces {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Opens the add project teams window.
+        /// </summary>
+        public static string MembersGridViewModel_AddProjectTeams_ToolTip {
+            get {
+                return ResourceManager.GetString("MembersGridViewModel_AddProjectTeams_ToolTip", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Add Watcher.
         /// </summary>
         public static string MembersGridViewModel_AddWatcher {

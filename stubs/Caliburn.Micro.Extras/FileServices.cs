@@ -3,13 +3,42 @@ using Microsoft.Win32;
 
 namespace Caliburn.Micro.Extras
 {
-    /// <summary>The project registers and injects it but calls none of its members yet.</summary>
     public interface IOpenFileService
     {
+        /// <summary>The dialog's filter, pairs of text and pattern separated by '|'.</summary>
+        string Filter { get; set; }
+
+        /// <summary>Whether more than one file may be chosen.</summary>
+        bool IsMultiSelect { get; set; }
+
+        /// <summary>The files chosen by the last successful DetermineFile (full paths).</summary>
+        string[] FileNames { get; }
+
+        /// <summary>Asks the user for the files to open; false when the user cancels.</summary>
+        bool DetermineFile();
     }
 
+    /// <summary>Shows an open dialog on the UI thread.</summary>
     public class OpenFileService : IOpenFileService
     {
+        public string Filter { get; set; }
+
+        public bool IsMultiSelect { get; set; }
+
+        public string[] FileNames { get; private set; } = new string[0];
+
+        public bool DetermineFile()
+        {
+            var chosen = false;
+            PlatformProvider.Current.OnUIThread(() =>
+            {
+                var dialog = new OpenFileDialog { Filter = Filter, Multiselect = IsMultiSelect };
+                chosen = dialog.ShowDialog() == true;
+                if (chosen)
+                    FileNames = dialog.FileNames;
+            });
+            return chosen;
+        }
     }
 
     public interface ISaveFileSerivce

@@ -7,7 +7,7 @@ using System.Runtime.CompilerServices;
 namespace Caliburn.Micro
 {
     /// <summary>Raises PropertyChanged by name or by a property expression, while IsNotifying is on.</summary>
-    public class PropertyChangedBase : INotifyPropertyChanged
+    public class PropertyChangedBase : INotifyPropertyChangedEx
     {
         public PropertyChangedBase()
         {
@@ -41,7 +41,7 @@ namespace Caliburn.Micro
             PropertyChanged?.Invoke(this, e);
         }
 
-        protected void OnPropertyChanged(string propertyName)
+        protected void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {
             NotifyOfPropertyChange(propertyName);
         }

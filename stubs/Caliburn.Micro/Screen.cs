@@ -5,8 +5,20 @@ using System.ComponentModel;
 
 namespace Caliburn.Micro
 {
+    /// <summary>An object with a name to show (a window title, a tab header).</summary>
+    public interface IHaveDisplayName
+    {
+        string DisplayName { get; set; }
+    }
+
+    /// <summary>A change-notifying object that can be told to raise a change from outside.</summary>
+    public interface INotifyPropertyChangedEx : INotifyPropertyChanged
+    {
+        void NotifyOfPropertyChange(string propertyName = null);
+    }
+
     /// <summary>A screen that can be activated, deactivated and closed.</summary>
-    public interface IScreen : INotifyPropertyChanged
+    public interface IScreen : IHaveDisplayName, INotifyPropertyChangedEx
     {
         bool IsActive { get; }
 

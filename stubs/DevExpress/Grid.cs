@@ -103,6 +103,7 @@ namespace DevExpress.Xpf.Grid
             };
             Grid.SelectionChanged += (s, e) =>
             {
+                SetCurrentValue(SelectedItemProperty, Grid.SelectedItem);
                 if (SelectedItems == null) return;
                 SelectedItems.Clear();
                 foreach (var row in Grid.SelectedItems) SelectedItems.Add(row);
@@ -133,6 +134,16 @@ namespace DevExpress.Xpf.Grid
         {
             get => (IList)GetValue(SelectedItemsProperty);
             set => SetValue(SelectedItemsProperty, value);
+        }
+
+        public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register(nameof(SelectedItem), typeof(object),
+            typeof(DataControlBase), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
+        /// <summary>The focused row (the first selected one).</summary>
+        public object SelectedItem
+        {
+            get => GetValue(SelectedItemProperty);
+            set => SetValue(SelectedItemProperty, value);
         }
 
         /// <summary>AddNew adds a column for each property of the row type that no column shows yet.</summary>

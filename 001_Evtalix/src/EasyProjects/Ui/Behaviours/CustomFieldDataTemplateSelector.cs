@@ -21,11 +21,11 @@ namespace Evtalix.EasyProjects.Ui.Behaviours
             // Items that are not CustomField, including null, fall back to the text template.
             if (!(item is CustomField customField))
                 return TextDataTemplate;
-            if (customField.FieldTypeEnum == FieldType.Text)
+            if (customField.FieldTypeEnum == FieldType.String)
                 return TextDataTemplate;
             // Both List and TextMultiSelection share list templates; IsMultiple alone decides
             // single or multi select.
-            if (customField.FieldTypeEnum == FieldType.List || customField.FieldTypeEnum == FieldType.TextMultiSelection)
+            if (customField.FieldTypeEnum == FieldType.List)
             {
                 if (!customField.IsMultiple)
                     return ListDataTemplate;
@@ -42,13 +42,13 @@ namespace Evtalix.EasyProjects.Ui.Behaviours
             if (customField.FieldTypeEnum == FieldType.Date)
                 return DateDataTemplate;
 
-            if (customField.FieldTypeEnum == FieldType.Checkbox)
+            if (customField.FieldTypeEnum == FieldType.Boolean)
                 return BoolDataTemplate;
 
-            if (customField.FieldTypeEnum == FieldType.LongText)
+            if (customField.FieldTypeEnum == FieldType.TextArea)
                 return LongTextDataTemplate;
 
-            if (customField.FieldTypeEnum == FieldType.Calculated)
+            if (customField.FieldTypeEnum == FieldType.Computed)
                 return ComputedDataTemplate;
             // Any other field type falls back to the text template rather than returning null.
             return TextDataTemplate;

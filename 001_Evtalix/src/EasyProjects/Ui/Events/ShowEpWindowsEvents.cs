@@ -3,6 +3,7 @@ using Evtalix.EasyProjects.Ui.ViewModels.ProjectView;
 using Evtalix.EasyProjects.Ui.ViewModels.TaskView;
 using Evtalix.Framework.Ui.Events;
 using Evtalix.Model;
+using Evtalix.Model.Enums;
 using Evtalix.Services;
 
 namespace Evtalix.EasyProjects.Ui.Events
@@ -68,7 +69,7 @@ namespace Evtalix.EasyProjects.Ui.Events
             var details = Caliburn.Micro.IoC.Get<TaskDetailsViewModel>();
             // Only the task type is preset. The rest of the new activity is left empty for the
             // user.
-            details.Task = new Activity { TaskTypeId = TaskTypes.Task.ToStringId() };
+            details.Task = new Activity { TaskTypeId = ((int)TaskTypeID.Task).ToStringId() };
 
             WindowManager.ShowWindow(details, "Window");
         }
@@ -79,7 +80,7 @@ namespace Evtalix.EasyProjects.Ui.Events
         public override void Handle(ShowNewIssueEvent message)
         {
             var details = Caliburn.Micro.IoC.Get<TaskDetailsViewModel>();
-            details.Task = new Activity { TaskTypeId = TaskTypes.Issue.ToStringId() };
+            details.Task = new Activity { TaskTypeId = ((int)TaskTypeID.Issue).ToStringId() };
 
             WindowManager.ShowWindow(details, "Window");
         }
@@ -90,7 +91,7 @@ namespace Evtalix.EasyProjects.Ui.Events
         public override void Handle(ShowNewRequestEvent message)
         {
             var details = Caliburn.Micro.IoC.Get<TaskDetailsViewModel>();
-            details.Task = new Activity { TaskTypeId = TaskTypes.Request.ToStringId() };
+            details.Task = new Activity { TaskTypeId = ((int)TaskTypeID.Request).ToStringId() };
 
             WindowManager.ShowWindow(details, "Window");
         }

@@ -3,6 +3,7 @@ using Evtalix.Model;
 
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.EasyProjects.Ui.LookUps
 {

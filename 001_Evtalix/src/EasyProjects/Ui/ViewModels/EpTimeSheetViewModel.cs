@@ -16,6 +16,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using TsResx = Evtalix.Resrces.TsResx;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.EasyProjects.Ui.ViewModels
 {
@@ -416,7 +417,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels
         /// </summary>
         public override async void OpenItem(TimeTrackerEntryModel key)
         {
-            if (key.EntryType == EntryType.Task && !key.ActivityId.IsNullOrEmpty())
+            if (key.EntryType == EntryType.TaskItem && !key.ActivityId.IsNullOrEmpty())
             {
                 // The busy ticket is held while the connection and the task details are loaded.
                 using (BusyWatcher.GetTicket())

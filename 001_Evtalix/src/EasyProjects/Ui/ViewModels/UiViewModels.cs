@@ -7,6 +7,7 @@ using Evtalix.Framework;
 using Evtalix.Framework.Ui.Code;
 using Caliburn.Micro;
 using NLog;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.EasyProjects.Ui.ViewModels
 {
@@ -31,7 +32,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels
                     return;
 
                 _ui = value;
-                OnPropertyChanged(be => be.Ui);
+                OnPropertyChanged(() => Ui);
             }
         }
 
@@ -46,7 +47,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels
                     return;
 
                 _getConnection = value;
-                OnPropertyChanged(be => be.GetConnection);
+                OnPropertyChanged(() => GetConnection);
             }
         }
         Func<Task<IConnection>> _getConnection;
@@ -102,7 +103,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels
                     return;
 
                 _ui = value;
-                OnPropertyChanged(be => be.Ui);
+                OnPropertyChanged(() => Ui);
             }
         }
 
@@ -115,7 +116,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels
                     return;
 
                 _getConnection = value;
-                OnPropertyChanged(be => be.GetConnection);
+                OnPropertyChanged(() => GetConnection);
             }
         }
         Func<Task<IConnection>> _getConnection;
@@ -143,7 +144,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels
                     return;
 
                 _ui = value;
-                base.OnPropertyChanged(be => be.Ui);
+                base.OnPropertyChanged(() => Ui);
             }
         }
 
@@ -156,7 +157,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels
                     return;
 
                 _getConnection = value;
-                base.OnPropertyChanged(be => be.GetConnection);
+                base.OnPropertyChanged(() => GetConnection);
             }
         }
         Func<Task<IConnection>> _getConnection;
@@ -184,7 +185,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels
                     return;
 
                 _ui = value;
-                OnPropertyChanged(be => be.Ui);
+                OnPropertyChanged(() => Ui);
             }
         }
 
@@ -197,7 +198,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels
                     return;
 
                 _getConnection = value;
-                OnPropertyChanged(be => be.GetConnection);
+                OnPropertyChanged(() => GetConnection);
             }
         }
         Func<Task<IConnection>> _getConnection;

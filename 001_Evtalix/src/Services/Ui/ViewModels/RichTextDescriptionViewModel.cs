@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Input;
-using Evtalix.ZalteRex.Ui.Settings;
-using Evtalix.ZalteRex.Ui.ViewModels;
-using Evtalix.ZalteRex.Ui.ViewModels.ProjectView;
-using Evtalix.ZalteRex.Ui.ViewModels.TaskView;
+using Evtalix.EasyProjects.Ui.Settings;
+using Evtalix.EasyProjects.Ui.ViewModels;
+using Evtalix.EasyProjects.Ui.ViewModels.ProjectView;
+using Evtalix.EasyProjects.Ui.ViewModels.TaskView;
 using Evtalix.Framework;
 using Evtalix.Framework.Extensions;
 using Evtalix.Framework.Ui;
@@ -128,7 +128,7 @@ namespace Evtalix.Services.Ui.ViewModels
         {
             // Inside task details the attachments grid is one of the tabs; inside project details
             // it is a property. With neither parent, no attachment list or drop command is set up.
-            var attachGridVm = (Parent as TaskDetailsViewModel)?.Tabs.OfType<AttachmentsGridViewModel>().FirstOrDefault() ?? (Parent as ProjectDetailsViewModel)?.AttachmentsGridViewModel;
+            var attachGridVm = (Parent as TaskDetailsViewModel)?.Tabs.OfType<AttachmentsGridViewModelBase<Attachment>>().FirstOrDefault() ?? (Parent as ProjectDetailsViewModel)?.AttachmentsGridViewModel;
 
             if (attachGridVm != null)
             {
@@ -164,12 +164,12 @@ namespace Evtalix.Services.Ui.ViewModels
         {
             // Each description format picks a different editor type as written here; the editor
             // type is only forced when the format is Undefined and no editor is chosen yet.
-            if (Ui.Metadata.DesctiptionFormat == DesctiptionFormat.MD) SelectTextEditor(TypeOfRichText.RichText);
-            else if (Ui.Metadata.DesctiptionFormat == DesctiptionFormat.Textile) SelectTextEditor(TypeOfRichText.Textile);
-            else if (Ui.Metadata.DesctiptionFormat == DesctiptionFormat.HTML) SelectTextEditor(TypeOfRichText.MarkDown);
-            else if (Ui.Metadata.DesctiptionFormat == DesctiptionFormat.Text) SelectTextEditor(TypeOfRichText.HTML);
+            if (Ui.Metadata.DesctiptionFormat == DesctiptionFormat.ForceMarkDown) SelectTextEditor(TypeOfRichText.RichText);
+            else if (Ui.Metadata.DesctiptionFormat == DesctiptionFormat.ForceTextile) SelectTextEditor(TypeOfRichText.Textile);
+            else if (Ui.Metadata.DesctiptionFormat == DesctiptionFormat.ForceHtml) SelectTextEditor(TypeOfRichText.MarkDown);
+            else if (Ui.Metadata.DesctiptionFormat == DesctiptionFormat.ForceText) SelectTextEditor(TypeOfRichText.HTML);
             else if (TypeOfRichText == TypeOfRichText.None &&
-                     Ui.Metadata.DesctiptionFormat == DesctiptionFormat.Undefined)
+                     Ui.Metadata.DesctiptionFormat == DesctiptionFormat.Any)
                 SelectTextEditor(TypeOfRichText.RichText);
 
             this.IfChanged(p => p.Description)

@@ -24,10 +24,11 @@ using Evtalix.Services.Exceptions;
 using Evtalix.Services.Ui;
 using Autofac;
 using Newtonsoft.Json;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.EasyProjects.Ui.ViewModels.Connection
 {
-    public class EasyProjectsLoginViewModel : ConnectionViewModelBase, ISettingsTabViewModel
+    public class EasyProjectsLoginViewModel : ConnectionViewModelBase, ISettingsTabViewModel, INotifyPanel
     {
         private readonly ISettingsProvider _settingsProvider;
         private readonly ILifetimeScope _context;
@@ -55,7 +56,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.Connection
 
             DisplayName = EpUiResx.SettingsView_LoginViewModel_DisplayName;
 
-            ConnectTo = ConnectTo.TimeTracker;
+            ConnectTo = ConnectTo.EasyProjects;
         }
 
         /// <summary>
@@ -120,7 +121,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.Connection
                     // The test uses a copy of the settings loaded under the "Test" key and
                     // registered only in a child scope, so the connection resolved below reads the
                     // values typed on screen.
-                    var tempSettings = _settingsProvider.LoadSettings<ClientSettings>("Test");
+                    var tempSettings = JsonConvert.DeserializeObject<ClientSettings>(JsonConvert.SerializeObject(_settingsProvider.LoadSettings<ClientSettings>("Test")));
                     tempSettings.EasyProjectsRoot = new Uri(ServiceRoot);
 
                     tempSettings.UserName = UserName;

@@ -43,7 +43,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.Dialogs
             {
                 if (Equals(SelectedMembers, value)) return;
                 selectedMembers = value;
-                OnPropertyChanged(o => o.CanSelectAndClose, o => o.SelectedMembers);
+                OnPropertyChanged(() => CanSelectAndClose); OnPropertyChanged(() => SelectedMembers);
             }
         }
 
@@ -54,7 +54,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.Dialogs
             {
                 if (Equals(AvailableMembers, value)) return;
                 availableMembers = value;
-                OnPropertyChanged(o => o.AvailableMembers);
+                OnPropertyChanged(() => AvailableMembers);
             }
         }
 

@@ -2,13 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Caliburn.Micro;
-using Evtalix.EasyProjects.Data;
 using Evtalix.EasyProjects.Ui.ViewModels.Rows;
 using Evtalix.Framework;
 using Evtalix.Framework.Core;
 using Evtalix.Framework.Extensions;
 using Evtalix.Framework.Ui;
-using Evtalix.Framework.Ui.Dialogs;
 using Evtalix.Model;
 using Evtalix.Services;
 

@@ -21,6 +21,7 @@ using Evtalix.Framework.Settings;
 using NLog;
 
 using Evtalix.Resrces;
+using Task = System.Threading.Tasks.Task;
 
 #endregion
 

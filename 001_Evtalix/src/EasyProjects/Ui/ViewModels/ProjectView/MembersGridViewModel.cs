@@ -6,17 +6,14 @@ using System.Threading.Tasks;
 using System.Windows;
 using Evtalix.EasyProjects.Ui.ViewModels.Dialogs;
 using Evtalix.EasyProjects.Ui.ViewModels.Rows;
-using Evtalix.EasyProjects.Ui.Views.Pages;
 using Evtalix.Framework.Ui;
 using Evtalix.Model;
 using Evtalix.Model.Base;
-using Evtalix.Model.EntityAttributes;
 using Evtalix.Resrces;
-using Evtalix.Resrces.Ui;
 using Evtalix.Services;
-using Evtalix.Ui;
 using Caliburn.Micro;
 using NLog;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.EasyProjects.Ui.ViewModels.ProjectView
 {

@@ -1,6 +1,7 @@
 using Evtalix.EasyProjects.Ui.LookUps;
 using Evtalix.Framework;
 using Evtalix.Framework.Common;
+using Evtalix.Framework.Extensions;
 using Evtalix.Framework.Settings;
 using Evtalix.Framework.Ui;
 using Evtalix.Framework.Ui.Code;
@@ -18,10 +19,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.EasyProjects.Ui.ViewModels.ProjectView
 {
-    public class ProjectDetailsViewModel : UiViewModelBase, ITabItem
+    public class ProjectDetailsViewModel : UiViewModelBase, ITabItem, INotifyPanel
     {
 
         /// <summary>
@@ -175,7 +177,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.ProjectView
         /// Parameterless constructor for standalone or design-time use. It does not set the license
         /// service, so OnModelBindAsync would fail here.
         /// </summary>
-        public ProjectDetailsViewModel() : base(isStandalone: true)
+        public ProjectDetailsViewModel() : base(assertDesignMode: true)
         {
         }
 

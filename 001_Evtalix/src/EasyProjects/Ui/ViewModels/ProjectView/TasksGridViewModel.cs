@@ -14,6 +14,7 @@ using Evtalix.Services.Events;
 using Evtalix.Resrces;
 using Caliburn.Micro;
 using IEventAggregator = Caliburn.Micro.IEventAggregator;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.EasyProjects.Ui.ViewModels.ProjectView
 {
@@ -195,7 +196,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.ProjectView
         /// ShowNewActivityEvent. Any failure while publishing is reported through the notificator
         /// rather than thrown.
         /// </summary>
-        protected void AddNewTask()
+        public void AddNewTask()
         {
             try
             {

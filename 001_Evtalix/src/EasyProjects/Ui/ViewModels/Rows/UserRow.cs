@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using Evtalix.Model;
 using Caliburn.Micro;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.EasyProjects.Ui.ViewModels.Rows
 {

@@ -1,5 +1,3 @@
-using Evtalix.EasyProjects.Ui.Messages;
-using Evtalix.EasyProjects.Ui.ViewModels.Tab;
 using Evtalix.Model;
 using Evtalix.Services;
 using Caliburn.Micro;
@@ -27,7 +25,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.TaskView
                     return;
 
                 _activityDetails = value;
-                OnPropertyChanged(be => be.ActivityDetails);
+                OnPropertyChanged(() => ActivityDetails);
             }
         }
         ActivityDetails _activityDetails;
@@ -41,7 +39,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.TaskView
                     return;
 
                 _metadata = value;
-                OnPropertyChanged(be => be.Metadata);
+                OnPropertyChanged(() => Metadata);
             }
         }
         ConnectionMetadata _metadata;
@@ -57,7 +55,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.TaskView
                     return;
 
                 _taskId = value;
-                OnPropertyChanged(be => be.TaskId);
+                OnPropertyChanged(() => TaskId);
             }
         }
         int? _taskId;
@@ -74,7 +72,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.TaskView
                     return;
 
                 _projectId = value;
-                OnPropertyChanged(be => be.ProjectId);
+                OnPropertyChanged(() => ProjectId);
             }
         }
         int? _projectId;

@@ -3,6 +3,7 @@ using Evtalix.Framework.Ui;
 using Evtalix.EasyProjects.Ui.ViewModels;
 using Evtalix.Model;
 using Evtalix.Services;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.EasyProjects.Ui.ViewModels.TaskView
 {

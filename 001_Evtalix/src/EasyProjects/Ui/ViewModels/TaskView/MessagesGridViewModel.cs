@@ -17,6 +17,8 @@ using Evtalix.Services;
 using Evtalix.Services.Ui.ViewModels.TaskView;
 using Evtalix.TimeTracker.Ui.ViewModels;
 using Caliburn.Micro;
+using Task = System.Threading.Tasks.Task;
+using Message = Evtalix.Model.Message;
 
 #endregion
 

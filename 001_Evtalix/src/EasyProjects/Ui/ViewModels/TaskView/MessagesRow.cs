@@ -5,6 +5,7 @@ using Evtalix.Model.Base;
 using Caliburn.Micro;
 using Newtonsoft.Json;
 using SQLite;
+using Message = Evtalix.Model.Message;
 
 #endregion
 

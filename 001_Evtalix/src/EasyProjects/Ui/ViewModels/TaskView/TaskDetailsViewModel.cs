@@ -11,7 +11,6 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
-using Evtalix.EasyProjects.Ui.Code;
 using Evtalix.EasyProjects.Ui.LookUps;
 using Evtalix.EasyProjects.Ui.Settings;
 using Evtalix.EasyProjects.Ui.ViewModels.Rows;
@@ -34,13 +33,14 @@ using Evtalix.Services.Ui.ViewModels.TaskView;
 using Caliburn.Micro;
 using Caliburn.Micro.Extras;
 using NLog;
-using Caliburn.Micro.Extras.Extras;
 using IMessageService = Caliburn.Micro.Extras.IMessageService;
 using TaskStatus = Evtalix.Model.TaskStatus;
+using Task = System.Threading.Tasks.Task;
+using Activity = Evtalix.Model.Activity;
 
 namespace Evtalix.EasyProjects.Ui.ViewModels.TaskView
 {
-    public class TaskDetailsViewModel : UiViewModelBase, IHandle<TaskNotifyEventBase>
+    public class TaskDetailsViewModel : UiViewModelBase, IHandle<TaskNotifyEventBase>, INotifyPanel
     {
         private static readonly Logger _logger = LogManager.GetCurrentClassLogger();
 
@@ -1529,7 +1529,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.TaskView
                     {
                         try
                         {
-                            var projectId = (await Ui.Cache.ProjectsNames.GetByName(TemplateTask.ProjectName, false)).Id;
+                            var projectId = (await Ui.Cache.ProjectsNames.GetByName(TemplateTask.ProjectName, false))?.Id;
                             // An empty project id keeps the template project name but sets no
                             // project id and no preselected type.
                             if (projectId.IsNotEmptyId())

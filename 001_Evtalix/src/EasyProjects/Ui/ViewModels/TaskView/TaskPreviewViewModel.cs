@@ -4,7 +4,7 @@ using System.Linq;
 using Evtalix.Framework.Common;
 using Evtalix.Framework.Ui.Code;
 using Evtalix.Model;
-using A = Evtalix.Resrces.Localization;
+using Evtalix.Framework.Core;
 
 namespace Evtalix.EasyProjects.Ui.ViewModels.TaskView
 {

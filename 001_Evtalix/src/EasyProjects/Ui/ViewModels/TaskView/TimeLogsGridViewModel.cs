@@ -2,7 +2,6 @@ using Evtalix.Framework;
 using Evtalix.Framework.Ui;
 using Evtalix.Framework.Ui.ViewModels.Framework;
 using Evtalix.Model;
-using Evtalix.Ui;
 using Caliburn.Micro;
 using System;
 using System.Collections;
@@ -13,6 +12,7 @@ using Evtalix.Framework.Extensions;
 using Evtalix.EasyProjects.Ui.ViewModels.Dialogs;
 using Evtalix.Resrces;
 using Evtalix.Services;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.EasyProjects.Ui.ViewModels.TaskView
 {
@@ -37,9 +37,9 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.TaskView
 				_activityDetails = value;
 				// CanCreateTimeEntries and IsEnabled are computed from ActivityDetails and have no
 				// setters, so bindings only re-read them when these notifications are raised here.
-				OnPropertyChanged(p => p.CanCreateTimeEntries);
-				OnPropertyChanged(p => p.IsEnabled);
-				OnPropertyChanged(p => p.ActivityDetails);
+				OnPropertyChanged(() => CanCreateTimeEntries);
+				OnPropertyChanged(() => IsEnabled);
+				OnPropertyChanged(() => ActivityDetails);
 			}
 		}
         private ActivityDetails _activityDetails;
@@ -57,8 +57,8 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.TaskView
 
 				_metadata = value;
 				// IsEnabled also reads Metadata, so it is re-raised whenever Metadata changes.
-				OnPropertyChanged(p => p.IsEnabled);
-				OnPropertyChanged(p => p.Metadata);
+				OnPropertyChanged(() => IsEnabled);
+				OnPropertyChanged(() => Metadata);
 			}
 		}
         private ConnectionMetadata _metadata;
@@ -74,7 +74,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.TaskView
 				if (_timeEntryActivityIsSupported == value) 
 					return;
 				_timeEntryActivityIsSupported = value;
-				OnPropertyChanged(p => p.TimeEntryActivityIsSupported);
+				OnPropertyChanged(() => TimeEntryActivityIsSupported);
 			}
 		}
         private bool _timeEntryActivityIsSupported;
@@ -90,7 +90,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.TaskView
 				if (_isBillableSupported == value) 
 					return;
 				_isBillableSupported = value;
-				OnPropertyChanged(p => p.IsBillableSupported);
+				OnPropertyChanged(() => IsBillableSupported);
 			}
 		}
         private bool _isBillableSupported;
@@ -109,7 +109,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.TaskView
                 if (_isBillable == value)
                     return;
                 _isBillable = value;
-                OnPropertyChanged(p => p.IsBillable);
+                OnPropertyChanged(() => IsBillable);
             }
         }
         private bool _isBillable;
@@ -125,7 +125,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.TaskView
 				if (string.Equals(_timeActivityName, value, StringComparison.Ordinal))
 					return;
 				_timeActivityName = value;
-				OnPropertyChanged(p => p.TimeActivityName);
+				OnPropertyChanged(() => TimeActivityName);
 			}
 		}
         private string _timeActivityName;
@@ -141,7 +141,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.TaskView
 				if (string.Equals(_timeActivityId, value,StringComparison.Ordinal))
 					return;
 				_timeActivityId = value;
-				OnPropertyChanged(p => p.TimeActivityId);
+				OnPropertyChanged(() => TimeActivityId);
 			}
 		}
         private string _timeActivityId;
@@ -163,8 +163,8 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.TaskView
                 }
                 _taskId = value;
                 // IsEnabled depends on TaskId as well, so changing TaskId must raise it too.
-                OnPropertyChanged(p => p.IsEnabled);
-                OnPropertyChanged(p => p.TaskId);
+                OnPropertyChanged(() => IsEnabled);
+                OnPropertyChanged(() => TaskId);
             }
         }
         private int? _taskId;
@@ -185,7 +185,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.TaskView
                     return;
                 }
                 _projectId = value;
-                OnPropertyChanged(p => p.ProjectId);
+                OnPropertyChanged(() => ProjectId);
             }
         }
         private int? _projectId;
@@ -218,7 +218,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.TaskView
                     return;
                 }
                 _showOnlyMyTimeLogs = value;
-                OnPropertyChanged(p => p.ShowOnlyMyTimeLogs);
+                OnPropertyChanged(() => ShowOnlyMyTimeLogs);
             }
         }
         private bool _showOnlyMyTimeLogs;
@@ -261,7 +261,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.TaskView
                 if (object.Equals(SelectedTimeLogs, value))
                     return;
                 _selectedTimeLogs = value;
-                OnPropertyChanged(p => p.SelectedTimeLogs);
+                OnPropertyChanged(() => SelectedTimeLogs);
             }
         }
         private BindableCollection<TimeEntry> _selectedTimeLogs;
@@ -339,7 +339,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.TaskView
 		#endregion
 
 		#region Protected 
-		protected async void AddTimeLogsFromDialog()
+		public async void AddTimeLogsFromDialog()
         {
 			try
 			{
@@ -449,7 +449,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.TaskView
 				if (object.Equals(_notificationsViewModel, value))
 					return;
 				_notificationsViewModel = value;
-				OnPropertyChanged(p => p.NotificationsViewModel);
+				OnPropertyChanged(() => NotificationsViewModel);
 			}
 		}
         private NotificationsViewModel _notificationsViewModel;

@@ -14,6 +14,7 @@ using Evtalix.Resrces;
 using Evtalix.Services;
 using Caliburn.Micro;
 using NLog;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.EasyProjects.Ui.ViewModels.TaskView
 {

@@ -16,6 +16,7 @@ using Evtalix.Model;
 using Caliburn.Micro;
 using NLog;
 using TaskStatus = Evtalix.Model.TaskStatus;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.Services.Ui.ViewModels.Crm
 {
@@ -23,7 +24,7 @@ namespace Evtalix.Services.Ui.ViewModels.Crm
     /// Screen that loads one CRM case by id, hosts its detail tabs and a rich-text description as
     /// conducted children, and routes attach actions to the attachments tab.
     /// </summary>
-    public class ConvertToCrmCaseViewModel : UiViewModelBase
+    public class ConvertToCrmCaseViewModel : UiViewModelBase, INotifyPanel
     {
         private static readonly Logger _logger = LogManager.GetCurrentClassLogger();
         private BindableCollection<ICrmCaseDetailsTabViewModel> tabs;

@@ -3,9 +3,9 @@ using System.Linq.Expressions;
 using System.Resources;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Evtalix.ZalteRex.Ui.Settings;
-using Evtalix.ZalteRex.Ui.ViewModels;
-using Evtalix.ZalteRex.Ui.ViewModels.TaskView;
+using Evtalix.EasyProjects.Ui.Settings;
+using Evtalix.EasyProjects.Ui.ViewModels;
+using Evtalix.EasyProjects.Ui.ViewModels.TaskView;
 using Evtalix.Framework;
 using Evtalix.Framework.Ui;
 using Evtalix.Framework.Ui.ViewModels.Framework;
@@ -13,6 +13,8 @@ using Evtalix.Model;
 using Evtalix.Resrces;
 using Evtalix.Services.Ui.ViewModels;
 using Caliburn.Micro;
+using Task = System.Threading.Tasks.Task;
+using Message = Evtalix.Model.Message;
 
 namespace Evtalix.Services.Ui.ViewModels.TaskView
 {

@@ -4,15 +4,16 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using Caliburn.Micro;
-using Evtalix.ZalteRex.Ui.ViewModels.Dialogs;
-using Evtalix.ZalteRex.Ui.ViewModels.Rows;
+using Evtalix.EasyProjects.Ui.ViewModels.Dialogs;
+using Evtalix.EasyProjects.Ui.ViewModels.Rows;
 using Evtalix.Framework.Ui;
 using Evtalix.Model;
 using Evtalix.Services;
 using Evtalix.Resrces;
 using Evtalix.Framework.Ui.ViewModels.Framework;
+using Task = System.Threading.Tasks.Task;
 
-namespace Evtalix.ZalteRex.Ui.ViewModels.TaskView
+namespace Evtalix.EasyProjects.Ui.ViewModels.TaskView
 {
 	public class MembersGridViewModel: UiGridViewModel<TaskAssigneeRow>, INotifyPanel, IProjectDepended, ITaskDetailsTabViewModel, ITabViewModel
 	{
