@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
+using Caliburn.Micro;
 using NLog;
 
 namespace Evtalix.Framework
@@ -351,14 +352,18 @@ namespace Evtalix.Framework
                     });
         }
 
+        // The UI thread is reached through Caliburn's platform provider, which the bootstrapper binds
+        // to the application's dispatcher; before that, and where no WPF application runs, the
+        // default provider runs the work on the calling thread. Work asked for from the UI thread
+        // runs at once, so a caller there sees its result when the call returns.
         public static void DoInApplicationDispatcher(this ILogger logger, Action action, [CallerMemberName] string caller = null)
         {
-            Application.Current.Dispatcher.Do(action, logger, caller);
+            PlatformProvider.Current.OnUIThread(() => logger.DoAndHandleAsCriticalException(action, nameof(Do)));
         }
 
         public static void DoInBackgroundApplicationDispatcher(this ILogger logger, Action action, [CallerMemberName] string caller = null)
         {
-            Application.Current.Dispatcher.DoInBackground(action, logger, caller);
+            PlatformProvider.Current.OnUIThread(() => logger.DoAndHandleAsCriticalException(action, nameof(DoInBackground)));
         }
 
         public static bool CheckUiThreadAccess(this ILogger logger)
@@ -368,12 +373,15 @@ namespace Evtalix.Framework
 
         public static Task DoInApplicationDispatcherAsync(this ILogger logger, Action action, [CallerMemberName] string caller = null)
         {
-            return Application.Current.Dispatcher.DoAsync(action, logger, caller);
+            PlatformProvider.Current.OnUIThread(() => logger.DoAndHandleAsCriticalException(action, nameof(DoAsync)));
+            return Task.FromResult(true);
         }
 
         public static Task DoInApplicationDispatcherAsync(this ILogger logger, Func<Task> action, [CallerMemberName] string caller = null)
         {
-            return Application.Current.Dispatcher.DoAsync(action, logger, caller);
+            Task task = null;
+            PlatformProvider.Current.OnUIThread(() => task = logger.DoAndHandleAsCriticalExceptionAsync(action, nameof(DoAsync)));
+            return task;
         }
 
         public static void TraceMemoryUsage(this ILogger logger, bool collect = false, [CallerMemberName] string caller = null)

@@ -9,6 +9,19 @@ namespace Evtalix.Framework
     public static class HtmlRemoval
     {
         /// <summary>
+        /// The text of an HTML fragment, as a plain-text item body shows it: breaks, paragraphs,
+        /// divisions and list items end a line, other tags are dropped and entities decoded. Null
+        /// stays null.
+        /// </summary>
+        public static string RemoveHtml(this string html)
+        {
+            if (html == null) return null;
+            var text = Regex.Replace(html, @"<br\s*/?>|</p>|</div>|</li>", Environment.NewLine, RegexOptions.IgnoreCase);
+            text = Regex.Replace(text, "<[^>]*>", string.Empty);
+            return WebUtility.HtmlDecode(text).Trim();
+        }
+
+        /// <summary>
         /// Keeps only tags in ValidHtmlTags with their listed attributes, turns block tags into
         /// line breaks, and drops every other tag while keeping its inner text.
         /// </summary>

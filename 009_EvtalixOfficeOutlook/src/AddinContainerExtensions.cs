@@ -13,6 +13,7 @@ using Evtalix.Office.Outlook.Sync;
 using Evtalix.Office.Outlook.Ui;
 using Evtalix.Office.Outlook.ViewModels;
 using Evtalix.Office.Outlook.Views;
+using Evtalix.Office.Outlook.OutlookIntegration;
 
 namespace Evtalix.Office.Outlook
 {
@@ -50,18 +51,22 @@ namespace Evtalix.Office.Outlook
             // whichever store the connection of the current scope holds.
             builder.Register(c => c.Resolve<OutlookConnection>().Store.RootFolder);
 
+#if OUTLOOK_PANES // part 2: the explorer attacher, the linked-task pane and its view come into the build with the ribbon
             // Created once when the container is built, so it is running before anything asks for
             // it.
             builder.RegisterType<ExplorerAttacher>().As<ExplorerAttacher>().SingleInstance().AutoActivate();
             builder.RegisterType<CustomPanesManager>().As<IExplorerAttached>().SingleInstance();
+#endif
             builder.RegisterType<EvtalixTypedSettingsProvider<PanesSettings>>()
                 .As<ISettingsProvider<PanesSettings>>();
 
             builder.RegisterType<EvtalixTypedSettingsProvider<CalendarSyncSettings>>()
                 .As<ISettingsProvider<CalendarSyncSettings>>();
 
+#if OUTLOOK_PANES
             // Common
             builder.WithViewAndModel<LinkedTaskPaneViewModel, LinkedTaskPaneView>();
+#endif
 
             // Each settings tab uses the same view, with the view model typed by the settings
             // class it edits.
@@ -79,6 +84,7 @@ namespace Evtalix.Office.Outlook
         /// </summary>
         public static ContainerBuilder UseConnectorUiEvents(this ContainerBuilder builder)
         {
+#if OUTLOOK_PANES // part 2: the request handlers and the solution module come into the build with the ribbon
             // Add Events (2-nd)
             builder.RegisterType<CopyAndDisplayRequestHandler>()
                 .AsSelf()
@@ -101,6 +107,7 @@ namespace Evtalix.Office.Outlook
                 .AutoActivate()
                 .SingleInstance();
 
+#endif
 
             builder.RegisterType<EvtalixTypedSettingsProvider<OutlookUiSettings>>()
                 .As<ISettingsProvider<OutlookUiSettings>>();
@@ -110,7 +117,9 @@ namespace Evtalix.Office.Outlook
 
         public static ContainerBuilder UseUiNotifications(this ContainerBuilder builder)
         {
+#if OUTLOOK_PANES // part 2: NotifyService, with the notifications generator
             builder.RegisterType<NotifyService>().SingleInstance();
+#endif
             return builder;
         }
 

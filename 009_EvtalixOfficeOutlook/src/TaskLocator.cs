@@ -12,6 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.Office.Outlook
 {
@@ -30,30 +31,30 @@ namespace Evtalix.Office.Outlook
 			fillCalendatProjectsCache();
 		}
 
-		public async Task<IEnumerable<FolderWrapper>> GetTaskLocations(Activity activity)
+		public async Task<IEnumerable<Folders.FolderWrapper>> GetTaskLocations(Activity activity)
 		{
 			RootFolder rootFolder = _outlookConnection.Store.RootFolder;
 
 			IConnection con = await _connection();
 			// Project folders include the project itself; task folders include only its parents,
 			// so a task lands in its parent task's folder.
-			FolderWrapper taskFolder = await CreateHierarchyFolder<ProjectNames>(rootFolder.Projects, activity.ProjectId.ToId(), (id) => con.Cache.ProjectsNames.GetById(id.Value.ToStringId()), (folder, name) => new TaskInProjectsFolder(folder, name), createFolderForSelf: true);
+			Folders.FolderWrapper taskFolder = await CreateHierarchyFolder<ProjectNames>(rootFolder.Projects, activity.ProjectId.ToId(), (id) => con.Cache.ProjectsNames.GetById(id.Value.ToStringId()), (folder, name) => new TaskInProjectsFolder(folder, name), createFolderForSelf: true);
 			taskFolder = await CreateHierarchyFolder<TaskNames>(taskFolder, activity.Id.ToId(), (id) => con.Cache.ActivityNames.GetById(id.Value.ToStringId()), (folder, name) => new ParentTaskFolder(folder, name), createFolderForSelf: false);
 
-			if (activity.HomePageTab == HomePageTab.Tasks)
+			if (activity.HomePageTab == HomePageTab.NotQueried)
 			{
 				_logger.Error("Task tab not queried. id: {0}", activity.Id);
-				activity.HomePageTab = HomePageTab.Unknown;
+				activity.HomePageTab = HomePageTab.Absent;
 			}
 
-			var result = new List<FolderWrapper> {
+			var result = new List<Folders.FolderWrapper> {
 				rootFolder.Projects,
 				taskFolder
 			};
 
 			// MyWork is skipped only for EP projects that are synced to the calendar.
 			if (!ProductInfo.Current.IsEp || _calendarProjectsIds == null || !_calendarProjectsIds.Contains(activity.ProjectId.ToId()))
-				if (activity.HomePageTab == HomePageTab.Queries)
+				if (activity.HomePageTab == HomePageTab.MyWork)
 				{
 					result.Add(rootFolder.MyWork);
 				}
@@ -69,7 +70,7 @@ namespace Evtalix.Office.Outlook
 		/// <summary>
 		/// Returns null for the Projects folder itself and for folders outside it.
 		/// </summary>
-		public async Task<ProjectNames> GetProject(FolderWrapper folder)
+		public async Task<ProjectNames> GetProject(Folders.FolderWrapper folder)
 		{
 			string projectsFolderPath = _outlookConnection.Store.RootFolder.Projects.FolderPath;
 
@@ -93,7 +94,7 @@ namespace Evtalix.Office.Outlook
 
 				// Ancestor names are passed nearest-first to tell apart projects with the same
 				// name.
-				return await (await _connection()).Cache.ProjectsNames.GetByName(folder.Name, false, true, str.Reverse().ToArray());
+				return await (await _connection()).Cache.ProjectsNames.GetByName(folder.Name, false, true, Enumerable.Reverse(str).ToArray());
 			}
 			return null;
 		}
@@ -101,7 +102,7 @@ namespace Evtalix.Office.Outlook
 		public async Task CreateEmptyProjectFolder(int projectId, string projectName)
 		{
 			IConnection con = await _connection();
-			FolderWrapper taskFolder = await CreateHierarchyFolder<ProjectNames>(_outlookConnection.Store.RootFolder.Projects, projectId, (id) => con.Cache.ProjectsNames.GetById(id.Value.ToStringId()), (folder, name) => new TaskInProjectsFolder(folder, name),
+			Folders.FolderWrapper taskFolder = await CreateHierarchyFolder<ProjectNames>(_outlookConnection.Store.RootFolder.Projects, projectId, (id) => con.Cache.ProjectsNames.GetById(id.Value.ToStringId()), (folder, name) => new TaskInProjectsFolder(folder, name),
 					createFolderForSelf: true);
 		}
 
@@ -109,7 +110,7 @@ namespace Evtalix.Office.Outlook
 		/// Walks up the ParentId chain, then creates folders from the top ancestor down; returns
 		/// rootFolder when the list is empty.
 		/// </summary>
-		protected static async Task<FolderWrapper> CreateHierarchyFolder<T>(FolderWrapper rootFolder, int id, Func<int?, Task<T>> getByIdFunc, Func<FolderWrapper, string, TaskInProjectsFolder> greateFolderFunc, bool createFolderForSelf)
+		protected static async Task<Folders.FolderWrapper> CreateHierarchyFolder<T>(Folders.FolderWrapper rootFolder, int id, Func<int?, Task<T>> getByIdFunc, Func<Folders.FolderWrapper, string, TaskInProjectsFolder> greateFolderFunc, bool createFolderForSelf)
 			where T : IHasParent
 		{
 			T item = await getByIdFunc(id);
@@ -136,7 +137,7 @@ namespace Evtalix.Office.Outlook
 				}
 			}
 			revParentsList.Reverse();
-			FolderWrapper f = rootFolder;
+			Folders.FolderWrapper f = rootFolder;
 			foreach (T parent in revParentsList)
 			{
 				// Empty names become "[None]" since a folder needs a name.

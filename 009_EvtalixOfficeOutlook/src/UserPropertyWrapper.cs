@@ -30,12 +30,13 @@ namespace Evtalix.Office.Outlook
             _addToFolder = addToFolder;
         }
 
-        public UserPropertyWrapper(ReactiveItemAdapter adapter, UserProperties userProperties, string name, Action raiseAction, OlUserPropertyType type, bool addToFolder)
+        public UserPropertyWrapper(ReactiveItemAdapter adapter, UserProperties userProperties, string name, Action raiseAction, OlUserPropertyType type, bool isVisible = true)
         {
             _userProperties = userProperties;
             _name = name.EncodePropertyName();
             _type = type;
-            _addToFolder = addToFolder;
+            // A visible field is added to the folder's fields, where views can show it as a column.
+            _addToFolder = isVisible;
             // Change notification is wired only when the adapter is already notifying when the
             // wrapper is built.
             if (adapter.IsNotifying)
@@ -148,7 +149,7 @@ namespace Evtalix.Office.Outlook
             if (_property != null)
             {
                 // Releases the cached COM field; the next access looks it up again.
-                Marshal.ReleaseComObject(_property);
+                if (Marshal.IsComObject(_property)) Marshal.ReleaseComObject(_property);
                 _property = null;
             }
         }

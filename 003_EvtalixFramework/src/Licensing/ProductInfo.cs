@@ -184,6 +184,8 @@ namespace Evtalix.Framework.Licensing
     public virtual string PropertyTaskVersion => null;
     public virtual string PropertyTaskBilled => null;
     public virtual string PropertyTaskAssignee => null;
+    public virtual string PropertyMilestone => null;
+    public virtual string PropertyTaskKey => null;
 
     /// <summary>
     /// Each Is* check compares only Product, which stays at the enum default until a derived

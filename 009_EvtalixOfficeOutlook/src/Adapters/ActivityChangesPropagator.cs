@@ -4,10 +4,11 @@ using Evtalix.Services;
 using System;
 using System.ComponentModel;
 using System.Reflection;
-using Evtalix.Office.Outlook.Ui.Suppressor;
+using static Evtalix.Office.Outlook.Suppressor;
 using Autofac;
 using Caliburn.Micro;
 using NLog;
+using Evtalix.Framework;
 
 namespace Evtalix.Office.Outlook.Adapters
 {
@@ -49,8 +50,8 @@ namespace Evtalix.Office.Outlook.Adapters
 			else if ( e.PropertyName == nameof(TaskAdapter.Name) )
 				_activity.Name = adapter.Name;
 			// Update deep changes on the cache item.
-			else if ( ( e.PropertyName == nameof(TaskAdapter.Complete) )
-				  ||  ( e.PropertyName == nameof(TaskAdapter.Importance) ) )
+			else if ( ( e.PropertyName == "Complete" )
+				  ||  ( e.PropertyName == "Importance" ) )
 				IoC.Get<Ui.TaskItemInlineChangesObserver>()
 				   .ProcessPropertyChange(adapter, e.PropertyName);
 		}

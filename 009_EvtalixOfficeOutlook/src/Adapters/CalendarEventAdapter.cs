@@ -101,7 +101,7 @@ namespace Evtalix.Office.Outlook.Adapters
 		public override void Dispose()
 		{
 			_eventIdProperty.Dispose();
-			Marshal.ReleaseComObject( _userProperties );
+			if (Marshal.IsComObject(_userProperties)) Marshal.ReleaseComObject( _userProperties );
 			_userProperties = null;
 			base.Dispose();
 		}

@@ -104,7 +104,7 @@ namespace Evtalix.Office.Outlook.Adapters
 		public override void Dispose()
 		{
 			_userIdProperty.Dispose();
-			Marshal.ReleaseComObject( _userProperties );
+			if (Marshal.IsComObject(_userProperties)) Marshal.ReleaseComObject( _userProperties );
 			_userProperties = null;
 			base.Dispose();
 		}

@@ -1,7 +1,7 @@
 using Evtalix.Model.Adapters;
-using Evtalix.Office.Outlook.Common;
 using Evtalix.Office.Outlook.Extensions;
-using Evtalix.Office.Outlook.Ui.Suppressor;
+using Evtalix.Office.Outlook.OutlookIntegration;
+using static Evtalix.Office.Outlook.Suppressor;
 using NLog;
 using System;
 using System.Runtime.InteropServices;
@@ -27,7 +27,7 @@ namespace Evtalix.Office.Outlook.Adapters
 		public abstract int Id { get; set; }
 		public abstract string Name { get; set; }
 
-		public virtual bool UnRead => Item.UnRead;
+		public virtual bool UnRead { get => ((dynamic)Item).UnRead; set => ((dynamic)Item).UnRead = value; }
 
 		/// <summary>
 		/// This flag has no effect on the Outlook item. It only raises a change notification for
@@ -57,11 +57,11 @@ namespace Evtalix.Office.Outlook.Adapters
 		/// </summary>
 		public virtual bool IsNewItem => string.IsNullOrEmpty(EntryID);
 
-		private MSOutlook.UserProperties UserProperties => Item.UserProperties;
+		private MSOutlook.UserProperties UserProperties => ((dynamic)Item).UserProperties;
 
 		public void Display()
 		{
-			Item.Display();
+			((dynamic)Item).Display();
 		}
 
 		/// <summary>

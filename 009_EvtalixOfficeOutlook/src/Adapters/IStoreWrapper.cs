@@ -2,6 +2,8 @@ using Evtalix.Office.Outlook.Folders;
 
 namespace Evtalix.Office.Outlook.Adapters
 {
+	using FolderWrapper = Evtalix.Office.Outlook.Folders.FolderWrapper;
+
 	/// <summary>
 	/// Wraps one mail store and its folders.
 	/// </summary>

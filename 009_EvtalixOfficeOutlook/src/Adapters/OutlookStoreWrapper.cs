@@ -6,6 +6,8 @@ using NLog;
 
 namespace Evtalix.Office.Outlook.Adapters
 {
+    using FolderWrapper = Evtalix.Office.Outlook.Folders.FolderWrapper;
+
     /// <summary>
     /// Adapts an Outlook store to IStoreWrapper and picks the folder the add-in treats as its root.
     /// </summary>

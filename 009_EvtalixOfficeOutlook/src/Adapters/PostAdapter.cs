@@ -158,7 +158,7 @@ namespace Evtalix.Office.Outlook.Adapters
 			_creatorNameProperty.Dispose();
 			_postDateProperty.Dispose();
 
-			Marshal.ReleaseComObject(_userProperties);
+			if (Marshal.IsComObject(_userProperties)) Marshal.ReleaseComObject(_userProperties);
 			_userProperties = null;
 
 			base.Dispose();

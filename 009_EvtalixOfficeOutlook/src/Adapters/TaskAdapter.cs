@@ -9,11 +9,8 @@ using System.Runtime.CompilerServices;
 using Evtalix.Framework;
 using Evtalix.Framework.Licensing;
 using Evtalix.Model.Adapters;
-using Evtalix.Office.Common.Constants;
-using Evtalix.Office.Common.Outlook.Wrapper;
 using Evtalix.Office.Outlook.Extensions;
-using Evtalix.Office.Outlook.Ui.Suppressor;
-using Evtalix.Office.Outlook.Ui.Wrappers;
+using static Evtalix.Office.Outlook.Suppressor;
 using Evtalix.Office.Outlook.Properties;
 using Evtalix.Services;
 using Microsoft.Office.Interop.Outlook;
@@ -300,7 +297,7 @@ namespace Evtalix.Office.Outlook.Adapters
                 // indexed assignee property.
                 var assignee = string.Join(", ", value ?? new string[0]);
                 TaskItem.ContactNames = assignee;
-                SetUserField(ProductInfo.Current.PropertyTaskAssignee, assignee, indexed: true);
+                SetUserField(ProductInfo.Current.PropertyTaskAssignee, assignee, addToFolder: true);
             }
         }
 
@@ -804,7 +801,7 @@ namespace Evtalix.Office.Outlook.Adapters
                     // read; only the string is cached.
                     var folder = (MAPIFolder)TaskItem.Parent;
                     _folderPath = folder.FolderPath;
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(folder);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(folder)) System.Runtime.InteropServices.Marshal.ReleaseComObject(folder);
                 }
 
                 return _folderPath;
@@ -878,7 +875,7 @@ namespace Evtalix.Office.Outlook.Adapters
             _lastModificationDatePropertySeconds.Dispose();
 
             PropertyChanged -= BindProperties;
-            System.Runtime.InteropServices.Marshal.ReleaseComObject(_userProperties);
+            if (System.Runtime.InteropServices.Marshal.IsComObject(_userProperties)) System.Runtime.InteropServices.Marshal.ReleaseComObject(_userProperties);
             // Cleared so no later code can use the released COM object.
             _userProperties = null;
             base.Dispose();

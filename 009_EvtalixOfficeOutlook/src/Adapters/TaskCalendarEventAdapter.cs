@@ -9,7 +9,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq.Expressions;
 using System.Runtime.InteropServices;
-using Evtalix.Office.Outlook.Ui.Suppressor;
+using static Evtalix.Office.Outlook.Suppressor;
 using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.Office.Outlook.Adapters
@@ -159,7 +159,7 @@ namespace Evtalix.Office.Outlook.Adapters
 		public override void Dispose()
 		{
 			_taskIdProperty.Dispose();
-			Marshal.ReleaseComObject( _userProperties );
+			if (Marshal.IsComObject(_userProperties)) Marshal.ReleaseComObject( _userProperties );
 			_userProperties = null;
 			_recipients = null;
 			base.Dispose();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Evtalix.Framework.Licensing;
-using Evtalix.Office.Outlook.Config;
 using NLog;
 
 namespace Evtalix.Office.Outlook.Folders
@@ -14,6 +13,7 @@ namespace Evtalix.Office.Outlook.Folders
     public class ChildsAwareFolder : TasksFolderBase
     {
         private static readonly Logger Logger = LogManager.GetLogger(nameof(ChildsAwareFolder));
+        private List<IFolder> _traverseFolderCache;
         protected ChildsAwareFolder (FolderWrapper root, string folderName) : base(root, folderName)
         {
         }

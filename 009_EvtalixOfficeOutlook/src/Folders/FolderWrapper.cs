@@ -5,15 +5,14 @@ using System.Runtime.InteropServices;
 using Evtalix.Framework;
 using Evtalix.Office.Outlook.Extensions;
 using Evtalix.Office.Outlook.Extensions.ComCleanup;
-using Evtalix.Office.Outlook.Ui.Suppressor;
+using static Evtalix.Office.Outlook.Suppressor;
 using NLog;
 using stdole;
 using Microsoft.Office.Interop.Outlook;
-using Evtalix.Office.Outlook.Config;
 
 namespace Evtalix.Office.Outlook.Folders
 {
-    public class FolderWrapper : IEquatable<FolderWrapper>
+    public class FolderWrapper : IFolder, IMAPIFolder, IEquatable<FolderWrapper>
     {
         protected static readonly Logger _logger = LogManager.GetLogger(nameof(FolderWrapper));
         /// <summary>
@@ -152,6 +151,20 @@ namespace Evtalix.Office.Outlook.Folders
                 return;
             }
             cancel = true;
+        }
+
+        /// <summary>
+        /// Keeps the user from moving this folder: its moves are cancelled from now on
+        /// (CancelFolderMove). Subfolders that may move override it.
+        /// </summary>
+        public virtual void Unmovable()
+        {
+            if (_events != null)
+            {
+                return;
+            }
+            _events = OlApplicationWrapper.Instance.GetFolderEvents(this);
+            _events.BeforeFolderMove += CancelFolderMove;
         }
 
         public virtual void Cleanup()

@@ -5,7 +5,7 @@ using Evtalix.Framework;
 using Evtalix.Framework.Licensing;
 using Evtalix.Office.Common;
 using Evtalix.Office.Outlook.Properties;
-using Evtalix.Office.Outlook.Ui.Suppressor;
+using static Evtalix.Office.Outlook.Suppressor;
 using Microsoft.Office.Interop.Outlook;
 using NLog;
 

@@ -42,7 +42,7 @@ namespace Evtalix.Office.Outlook.Folders {
 
       // The icon is set later on the background dispatcher. A failure is only logged and does not
       // stop folder creation.
-      DoInBackgroundApplicationDispatcher(Logger, () => {
+      ExecuteExtensions.DoInBackgroundApplicationDispatcher(Logger, () => {
         try {
           var bitmap = GetFolderIconBitmap();
           if (bitmap != null) {
@@ -163,7 +163,7 @@ namespace Evtalix.Office.Outlook.Folders {
       // work/watched.
       bool isIndividualProjectFolder = !isAllProjectsFlder && !isMyWorkProjectFolder;
 
-      DoWithTiming(Logger, () => {
+      ExecuteExtensions.DoWithTiming(Logger, () => {
         SetupView(ProductInfo.Current.ViewNameDetailed, folder,
                   (viewFields, tableView) => {
                     SetupDetailedView(folder, viewFields, isMyWorkProjectFolder, tableView, productInfo, isIndividualProjectFolder, isAllProjectsFlder);
@@ -329,7 +329,7 @@ namespace Evtalix.Office.Outlook.Folders {
 
     private void DeleteView(MAPIFolder folder, string viewName) {
       // A view that is missing is skipped. Delete failures are treated as non-critical.
-      DoAndHandleAsNonCriticalException(Logger, () => folder.Views[viewName]?.Delete(), "DeleteView", false);
+      ExecuteExtensions.DoAndHandleAsNonCriticalException(Logger, () => folder.Views[viewName]?.Delete(), "DeleteView", false);
     }
 
     /// <summary>

@@ -8,9 +8,6 @@ using Evtalix.Framework;
 using Evtalix.Framework.Licensing;
 using Evtalix.Framework.Settings;
 using Evtalix.Office.Outlook.Adapters;
-using Evtalix.Office.Outlook.ApplicationItems;
-using Evtalix.Office.Outlook.ApplicationItems.Subscriptions;
-using Evtalix.Office.Outlook.Logging;
 using Evtalix.Office.Outlook.Extensions;
 using Evtalix.Office.Outlook.Extensions.ComCleanup;
 using Evtalix.Office.Outlook.Folders;
@@ -24,8 +21,11 @@ using Exception = System.Exception;
 
 namespace Evtalix.Office.Outlook.OutlookIntegration
 {
+    using FolderWrapper = Evtalix.Office.Outlook.Folders.FolderWrapper;
+
     public partial class OutlookStore
     {
+        private readonly OlApplicationWrapper _olApp;
         private readonly ISettingsProvider _settingsManager;
         private readonly IProductInfo _productInfo;
         private readonly Lazy<TaskLocator> _taskLocator;
@@ -173,7 +173,7 @@ namespace Evtalix.Office.Outlook.OutlookIntegration
             return "error";
         }
 
-        private static void SetStoreVersion(Folders.IFolder rootFolder)
+        private static void SetStoreVersion(IFolder rootFolder)
         {
             try
             {

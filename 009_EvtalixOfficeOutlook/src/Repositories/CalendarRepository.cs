@@ -6,6 +6,7 @@ using Evtalix.Office.Outlook.Folders;
 using Evtalix.Services;
 using NLog;
 using Framework = Evtalix.Framework;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.Office.Outlook.Repositories
 {

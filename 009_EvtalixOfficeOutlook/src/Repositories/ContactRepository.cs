@@ -7,6 +7,7 @@ using Evtalix.Office.Outlook.Adapters;
 using Evtalix.Office.Outlook.Folders;
 using Evtalix.Services;
 using NLog;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.Office.Outlook.Repositories
 {

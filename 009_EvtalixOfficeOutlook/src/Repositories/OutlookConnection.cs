@@ -10,10 +10,12 @@ using Evtalix.Office.Common.Services;
 using Evtalix.Office.Outlook.Adapters;
 using Evtalix.Office.Outlook.Events;
 using Evtalix.Office.Outlook.Folders;
+using Evtalix.Office.Outlook.OutlookIntegration;
 using Evtalix.Services.Events;
 using Autofac;
 using Caliburn.Micro;
 using NLog;
+using Task = System.Threading.Tasks.Task;
 using EventArgs = Evtalix.Office.Common.EventArgs<Evtalix.Office.Outlook.FolderWrapper>;
 
 namespace Evtalix.Office.Outlook.Repositories
@@ -140,6 +142,8 @@ namespace Evtalix.Office.Outlook.Repositories
         public virtual TaskWatchedRepository WatchedTasks => _taskWatchedRepository.Value;
 
         public OutlookService Service { get; }
+
+        public OlApplicationWrapper Application { get; }
 
         /// <summary>
         /// Order matters: the old store is deleted and a new one made before listeners are told, so

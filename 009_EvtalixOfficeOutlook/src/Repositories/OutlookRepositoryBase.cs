@@ -4,7 +4,7 @@ using Evtalix.Model.Adapters;
 using Evtalix.Model.Base;
 using Evtalix.Office.Common.Wrappers;
 using Evtalix.Office.Outlook.Events;
-using Evtalix.Office.Outlook.Ui.Suppressor;
+using static Evtalix.Office.Outlook.Suppressor;
 using Evtalix.Services;
 using Caliburn.Micro;
 using Caliburn.Micro.Extras;
@@ -15,6 +15,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.Office.Outlook.Repositories
 {
@@ -33,6 +34,11 @@ namespace Evtalix.Office.Outlook.Repositories
         }
 
         protected abstract string GetFieldIdName();
+
+        /// <summary>
+        /// The folders whose items this repository keeps: lookups, listing and deletes search them.
+        /// </summary>
+        protected abstract IEnumerable<IFolder> EnumerateFolders();
 
         public abstract string MessageClass { get; }
 
@@ -181,7 +187,7 @@ namespace Evtalix.Office.Outlook.Repositories
             try
             {
                 var filter = GetFilterByIDString(id);
-                result = OlApplicationWrapper.Instance.GetInFolder(folder, filter).Select(x => CreateAdapter(x)).ToList();
+                result = OlApplicationWrapper.Instance.GetInFolder(folder, filter).Select(x => CreateAdapter((object)x)).ToList();
             }
             catch (COMException ex)
             {

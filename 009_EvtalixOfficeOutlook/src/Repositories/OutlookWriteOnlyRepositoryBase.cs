@@ -2,7 +2,7 @@ using Evtalix.Framework;
 using Evtalix.Model;
 using Evtalix.Model.Adapters;
 using Evtalix.Model.Base;
-using Evtalix.Office.Outlook.Ui.Suppressor;
+using static Evtalix.Office.Outlook.Suppressor;
 using Evtalix.Services;
 using NLog;
 using System;
@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.Office.Outlook.Repositories
 {

@@ -6,6 +6,8 @@ using NLog;
 
 namespace Evtalix.Office.Outlook.Repositories
 {
+    using FolderWrapper = Evtalix.Office.Outlook.Folders.FolderWrapper;
+
     /// <summary>
     /// Folder for one saved query, placed under the given parent.
     /// </summary>

@@ -7,6 +7,8 @@ using Evtalix.Office.Outlook.Adapters;
 using Evtalix.Office.Outlook.Folders;
 using Evtalix.Services;
 using NLog;
+using Task = System.Threading.Tasks.Task;
+using Evtalix.Framework;
 
 namespace Evtalix.Office.Outlook.Repositories
 {

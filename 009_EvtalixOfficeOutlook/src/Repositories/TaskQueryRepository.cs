@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.Office.Outlook.Repositories
 {
@@ -28,7 +29,7 @@ namespace Evtalix.Office.Outlook.Repositories
             var taskItem = item as TaskItem;
             if(taskItem == null)
             {
-                Marshal.ReleaseComObject(item);
+                if (Marshal.IsComObject(item)) Marshal.ReleaseComObject(item);
                 return null;
             }
 

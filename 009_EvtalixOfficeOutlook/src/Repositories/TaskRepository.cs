@@ -13,10 +13,12 @@ using Evtalix.Office.Outlook.Ui;
 using Evtalix.Services;
 using NLog;
 using Microsoft.Office.Interop.Outlook;
-using FolderWrapper = Evtalix.Office.Outlook.Folders.FolderWrapper;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.Office.Outlook.Repositories
 {
+    using FolderWrapper = Evtalix.Office.Outlook.Folders.FolderWrapper;
+
     public class TaskRepository : OutlookRepositoryBase<Activity, ITaskAdapter>, ITaskRepository
     {
         private static readonly Logger _logger = LogManager.GetLogger("TaskRepository");
@@ -40,7 +42,7 @@ namespace Evtalix.Office.Outlook.Repositories
 
             if (taskItem == null)
             {
-                Marshal.ReleaseComObject(item);
+                if (Marshal.IsComObject(item)) Marshal.ReleaseComObject(item);
                 return null;
             }
 
@@ -117,6 +119,17 @@ namespace Evtalix.Office.Outlook.Repositories
                     adp.ForceUnReadFalse = true;
                 }
             }
+        }
+
+        /// <summary>
+        /// A new task item in each folder the task belongs in. CreateMissingItems above creates
+        /// them itself, and only in the folders that hold none yet.
+        /// </summary>
+        protected override async Task<List<object>> CreateItems(Activity entity)
+        {
+            return (await _taskLocator.GetTaskLocations(entity))
+                .Select(folder => (object)_outlookConnection.Store.CreateItem<TaskItem>(folder, _info.TaskMessageClass))
+                .ToList();
         }
 
         protected override IEnumerable<IFolder> EnumerateFolders()
@@ -206,7 +219,7 @@ namespace Evtalix.Office.Outlook.Repositories
                         }
 
                         string fieldName = name + suffix;
-                        if (customField.FieldTypeEnum == FieldType.Bool)
+                        if (customField.FieldTypeEnum == FieldType.Boolean)
                         {
                             bool boolValue;
                             // A value that is not "true" or "false" counts as true only when it is

@@ -6,6 +6,8 @@ using Microsoft.Office.Interop.Outlook;
 using NLog;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
+using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.Office.Outlook.Repositories
 {
@@ -31,11 +33,25 @@ namespace Evtalix.Office.Outlook.Repositories
             var taskItem = item as TaskItem;
             if(taskItem == null)
             {
-                Marshal.ReleaseComObject(item);
+                if (Marshal.IsComObject(item)) Marshal.ReleaseComObject(item);
                 return null;
             }
 
             return new TaskAdapter(taskItem);
+        }
+
+        /// <summary>
+        /// A watched task is kept once, in the watched folder.
+        /// </summary>
+        protected override Task<List<object>> CreateItems(Activity entity)
+        {
+            var item = _outlookConnection.Store.CreateItem<TaskItem>(_outlookConnection.Store.RootFolder.MyWatched, _info.TaskMessageClass);
+            return Task.FromResult(new List<object> { item });
+        }
+
+        protected override void Map(Activity entity, ITaskAdapter adapter)
+        {
+            TaskRepository.MapToActivity(entity, adapter);
         }
 
         protected override IEnumerable<IFolder> EnumerateFolders()

@@ -15,6 +15,8 @@ using Evtalix.Office.Outlook.ViewModels;
 using Evtalix.Services;
 using Evtalix.Services.Events;
 using NLog;
+using Task = System.Threading.Tasks.Task;
+using Activity = Evtalix.Model.Activity;
 
 namespace Evtalix.Office.Outlook.Sync
 {
@@ -35,6 +37,7 @@ namespace Evtalix.Office.Outlook.Sync
 
         private readonly Func<Task<IConnection>> _conFunc;
         private readonly IProductInfo _productInfo;
+        private readonly OlApplicationWrapper _olApplicationWrapper;
 
         public CalendarExportService(Func<Task<IConnection>> conFunc, OlApplicationWrapper olApplicationWrapper, IProductInfo productInfo)
         {
@@ -195,13 +198,13 @@ namespace Evtalix.Office.Outlook.Sync
                                     Notify(EntityEventType.OutlookCalendarAdd);
 
                                     if (act_details.IsMultiAssigneeSupported && is_user_responded)
-                                        await act_details.Assignees.Add(project_member);
+                                        await act_details.Assignees.Add(new[] { project_member });
 
                                     if (act_details.IsSingleAssigneeSupported && is_user_responded)
                                         act_details.Activity.SingleAssignee = i_am;
 
                                     if (act_details.IsWatchersSupported && is_user_responded)
-                                        await act_details.Watchers.Add(i_am);
+                                        await act_details.Watchers.Add(new[] { i_am });
 
                                     if (is_user_responded)
                                         await CheckTimeEntries(act_details, i_am, item, calendarSyncSettings);
@@ -245,7 +248,7 @@ namespace Evtalix.Office.Outlook.Sync
 
                                     if (is_user_responded && me_a == null)
                                     {
-                                        await act_details.Assignees.Add(project_member);
+                                        await act_details.Assignees.Add(new[] { project_member });
                                         assignee_count++;
                                         changed = true;
                                     }
@@ -277,7 +280,7 @@ namespace Evtalix.Office.Outlook.Sync
                                 }
 
                                 if (act_details.IsWatchersSupported && is_user_responded)
-                                    await act_details.Watchers.Add(i_am);
+                                    await act_details.Watchers.Add(new[] { i_am });
 
                                 // The count includes the add or removal made just above, so the
                                 // estimate is the duration multiplied by the resulting assignee
@@ -538,7 +541,7 @@ namespace Evtalix.Office.Outlook.Sync
             // CF StartTime
             var startTimeField = act.CustomFields?.FirstOrDefault(x => string.Equals(x.Name, _productInfo.StartTimeCustomFieldName, StringComparison.OrdinalIgnoreCase));
 
-            if (startTimeField != null && startTimeField.FieldTypeEnum == FieldType.Text)
+            if (startTimeField != null && startTimeField.FieldTypeEnum == FieldType.String)
             {
                 // Times are written invariantly as 24-hour "HH:mm" text and always count as a
                 // change, so every existing Text field of this kind causes an update.
@@ -549,7 +552,7 @@ namespace Evtalix.Office.Outlook.Sync
             // CF EndTime
             var endTimeField = act.CustomFields?.FirstOrDefault(x => string.Equals(x.Name, _productInfo.EndTimeCustomFieldName, StringComparison.OrdinalIgnoreCase));
 
-            if (endTimeField != null && endTimeField.FieldTypeEnum == FieldType.Text)
+            if (endTimeField != null && endTimeField.FieldTypeEnum == FieldType.String)
             {
                 endTimeField.Values = new List<string>() { appoitment.End.ToString("HH:mm", CultureInfo.InvariantCulture) };
                 changed = true;

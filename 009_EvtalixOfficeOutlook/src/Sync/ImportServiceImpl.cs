@@ -6,7 +6,7 @@ using Evtalix.Framework;
 using Evtalix.Model.Adapters;
 using Evtalix.Model.Base;
 using Evtalix.Office.Outlook.Repositories;
-using Evtalix.Office.Outlook.Ui.Suppressor;
+using static Evtalix.Office.Outlook.Suppressor;
 using EntityBase = Evtalix.Model.Base.EntityBase;
 
 namespace Evtalix.Office.Outlook.Sync

@@ -5,11 +5,10 @@ using System.Threading.Tasks;
 using Evtalix.Framework.Licensing;
 using Evtalix.Framework.Settings;
 using Evtalix.Model;
-using Evtalix.Office.Common.Settings;
 using Evtalix.Office.Outlook.Adapters;
 using Evtalix.Office.Outlook.Properties;
 using Evtalix.Office.Outlook.Repositories;
-using Evtalix.Office.Outlook.Ui.Suppressor;
+using static Evtalix.Office.Outlook.Suppressor;
 using Evtalix.Services;
 using NLog;
 

@@ -5,16 +5,17 @@ using System.Text;
 using System.Threading.Tasks;
 using Evtalix.Framework.Licensing;
 using Evtalix.Model;
-using Evtalix.Office.Common.Extensions;
 using Evtalix.Office.Outlook.Adapters;
 using Evtalix.Office.Outlook.Folders;
 using Evtalix.Office.Outlook.Repositories;
 using Evtalix.Services;
-using Outlook = Microsoft.Office.Interop.Outlook;
 using NLog;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.Office.Outlook.Sync
 {
+    using Outlook = Microsoft.Office.Interop.Outlook;
+
     public class MessagesToPostRepository : OutlookWriteOnlyRepositoryBase<Message, PostAdapter>
     {
         private static readonly NLog.Logger Logger = NLog.LogManager.GetCurrentClassLogger();

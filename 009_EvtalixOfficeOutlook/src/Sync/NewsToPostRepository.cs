@@ -9,11 +9,13 @@ using Evtalix.Office.Outlook.Adapters;
 using Evtalix.Office.Outlook.Folders;
 using Evtalix.Office.Outlook.Properties;
 using Evtalix.Office.Outlook.Repositories;
-using Outlook = Microsoft.Office.Interop.Outlook;
 using NLog;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.Office.Outlook.Sync
 {
+    using Outlook = Microsoft.Office.Interop.Outlook;
+
     public class NewsToPostRepository : OutlookWriteOnlyRepositoryBase<News, PostAdapter>
     {
         private static readonly NLog.Logger Logger = NLog.LogManager.GetCurrentClassLogger();
@@ -57,7 +59,7 @@ namespace Evtalix.Office.Outlook.Sync
             body.AppendFormat("<hr style=\"border: 0 none;height:1px;\" />");
 
             body.AppendFormat("<small>Project: <strong><a href=\"{0}\">{1}</a></strong></small><br/>",
-                WebUtility.HtmlEncode(message.ProjectLink), WebUtility.HtmlEncode(message.ProjectName));
+                WebUtility.HtmlEncode(message.ProjectLink?.ToString()), WebUtility.HtmlEncode(message.ProjectName));
             body.AppendFormat("<small>Posted by <strong>{0}</strong></small><br/>",
                 WebUtility.HtmlEncode(message.UserName));
             body.AppendFormat("<small>Posted on <strong>{0}</strong></small><br/>", message.PostDate.ToString("f"));

@@ -13,6 +13,7 @@ using Evtalix.Office.Outlook.Ui;
 using Evtalix.Services;
 using NLog;
 using OlTaskItem = Microsoft.Office.Interop.Outlook.TaskItem;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.Office.Outlook.Sync
 {

@@ -11,6 +11,7 @@ using Evtalix.Office.Outlook.Extensions;
 using Evtalix.Office.Outlook.Repositories;
 using Evtalix.Office.Outlook.Ui;
 using Evtalix.Services;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.Office.Outlook.Sync
 {
@@ -56,7 +57,7 @@ namespace Evtalix.Office.Outlook.Sync
 			// The unread suppressor applies only on a first sync, when no earlier sync time is
 			// stored, so a full initial load does not mark every task unread.
 			using (var suppressor = refDate == null || refDate == DateTime.MinValue
-				? Ui.Suppressor.UnReadSuppressor.SuppressFor(_outlookConnection.Queries)
+				? Suppressor.UnReadSuppressor.SuppressFor(_outlookConnection.Queries)
 				: null)
 			{
 				foreach (var query in queries)

@@ -5,7 +5,7 @@ using Evtalix.EasyProjects.Ui.Events;
 using Evtalix.Model.Adapters;
 using Evtalix.Model.Base;
 using Evtalix.Office.Outlook.Repositories;
-using Evtalix.Office.Outlook.Ui.Suppressor;
+using static Evtalix.Office.Outlook.Suppressor;
 using Evtalix.Services;
 
 namespace Evtalix.Office.Outlook.Sync

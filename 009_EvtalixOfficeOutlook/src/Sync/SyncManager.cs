@@ -255,11 +255,11 @@ namespace Evtalix.Office.Outlook.Sync
                 DateTime postDate = DateTime.MinValue.ToUniversalTime();
                 if (ss.IsSyncRestrictPeriodEnabled)
                 {
-                    if (ss.SyncRestrictPeriod == SyncRestrictPeriod.Yearly)
+                    if (ss.SyncRestrictPeriod == SyncRestrictPeriod.Year)
                         postDate = DateTime.Today.AddYears(-1);
-                    else if (ss.SyncRestrictPeriod == SyncRestrictPeriod.Semiannual)
+                    else if (ss.SyncRestrictPeriod == SyncRestrictPeriod.SixMonths)
                         postDate = DateTime.Today.AddMonths(-6);
-                    else if (ss.SyncRestrictPeriod == SyncRestrictPeriod.Quarterly)
+                    else if (ss.SyncRestrictPeriod == SyncRestrictPeriod.ThreeMonths)
                         postDate = DateTime.Today.AddMonths(-3);
                     else
                         postDate = DateTime.Today.AddMonths(-1);

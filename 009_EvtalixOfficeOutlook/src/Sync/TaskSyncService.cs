@@ -11,13 +11,12 @@ using Evtalix.Framework.Settings;
 using Evtalix.Framework.Ui.Code;
 using Evtalix.Model;
 using Evtalix.Office.Outlook.Extensions;
-using Evtalix.Office.Outlook.Interface;
-using Evtalix.Office.Outlook.Ui.Suppressor;
-using Evtalix.Resrces.Interface;
+using static Evtalix.Office.Outlook.Suppressor;
 using Evtalix.Services;
 using Evtalix.Services.Events;
 using Caliburn.Micro;
 using NLog;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.Office.Outlook.Sync
 {
@@ -228,7 +227,7 @@ namespace Evtalix.Office.Outlook.Sync
 				// Detection is attempted only while neither the service metadata nor the stored UI
 				// setting knows the format; once one match is stored, later items skip the regex
 				// checks.
-				if (connection.Settings.Service != Evtalix.Framework.Settings.ConnectTo.TimeSheetNet && connection.Metadata.DesctiptionFormat == Evtalix.Services.DesctiptionFormat.Unknown && _uiSettingsProvider.Get("TryToDetectDescriptionFormat").TypeOfRichText == TypeOfRichText.UnKnown)
+				if (connection.Metadata.DesctiptionFormat == Evtalix.Services.DesctiptionFormat.Any && _uiSettingsProvider.Get("TryToDetectDescriptionFormat").TypeOfRichText == TypeOfRichText.UnKnown)
 				{
 					string description = task.Description;
 					if (string.IsNullOrEmpty(description))

@@ -8,6 +8,7 @@ using Evtalix.Office.Outlook.Folders;
 using Evtalix.Office.Outlook.Properties;
 using Evtalix.Services;
 using NLog;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.Office.Outlook.Sync
 {

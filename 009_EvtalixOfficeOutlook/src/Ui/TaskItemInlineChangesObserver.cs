@@ -6,6 +6,7 @@ using Evtalix.Office.Outlook.Extensions;
 using Evtalix.Services;
 using Microsoft.Office.Interop.Outlook;
 using NLog;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.Office.Outlook.Ui
 {
@@ -14,6 +15,7 @@ namespace Evtalix.Office.Outlook.Ui
         private static readonly Logger _logger = LogManager.GetCurrentClassLogger();
 
         private Func<Task<IConnection>> _connection;
+        private readonly OlApplicationWrapper _olApp;
 
         public TaskItemInlineChangesObserver(Func<Task<IConnection>> connection, OlApplicationWrapper olApp)
         {

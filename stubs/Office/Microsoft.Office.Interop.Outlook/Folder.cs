@@ -78,6 +78,7 @@ namespace Microsoft.Office.Interop.Outlook
 			=> (StorageItem)Storage.Snapshot().FirstOrDefault(i => i.Subject == StorageIdentifier) ?? new StorageItemClass { Folder = this, Subject = StorageIdentifier };
 
 		public event MAPIFolderEvents_12_BeforeItemMoveEventHandler BeforeItemMove;
+		public event MAPIFolderEvents_12_BeforeFolderMoveEventHandler BeforeFolderMove;
 
 		internal bool OnBeforeItemMove(object item, FolderClass moveTo)
 		{

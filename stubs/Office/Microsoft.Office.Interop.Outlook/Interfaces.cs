@@ -17,6 +17,7 @@ namespace Microsoft.Office.Interop.Outlook
 	public delegate void ItemsEvents_ItemChangeEventHandler(object Item);
 	public delegate void ItemsEvents_ItemRemoveEventHandler();
 	public delegate void MAPIFolderEvents_12_BeforeItemMoveEventHandler(object Item, MAPIFolder MoveTo, ref bool Cancel);
+	public delegate void MAPIFolderEvents_12_BeforeFolderMoveEventHandler(MAPIFolder MoveTo, ref bool Cancel);
 	public delegate void NavigationPaneEvents_12_ModuleSwitchEventHandler(NavigationModule CurrentModule);
 
 	public interface ApplicationEvents_11_Event
@@ -189,6 +190,8 @@ namespace Microsoft.Office.Interop.Outlook
 	public interface MAPIFolderEvents_12_Event
 	{
 		event MAPIFolderEvents_12_BeforeItemMoveEventHandler BeforeItemMove;
+		/// <summary>A folder of this stand-in is never moved, so this is never raised.</summary>
+		event MAPIFolderEvents_12_BeforeFolderMoveEventHandler BeforeFolderMove;
 	}
 
 	public interface Folder : MAPIFolder, MAPIFolderEvents_12_Event { }

@@ -321,7 +321,16 @@ namespace Microsoft.Office.Interop.Outlook
 		public void RemovePicture() => Set<byte[]>(null, "Picture");
 	}
 
-	public class PostItemClass : ItemBase, PostItem { }
+	/// <summary>A post; Post saves it into its folder, as a posted message is kept there.</summary>
+	public class PostItemClass : ItemBase, PostItem
+	{
+		public OlBodyFormat BodyFormat { get => Get<OlBodyFormat>(); set => Set(value); }
+		public string TaskSubject { get => Get<string>(); set => Set(value); }
+		public override string Body { get => Get<string>() ?? TextOf(Get<string>(nameof(HTMLBody))); set { Set<string>(null, nameof(HTMLBody)); Set(value); } }
+		public string HTMLBody { get => Get<string>() ?? base.HtmlBody; set { Set<string>(null, nameof(Body)); Set(value); } }
+		internal override string HtmlBody => HTMLBody;
+		public void Post() => Save();
+	}
 
 	public class NoteItemClass : ItemBase, NoteItem { }
 

@@ -132,7 +132,15 @@ namespace Microsoft.Office.Interop.Outlook
 
 	public interface ContactItem : _ContactItem, ItemEvents_10_Event { }
 
-	public interface PostItem : OutlookItem, ItemEvents_10_Event { }
+	public interface _PostItem : OutlookItem
+	{
+		OlBodyFormat BodyFormat { get; set; }
+		string HTMLBody { get; set; }
+		string TaskSubject { get; set; }
+		void Post();
+	}
+
+	public interface PostItem : _PostItem, ItemEvents_10_Event { }
 
 	public interface NoteItem : OutlookItem { }
 

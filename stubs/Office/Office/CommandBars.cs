@@ -11,6 +11,9 @@ namespace Microsoft.Office.Core
 
 	public interface _IMsoOleAccDispObj : _IMsoDispObj { }
 
+	/// <summary>The button a command bar click handler (the project's _CommandBarButtonEvents_ClickEventHandler) receives.</summary>
+	public interface CommandBarButton : _IMsoOleAccDispObj { }
+
 	public interface CommandBars : _IMsoDispObj, IEnumerable
 	{
 		dynamic ActiveMenuBar { get; }

@@ -93,8 +93,8 @@ namespace Evtalix.Office.Common
 				}
 				finally
 				{
-					if (itemParentFolder != null) Marshal.ReleaseComObject(itemParentFolder);
-					if (itemFolder != null) Marshal.ReleaseComObject(itemFolder);
+					if (itemParentFolder != null && Marshal.IsComObject(itemParentFolder)) Marshal.ReleaseComObject(itemParentFolder);
+					if (itemFolder != null && Marshal.IsComObject(itemFolder)) Marshal.ReleaseComObject(itemFolder);
 				}
 				
 				folderPath = folderPath ?? string.Empty;

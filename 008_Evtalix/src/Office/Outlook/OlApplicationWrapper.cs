@@ -1,12 +1,8 @@
 using Evtalix.Framework;
-using Evtalix.Framework.EvtalixSalesApi;
-using Evtalix.Framework.Errors;
-using Evtalix.Framework.ExceptionHandling;
 using Evtalix.Framework.Infrastructure;
 using Evtalix.Framework.Licensing;
 using Evtalix.Framework.Ui;
 using Evtalix.Office.Common;
-using Evtalix.Office.Common.Redemption;
 using Evtalix.Office.Outlook.Extensions;
 using Evtalix.Office.Outlook.Extensions.ComCleanup;
 using Evtalix.Resrces;
@@ -549,7 +545,7 @@ namespace Evtalix.Office.Outlook
 
 		public IEnumerable<IFolder> GetChildFolders(IFolder folder)
 		{
-			Folders folders = null;
+			Microsoft.Office.Interop.Outlook.Folders folders = null;
 			try
 			{
 				// The Folders collection escapes the DoInFolder scope, while the folder it came
@@ -766,7 +762,7 @@ namespace Evtalix.Office.Outlook
 			// The root is yielded before its children are read, so a folder that cannot be opened
 			// still appears once.
 			yield return root;
-			Folders folders = null;
+			Microsoft.Office.Interop.Outlook.Folders folders = null;
 
 			// Pumping the dispatcher between folders keeps the progress dialog responsive during a
 			// long synchronous scan.
@@ -938,7 +934,7 @@ namespace Evtalix.Office.Outlook
 					session.MAPIOBJECT = outlookSession.MAPIOBJECT;
 					// Only the RCW of the Session obtained here is released. The shared MAPI
 					// object stays assigned to the RDO session.
-					Marshal.ReleaseComObject(outlookSession);
+					if (Marshal.IsComObject(outlookSession)) Marshal.ReleaseComObject(outlookSession);
 				}
 				doAction(session);
 			}
@@ -971,7 +967,7 @@ namespace Evtalix.Office.Outlook
 				{
 					var outlookSession = Application.Session;
 					session.MAPIOBJECT = outlookSession.MAPIOBJECT;
-					Marshal.ReleaseComObject(outlookSession);
+					if (Marshal.IsComObject(outlookSession)) Marshal.ReleaseComObject(outlookSession);
 				}
 
 				return doFunc(session);

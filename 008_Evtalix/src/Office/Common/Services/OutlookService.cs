@@ -4,11 +4,12 @@ using System.Linq;
 using Evtalix.Office.Outlook;
 using Evtalix.Office.Common.Wrappers;
 using Evtalix.Framework;
-using Outlook = Microsoft.Office.Interop.Outlook;
 using NLog;
 
 namespace Evtalix.Office.Common.Services
 {
+    using Outlook = Microsoft.Office.Interop.Outlook;
+
     public class OutlookService
     {
         private static readonly Logger _logger = LogManager.GetCurrentClassLogger();

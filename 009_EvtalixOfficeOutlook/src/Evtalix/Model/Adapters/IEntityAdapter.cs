@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using Evtalix.Office.Outlook.Adapters;
+using Evtalix.Office.Outlook.OutlookIntegration;
 
 namespace Evtalix.Model.Adapters
 {
