@@ -304,5 +304,36 @@ namespace Evtalix.Tests.Outlook
             Assert.Equal(5, Root.Items<TaskItem>("My Work").Count);
             Assert.Equal(new[] { "Harbour Office", "Riverside Flats" }, Root.Children("Projects"));
         }
+        [Fact]
+        public async Task AnAppointmentInASyncedCalendarBecomesAnActivityWithItsTimeLog()
+        {
+            Start();
+            var calendar = _outlook.Session.GetDefaultFolder(OlDefaultFolders.olFolderCalendar);
+            _container.Resolve<ISettingsProvider>().UpdateSettings<CalendarSyncSettings>(s =>
+            {
+                s.EnableSync = true;
+                s.PostTimeEntries = true;
+                s.SyncFolders = new List<CalendarSyncItem> { new CalendarSyncItem { FolderEntryID = calendar.EntryID, ProjectId = 1 } };
+            });
+            var meeting = (AppointmentItem)calendar.Items.Add(OlItemType.olAppointmentItem);
+            meeting.Subject = "Quay inspection";
+            meeting.Start = DateTime.Today.AddDays(-1).AddHours(9);
+            meeting.End = meeting.Start.AddHours(2);
+            meeting.Save();
+
+            await Sync();
+
+            using (var client = new HttpClient())
+            {
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.ASCII.GetBytes("ann:tide-2024")));
+                var activities = JArray.Parse(await client.GetStringAsync(_server + "/rest/v1/activities"));
+                var activity = activities.Single(a => ((string)a["Name"]).StartsWith("Quay inspection"));
+                Assert.Equal(1, (int)activity["ProjectID"]);
+                var logs = JArray.Parse(await client.GetStringAsync(_server + "/rest/v1/timelogs"));
+                var log = logs.Single(l => (int)l["TaskID"] == (int)activity["TaskID"]);
+                Assert.Equal(2m, (decimal)log["Duration"]);
+                Assert.Equal(1, (int)log["UserID"]);
+            }
+        }
     }
 }
