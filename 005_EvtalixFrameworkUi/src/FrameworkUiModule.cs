@@ -22,6 +22,7 @@ namespace Evtalix.Framework.Ui
 			// instance means each handler is created once.
 			builder.RegisterType<Events.ShowHelpEvent>().AsImplementedInterfaces().PropertiesAutowired().SingleInstance();
 			builder.RegisterType<Events.ShowAboutEvent>().AsImplementedInterfaces().PropertiesAutowired().SingleInstance();
+			builder.RegisterType<Events.ShowPageEvent>().AsImplementedInterfaces().PropertiesAutowired().SingleInstance();
 			builder.RegisterType<Events.ShowActivationEvent>().AsImplementedInterfaces().PropertiesAutowired().SingleInstance();
 			builder.RegisterType<Events.SuggestAFeatureRequest>().AsImplementedInterfaces().PropertiesAutowired().SingleInstance();
 			builder.RegisterType<Events.OpenGetTrialActiovationRequest>().AsImplementedInterfaces().PropertiesAutowired().SingleInstance();

@@ -51,22 +51,18 @@ namespace Evtalix.Office.Outlook
             // whichever store the connection of the current scope holds.
             builder.Register(c => c.Resolve<OutlookConnection>().Store.RootFolder);
 
-#if OUTLOOK_PANES // part 2: the explorer attacher, the linked-task pane and its view come into the build with the ribbon
             // Created once when the container is built, so it is running before anything asks for
             // it.
             builder.RegisterType<ExplorerAttacher>().As<ExplorerAttacher>().SingleInstance().AutoActivate();
             builder.RegisterType<CustomPanesManager>().As<IExplorerAttached>().SingleInstance();
-#endif
             builder.RegisterType<EvtalixTypedSettingsProvider<PanesSettings>>()
                 .As<ISettingsProvider<PanesSettings>>();
 
             builder.RegisterType<EvtalixTypedSettingsProvider<CalendarSyncSettings>>()
                 .As<ISettingsProvider<CalendarSyncSettings>>();
 
-#if OUTLOOK_PANES
             // Common
             builder.WithViewAndModel<LinkedTaskPaneViewModel, LinkedTaskPaneView>();
-#endif
 
             // Each settings tab uses the same view, with the view model typed by the settings
             // class it edits.
@@ -74,6 +70,9 @@ namespace Evtalix.Office.Outlook
                 Framework.Ui.ViewModels.Settings.MetaSettingsViewModel<Framework.Settings.ConvertToSettings>>();
             builder.UseAddinSettingsTab<Framework.Ui.Views.Settings.MetaSettingsView,
                 Framework.Ui.ViewModels.Settings.MetaSettingsViewModel<Framework.Settings.StorageSettings>>();
+            // The add-in's own tabs: the calendar sync and the task window's customizing.
+            builder.UseAddinSettingsTab<CalendarSyncOptionsView, CalendarSyncOptionsViewModel>();
+            builder.UseAddinSettingsTab<CustomizeView, CustomizeViewModel>();
 
             return builder;
         }
@@ -84,7 +83,6 @@ namespace Evtalix.Office.Outlook
         /// </summary>
         public static ContainerBuilder UseConnectorUiEvents(this ContainerBuilder builder)
         {
-#if OUTLOOK_PANES // part 2: the request handlers and the solution module come into the build with the ribbon
             // Add Events (2-nd)
             builder.RegisterType<CopyAndDisplayRequestHandler>()
                 .AsSelf()
@@ -107,7 +105,20 @@ namespace Evtalix.Office.Outlook
                 .AutoActivate()
                 .SingleInstance();
 
-#endif
+            // The Outlook event handlers, created when the container is built: task edits and
+            // deletes go to the service, a task moved to another project's folder changes its
+            // project, the add-in's folders keep their menus, a reply to a linked mail goes to its
+            // task, a licence mail is offered for activation and the language follows the settings.
+            builder.RegisterType<TaskItemEventHandler>();
+            builder.RegisterType<AppointmentItemEventHandler>();
+            builder.RegisterType<TaskItemInlineChangesObserver>();
+            builder.RegisterType<TaskItemListener>().As<IStartable>().SingleInstance();
+            builder.RegisterType<FolderEventHandler>().AutoActivate().SingleInstance();
+            builder.RegisterType<UiHooks>().As<IStartable>().SingleInstance();
+            builder.RegisterType<ItemSendHook>().AutoActivate().SingleInstance();
+            builder.RegisterType<AutoActivateLicenseByMail>().AutoActivate().SingleInstance();
+            builder.RegisterType<LocalizingModule>().AutoActivate().SingleInstance();
+
 
             builder.RegisterType<EvtalixTypedSettingsProvider<OutlookUiSettings>>()
                 .As<ISettingsProvider<OutlookUiSettings>>();
@@ -117,9 +128,9 @@ namespace Evtalix.Office.Outlook
 
         public static ContainerBuilder UseUiNotifications(this ContainerBuilder builder)
         {
-#if OUTLOOK_PANES // part 2: NotifyService, with the notifications generator
             builder.RegisterType<NotifyService>().SingleInstance();
-#endif
+            // A notice for each task changed on the service.
+            builder.RegisterType<NotificationsGenerator>().AutoActivate().SingleInstance();
             return builder;
         }
 

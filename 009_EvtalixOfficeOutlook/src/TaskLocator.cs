@@ -70,7 +70,7 @@ namespace Evtalix.Office.Outlook
 		/// <summary>
 		/// Returns null for the Projects folder itself and for folders outside it.
 		/// </summary>
-		public async Task<ProjectNames> GetProject(Folders.FolderWrapper folder)
+		public async Task<ProjectNames> GetProject(IFolder folder)
 		{
 			string projectsFolderPath = _outlookConnection.Store.RootFolder.Projects.FolderPath;
 

@@ -33,7 +33,7 @@ namespace Caliburn.Micro
         };
 
         /// <summary>Makes the model the view's data context, binds its actions and attaches the view to the screen.</summary>
-        internal static void Bind(object viewModel, DependencyObject view, object context)
+        public static void Bind(object viewModel, DependencyObject view, object context)
         {
             if (view is FrameworkElement element)
                 element.DataContext = viewModel;

@@ -25,6 +25,9 @@ namespace Caliburn.Micro
         void Activate();
 
         void Deactivate(bool close);
+
+        /// <summary>Asks the screen to close (Screen.TryClose).</summary>
+        void TryClose(bool? dialogResult = null);
     }
 
     /// <summary>An item that knows its parent.</summary>

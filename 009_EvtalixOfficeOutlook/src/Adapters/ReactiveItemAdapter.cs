@@ -42,6 +42,15 @@ namespace Evtalix.Office.Outlook.Adapters
         public ReactiveItemAdapter(ItemEvents_10_Event item)
         {
             Item = item;
+            // The item's own changes are raised as the adapter's (ItemPropertyChangedObservable_OnChange),
+            // until it unloads or the adapter is disposed.
+            if (item != null)
+            {
+                EventsItemWeakRef = item;
+                item.PropertyChange += _propertyChange = ItemPropertyChangedObservable_OnChange;
+                item.CustomPropertyChange += _customPropertyChange = ItemPropertyChangedObservable_OnChange;
+                item.Unload += _unload = onItemEventsOnUnload;
+            }
         }
         
         public string EntryID
@@ -83,22 +92,19 @@ namespace Evtalix.Office.Outlook.Adapters
             {
                 if (_propertyChange != null)
                 {                    
-                    // ComAwareEventInfo is needed because the item is a COM object whose events go
-                    // through connection points.
-                    EventInfo evInfo = new System.Runtime.InteropServices.ComAwareEventInfo(typeof(ItemEvents_10_Event), nameof(EventsItemWeakRef.PropertyChange));
-                    evInfo.RemoveEventHandler(EventsItemWeakRef, _propertyChange);
+                    // The interop's event interface adds and removes the connection point's
+                    // handler itself.
+                    EventsItemWeakRef.PropertyChange -= _propertyChange;
                     _propertyChange = null;
                 }
                 if (_customPropertyChange != null)
                 {
-                    EventInfo evInfo = new System.Runtime.InteropServices.ComAwareEventInfo(typeof(ItemEvents_10_Event), nameof(EventsItemWeakRef.CustomPropertyChange));
-                    evInfo.RemoveEventHandler(EventsItemWeakRef, _customPropertyChange);
+                    EventsItemWeakRef.CustomPropertyChange -= _customPropertyChange;
                     _customPropertyChange = null;
                 }
                 if (_unload != null)
                 {
-                    EventInfo evInfo = new System.Runtime.InteropServices.ComAwareEventInfo(typeof(ItemEvents_10_Event), nameof(EventsItemWeakRef.Unload));
-                    evInfo.RemoveEventHandler(EventsItemWeakRef, _unload);
+                    EventsItemWeakRef.Unload -= _unload;
                     _unload = null;
                 }
                 EventsItemWeakRef = null;

@@ -25,8 +25,31 @@ namespace Evtalix.Office.Outlook.Events
             Activity,
             Project,
             Message,
-            CrmCase
+            CrmCase,
+            Url,
+            Email
         }
+
+        /// <summary>
+        /// How an Outlook task is shown (the ribbon's offline task buttons).
+        /// </summary>
+        public enum DisplayRequestType
+        {
+            ReadOnly,
+            Edit,
+            OpenDefault
+        }
+
+        /// <summary>
+        /// Shows the Outlook task in Context in the given mode.
+        /// </summary>
+        public CopyAndDisplayRequest(DisplayRequestType display)
+        {
+            Display = display;
+            Type = RequestType.Activity;
+        }
+
+        public DisplayRequestType? Display { get; private set; }
 
         /// <summary>
         /// These settable fields are filled after construction; only Type and TaskType are fixed by

@@ -6,10 +6,9 @@ using Evtalix.EasyProjects.Ui.ViewModels.ProjectView;
 using Evtalix.EasyProjects.Ui.ViewModels.TaskView;
 using Evtalix.Framework;
 using Evtalix.Framework.Licensing;
-using Evtalix.Framework.Resources;
 using Evtalix.Framework.Settings;
+using Evtalix.Framework.Ui;
 using Evtalix.Framework.Ui.Events;
-using Evtalix.Framework.Ui.Messages;
 using Evtalix.Office.Common.Services;
 using Evtalix.Office.Outlook.Adapters;
 using Evtalix.Office.Outlook.Extensions;
@@ -229,7 +228,7 @@ namespace Evtalix.Office.Outlook.Events
       newTaskItem.MessageClass = ProductInfo.Current.TaskMessageClass;
       // A task type of -1 means no type; otherwise the type name is the number's general-format
       // text, for example 3 becomes "3".
-      var newTask = taskType != -1 ? new TaskAdapter(newTaskItem, readOnly: true) { TaskTypeId = taskType, TaskTypeName = taskType.ToString("G") } : new TaskAdapter(newTaskItem, readOnly: true);
+      var newTask = taskType != -1 ? new TaskAdapter(newTaskItem, isnotify: true) { TaskTypeId = taskType, TaskTypeName = taskType.ToString("G") } : new TaskAdapter(newTaskItem, isnotify: true);
       _logger.Debug("New task created. [{0}], MessageClass: {1}", newTask, newTaskItem.MessageClass);
       return newTask;
     }

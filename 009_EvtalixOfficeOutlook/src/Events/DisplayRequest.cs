@@ -19,6 +19,11 @@ namespace Evtalix.Office.Outlook.Events
       ProjectEdit
     }
 
+    /// <summary>
+    /// The folder the request came from: a project's folder, renamed after its project is edited.
+    /// </summary>
+    public FolderWrapper CurrentFolder { get; set; }
+
     public int Id { get; set; }
     public int? ParentId { get; set; }
 

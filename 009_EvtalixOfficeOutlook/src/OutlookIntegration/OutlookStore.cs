@@ -128,7 +128,7 @@ namespace Evtalix.Office.Outlook.OutlookIntegration
             });
         }
 
-        public bool IsItStoreFolder(FolderWrapper folder)
+        public bool IsItStoreFolder(IFolder folder)
         {
             // A null folder gives null, which never equals a loaded store ID.
             return folder?.StoreID == StoreId;

@@ -491,6 +491,24 @@ namespace Evtalix.Office.Outlook.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Finds the task with the id typed and opens it.
+        /// </summary>
+        public static string Ribbon_FindByIdSearchButtonSupertip {
+            get {
+                return ResourceManager.GetString("Ribbon_FindByIdSearchButtonSupertip", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Set up the connection in the settings to find tasks by id.
+        /// </summary>
+        public static string Ribbon_FindByIdSearchButtonSupertipNotConfiuged {
+            get {
+                return ResourceManager.GetString("Ribbon_FindByIdSearchButtonSupertipNotConfiuged", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Calendar.
         /// </summary>
         public static string SettingsView_CalendarSyncOptionsViewModel_DisplayName {

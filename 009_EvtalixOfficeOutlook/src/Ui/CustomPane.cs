@@ -234,7 +234,7 @@ namespace Evtalix.Office.Outlook.Ui
             }
         }
 
-        private CustomTaskPane TaskPane
+        internal CustomTaskPane TaskPane
         {
             get { return _taskPane; }
             set

@@ -1,11 +1,9 @@
 using Evtalix.Office.Common;
-using Evtalix.Office.Outlook.TimerListeners;
 using Evtalix.Framework.Ui;
 using Evtalix.Framework.Settings;
 using Evtalix.Framework;
 using NLog;
 using Evtalix.Framework.Licensing;
-using Evtalix.Office.Outlook.Ui.Controls;
 using Caliburn.Micro;
 
 namespace Evtalix.Office.Outlook.Ui

@@ -2,7 +2,6 @@ using Evtalix.Office.Common;
 using Evtalix.Office.Outlook.Adapters;
 using Evtalix.Office.Outlook.Folders;
 using Evtalix.Office.Outlook.Repositories;
-using Evtalix.Office.Outlook.Suppressing;
 using Evtalix.Services;
 using Evtalix.Services.Events;
 using Caliburn.Micro;
@@ -60,7 +59,7 @@ namespace Evtalix.Office.Outlook.Ui
 			CancelMoveEventArgs<object, FolderWrapper, FolderWrapper> args)
 		{
 			// Verify if item is of valid type
-			if (!args.Value.IsValidItem())
+			if (!AddinItemsFilter.IsValidItem(args.Value))
 				return;
 
 			//Move only between project folders

@@ -8,7 +8,6 @@ using System.IO;
 using System.Threading.Tasks;
 using Evtalix;
 using Evtalix.Framework.Events;
-using Evtalix.Framework.Services;
 using Evtalix.Framework.Settings;
 using Evtalix.Model;
 using Evtalix.Office.Outlook.Repositories;

@@ -9,7 +9,6 @@ using Evtalix.Framework;
 using Evtalix.Framework.Licensing;
 using Evtalix.Framework.Settings;
 using Evtalix.Office.Outlook.Addin.FormRegions;
-using Evtalix.Office.Outlook.Addin.PaneView;
 using Evtalix.Office.Outlook.Adapters;
 using Evtalix.Office.Outlook.Extensions;
 using Evtalix.Services;
@@ -314,15 +313,15 @@ namespace Evtalix.Office.Outlook.Ui
                     tempPath = Path.Combine(tempPath, filename + ".msg");
                     item.SaveAs(tempPath, OlSaveAsType.olMSGUnicode);
                     break;
-                case SaveEmailAsFormat.Plain:
+                case SaveEmailAsFormat.Text:
                     tempPath = Path.Combine(tempPath, filename + ".txt");
                     item.SaveAs(tempPath, OlSaveAsType.olTXT);
                     break;
-                case SaveEmailAsFormat.HTML:
+                case SaveEmailAsFormat.Html:
                     tempPath = Path.Combine(tempPath, filename + ".html");
                     item.SaveAs(tempPath, OlSaveAsType.olHTML);
                     break;
-                case SaveEmailAsFormat.RTF:
+                case SaveEmailAsFormat.Rtf:
                     tempPath = Path.Combine(tempPath, filename + ".rtf");
                     item.SaveAs(tempPath, OlSaveAsType.olRTF);
                     break;

@@ -1,7 +1,6 @@
 namespace Evtalix.Office.Outlook.Ui
 {
     using Evtalix.EasyProjects.Ui.Events;
-    using Evtalix.Enumerations.Enums;
     using Evtalix.Framework;
     using Evtalix.Framework.Events;
     using Evtalix.Framework.Extensions;
@@ -15,7 +14,6 @@ namespace Evtalix.Office.Outlook.Ui
     using Evtalix.Services;
     using Caliburn.Micro;
     using Caliburn.Micro.Extras;
-    using Caliburn.Micro.Extras.IoC;
     using Microsoft.Office.Core;
     using Microsoft.Office.Interop.Outlook;
     using System;
@@ -29,10 +27,9 @@ namespace Evtalix.Office.Outlook.Ui
     using System.Windows.Threading;
     using Exception = System.Exception;
     using MessageBox = System.Windows.MessageBox;
-    using Settings = Evtalix.Framework.Settings.Settings;
     using TaskItem = Microsoft.Office.Interop.Outlook.TaskItem;
+    using Task = System.Threading.Tasks.Task;
 
-    [ComVisible(true)]
     public abstract partial class ServiceRibbonViewModelBase : RibbonViewModelBase,
         IHandle<SettingChanged<ClientSettings>>,
         IHandle<SyncServiceProgressInfo>,
@@ -72,7 +69,7 @@ namespace Evtalix.Office.Outlook.Ui
             using (var selection = OlApplicationWrapper?.GetActiveExplorerSelection())
             {
                 if (selection != null)
-                    return IsItAddinTaskContextItem(selection.Items);
+                    return IsDataStoreContextItems(selection.Items);
             }
 
             return false;

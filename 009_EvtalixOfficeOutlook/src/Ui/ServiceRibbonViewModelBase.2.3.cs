@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using System.Windows;
 using Evtalix.EasyProjects.Ui.Events;
-using Evtalix.EasyProjects.Ui.Views.Task;
 using Evtalix.Framework;
 using Evtalix.Framework.Events;
 using Evtalix.Framework.Licensing;
@@ -19,22 +18,24 @@ using Evtalix.Office.Outlook.Adapters;
 using Evtalix.Office.Outlook.Events;
 using Evtalix.Office.Outlook.Properties;
 using Evtalix.Resrces;
+using Evtalix.Services;
 using Caliburn.Micro;
 using Caliburn.Micro.Extras;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Outlook;
 using NLog;
+using Task = System.Threading.Tasks.Task;
+using Evtalix.Model.Enums;
 
 namespace Evtalix.Office.Outlook.Ui
 {
-    [ComVisible(true)]
     public abstract partial class ServiceRibbonViewModelBase : RibbonViewModelBase,
       IHandle<SettingChanged<ClientSettings>>,
       IHandle<SyncServiceProgressInfo>,
       IHandle<ShowMyAssigneeFolderRequest>,
       IHandle<AppInitialized>
     {
-        private void OlSyncProject_OnAction(IRibbonControl sender)
+        public void OlSyncProject_OnAction(IRibbonControl sender)
         {
             EvtalixApplication.Telemetry.TrackPageView(TelemetryViews.OlNewProjectButton);
 
@@ -50,12 +51,12 @@ namespace Evtalix.Office.Outlook.Ui
             {
                 // A folder that is not linked to a project yields a null ParentId, so the form
                 // opens without a parent.
-                var projectId = (await OlConnection.Store.TaskLocator.GetProject(mapiFolder.Wrap()))?.Id;
+                var projectId = (await OlConnection.Store.TaskLocator.GetProject(mapiFolder.Wrap()))?.Id.ToNullableId();
                 PublishEvent(new DisplayRequest(DisplayRequest.RequestType.Project) { ParentId = projectId });
             });
         }
 
-        private void OlEditProject_OnAction(IRibbonControl sender)
+        public void OlEditProject_OnAction(IRibbonControl sender)
         {
             var mapiFolder = sender?.Context as MAPIFolder;
             if (mapiFolder == null)
@@ -74,7 +75,7 @@ namespace Evtalix.Office.Outlook.Ui
                 }
                 PublishEvent(new DisplayRequest(DisplayRequest.RequestType.ProjectEdit)
                 {
-                    Id = project.Id,
+                    Id = project.Id.ToId(),
                     CurrentFolder = mapiFolder.Wrap()
                 });
             });
@@ -83,7 +84,7 @@ namespace Evtalix.Office.Outlook.Ui
         #region CopyMessage
         private void OpenTask(TaskItem taskItem)
         {
-            if (!TaskAdapter.IsValidItem(taskItem))
+            if (!AddinItemsFilter.IsValidItem(taskItem))
             {
                 return;
             }
@@ -107,7 +108,7 @@ namespace Evtalix.Office.Outlook.Ui
                 // or have an empty id are skipped without notice.
                 sel.TaskItems.ToList().ForEach(o =>
                 {
-                    if (!TaskAdapter.IsValidItem(o))
+                    if (!AddinItemsFilter.IsValidItem(o))
                     {
                         return;
                     }
@@ -129,7 +130,7 @@ namespace Evtalix.Office.Outlook.Ui
 
         private void OpenProject(TaskItem taskItem)
         {
-            if (!TaskAdapter.IsValidItem(taskItem))
+            if (!AddinItemsFilter.IsValidItem(taskItem))
             {
                 return;
             }
@@ -145,7 +146,7 @@ namespace Evtalix.Office.Outlook.Ui
 
         private void OpenTaskProject(TaskItem taskItem)
         {
-            if (!TaskAdapter.IsValidItem(taskItem))
+            if (!AddinItemsFilter.IsValidItem(taskItem))
             {
                 return;
             }
@@ -168,7 +169,7 @@ namespace Evtalix.Office.Outlook.Ui
                 // selected tasks in one project open it more than once.
                 sel.TaskItems.ToList().ForEach(o =>
                 {
-                    if (!TaskAdapter.IsValidItem(o))
+                    if (!AddinItemsFilter.IsValidItem(o))
                     {
                         return;
                     }
@@ -192,7 +193,7 @@ namespace Evtalix.Office.Outlook.Ui
         {
             // Only the request is published here. Its handler decides how the context object is
             // copied and shown.
-            PublishEvent(new CopyAndDisplayRequest(CopyAndDisplayRequest.RequestType.Task)
+            PublishEvent(new CopyAndDisplayRequest((int)TaskTypeID.Task)
             {
                 Context = obj
             });
@@ -260,7 +261,7 @@ namespace Evtalix.Office.Outlook.Ui
 
         private void MarkAsDone(TaskItem obj)
         {
-            if (TaskAdapter.IsValidItem(obj))
+            if (AddinItemsFilter.IsValidItem(obj))
             {
                 var adapter = new TaskAdapter(obj);
                 if (adapter.TaskId.IsNotEmptyId())
@@ -323,7 +324,7 @@ namespace Evtalix.Office.Outlook.Ui
             {
                 // With no active explorer selection, the button is disabled. The selection wrapper
                 // is disposed on every path.
-                return sel != null ? IsItAddinTaskContextItem(sel.Items) : false;
+                return sel != null ? IsDataStoreContextItems(sel.Items) : false;
             }
         }
 
@@ -357,10 +358,6 @@ namespace Evtalix.Office.Outlook.Ui
         }
         #endregion
 
-        private void ActivateAddinTab()
-        {
-            RibbonUi.ActivateTab("AddinTab");
-        }
 
         #region FindFolder
         private void DoFind()
@@ -383,7 +380,7 @@ namespace Evtalix.Office.Outlook.Ui
                 {
                     // Items already linked in the local store are tried first. The service cache
                     // is queried only when no local item matches the text.
-                    var projectAdapter = OlConnection.Tasks.Get(_findText)?.FirstOrDefault();
+                    var projectAdapter = OlConnection.Tasks.Get(_findText.ToId())?.FirstOrDefault();
                     if (projectAdapter != null)
                     {
                         projectAdapter.Display();
@@ -429,7 +426,7 @@ namespace Evtalix.Office.Outlook.Ui
             _findingText = _findText;
             _findTask = Task.Run(async () =>
             {
-                var projectAdapter = OlConnection.Tasks.Get(_findText)?.FirstOrDefault();
+                var projectAdapter = OlConnection.Tasks.Get(_findText.ToId())?.FirstOrDefault();
                 if (projectAdapter != null)
                 {
                     projectAdapter.Display();
@@ -460,16 +457,6 @@ namespace Evtalix.Office.Outlook.Ui
             });
         }
 
-        /// <summary>
-        /// This resets the same fields as the continuation in DoFind. Either path leaves _findTask
-        /// and _findingText null.
-        /// </summary>
-        private void CleanFindById()
-        {
-            _findTask = null;
-            _findingText = null;
-            InvalidateFolderContextMenu();
-        }
         #endregion
     }
 }

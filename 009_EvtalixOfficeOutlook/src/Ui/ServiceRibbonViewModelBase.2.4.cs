@@ -16,7 +16,6 @@ namespace Evtalix.Office.Outlook.Ui {
 	using Microsoft.Office.Interop.Outlook;
 	using NLog;
 
-	[ComVisible(true)]
 	public abstract partial class ServiceRibbonViewModelBase : RibbonViewModelBase
 		, IHandle<SettingChanged<ClientSettings>>
 		, IHandle<SyncServiceProgressInfo>
@@ -48,7 +47,7 @@ namespace Evtalix.Office.Outlook.Ui {
 					}
 
 					var entry = new EntryKey {
-						EntryType = EntryType.OutlookAppointment,
+						EntryType = EntryType.Appointment,
 						EntryID = item.EntryID,
 						Subject = item.Subject,
 						Email = sendEmail
@@ -73,7 +72,7 @@ namespace Evtalix.Office.Outlook.Ui {
 					// the key; only when none recognizes the item is a plain task key built.
 					var entry = entryKeyProviders.Select(x => x.GetKeyFromItem(item)).FirstOrDefault(x => x != null)
 					            ?? new EntryKey {
-						            EntryType = EntryType.OutlookTask,
+						            EntryType = EntryType.TaskItem,
 						            EntryID = item.EntryID,
 						            Subject = item.Subject,
 						            Email = sendEmail
@@ -129,7 +128,7 @@ namespace Evtalix.Office.Outlook.Ui {
 					var email = item.Sender.GetAddressEntryEmail();
 					var entry = entryKeyProviders.Select(x => x.GetKeyFromItem(item)).FirstOrDefault(x => x != null)
 					            ?? new EntryKey {
-						            EntryType = EntryType.OutlookMail,
+						            EntryType = EntryType.MailItem,
 						            EntryID = item.EntryID,
 						            Subject = item.Subject,
 						            Email = email

@@ -1,8 +1,6 @@
-using Evtalix.EasyProjects.Ui.Binding;
 using Evtalix.EasyProjects.Ui.Events;
 using Evtalix.Framework;
 using Evtalix.Framework.Events;
-using Evtalix.Framework.Persistence;
 using Evtalix.Framework.Settings;
 using Evtalix.Framework.Ui.Events;
 using Evtalix.Office.Common;
@@ -10,10 +8,6 @@ using Evtalix.Office.Outlook.Adapters;
 using Evtalix.Office.Outlook.Events;
 using Evtalix.Office.Outlook.Extensions;
 using Evtalix.Office.Outlook.Properties;
-using Evtalix.Office.Outlook.Ribbons;
-using Evtalix.Office.Outlook.Ui.Command;
-using Evtalix.Office.Outlook.Ui.Interfaces;
-using Evtalix.Resources.Properties;
 using Evtalix.Services;
 using Evtalix.Services.Events;
 using Evtalix.TimeTracker.Ui.Model;
@@ -36,8 +30,7 @@ using Evtalix.TimeTracker.Ui;
 
 namespace Evtalix.Office.Outlook.Ui
 {
-    [ComVisible(true)]
-    public abstract class ServiceRibbonViewModelBase : RibbonViewModelBase,
+    public abstract partial class ServiceRibbonViewModelBase : RibbonViewModelBase,
         IHandle<SettingChanged<ClientSettings>>,
         IHandle<SyncServiceProgressInfo>, 
         IHandle<ShowMyAssigneeFolderRequest>,
@@ -148,7 +141,7 @@ namespace Evtalix.Office.Outlook.Ui
         };
 
         public Predicate<MenuContext> OlSyncServiceErrorPattern => context =>
-            IsServiceIssueState(_currentSyncState);
+            IsServiceIssueState(_sync);
 
         public Predicate<MenuContext> OlNotMyItemPattern => sender =>
         {
@@ -191,7 +184,7 @@ namespace Evtalix.Office.Outlook.Ui
         };
 
         public Predicate<MenuContext> OlTaskItemPattern => context =>
-            IsOutlookColumnListPattern(context) || OlTaskViewPattern(context) || ClipboardFlags.Message == Clipboard.DataFlag;
+            IsOutlookColumnListPattern(context) || OlTaskViewPattern(context);
 
         public Predicate<MenuContext> OlTaskItemNoClipboardPattern => context =>
             IsOutlookColumnListPattern(context) || OlTaskViewPattern(context);
@@ -199,16 +192,10 @@ namespace Evtalix.Office.Outlook.Ui
         protected abstract Predicate<MenuContext> OlTrackItemMenuViewPattern { get; }
         #endregion
 
-        protected ServiceRibbonViewModelBase()
-        {
-            // Reads OlConnection without a null check, unlike the patterns above, so a connection
-            // must be in place when a derived ribbon is built.
-            IsServiceStateInvalid = !OlConnection.IsServiceInitialized();
-        }
 
         public IUrlService _urlService { set; protected get; }
 
-        protected override void InitPatternMap(IRibbonUi ribbonUi)
+        protected virtual void InitPatternMap(IRibbonUI ribbonUi)
         {
             // Each key is a ribbon control ID; the predicate mapped to it decides whether that
             // control is visible.
@@ -223,7 +210,7 @@ namespace Evtalix.Office.Outlook.Ui
             PatternMap.Add("Evtalix.FolderContextMenu.Projects", OlSyncProjectsFolderViewPattern);
         }
 
-        protected override void UpdateRibbon()
+        protected virtual void UpdateRibbon()
         {
             // Only the sync label is refreshed; other controls are re-evaluated when Outlook asks
             // for them again.
@@ -365,27 +352,5 @@ namespace Evtalix.Office.Outlook.Ui
         /// Gets a value indicating whether [service is invalid].
         /// </summary>
         protected bool IsServiceStateInvalid { get; set; }
-
-        /// <summary>
-        /// Hides the base property with a typed view; it is null when the base settings are of
-        /// another type, and the URL properties below would then throw.
-        /// </summary>
-        protected new EasyProjects.Ui.Settings WsConfigSettings => base.WsConfigSettings as EasyProjects.Ui.Settings;
-
-        /// <summary>
-        /// Gets the server URL.
-        /// </summary>
-        /// <value>
-        /// The server URL.
-        /// </value>
-        protected override string ServerUrl => WsConfigSettings.ApplicationServerUrl;
-
-        /// <summary>
-        /// Gets the previos URL.
-        /// </summary>
-        /// <value>
-        /// The previos URL.
-        /// </value>
-        protected override string PreviosUrl => WsConfigSettings.PreviosApplicationServerUrl;
     }
 }

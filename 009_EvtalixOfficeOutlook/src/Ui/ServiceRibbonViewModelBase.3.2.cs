@@ -15,7 +15,6 @@ using Evtalix.Model;
 using Evtalix.Office.Common;
 using Evtalix.Office.Outlook.Adapters;
 using Evtalix.Office.Outlook.Events;
-using Evtalix.Office.Outlook.Services;
 using Evtalix.Services;
 using Evtalix.Services.Events;
 using Caliburn.Micro;
@@ -24,10 +23,11 @@ using Microsoft.Win32;
 using Microsoft.Office.Interop.Outlook;
 using NLog;
 using Action = System.Action;
+using Evtalix.Model.Enums;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.Office.Outlook.Ui
 {
-    [System.Runtime.InteropServices.ComVisible(true)]
     public abstract partial class ServiceRibbonViewModelBase : RibbonViewModelBase, IHandle<SettingChanged<ClientSettings>>,
         IHandle<SyncServiceProgressInfo>,
         IHandle<ShowMyAssigneeFolderRequest>, IHandle<AppInitialized>
@@ -91,19 +91,14 @@ namespace Evtalix.Office.Outlook.Ui
         public void Handle(SettingChanged<ClientSettings> message)
         {
             // A change message without an updated setting is ignored.
-            if (message.UpdatedSetting == null)
+            if (message.NewValue == null)
             {
                 return;
             }
 
-            // Only a change to the offline mode setting refreshes the cached "OfflineMode"
-            // constant.
-            if (!message.CheckForSettings(Properties.OfflineMode))
-            {
-                return;
-            }
-
-            Cache.The().AddConstantToCache("OfflineMode", message.UpdatedSetting.OfflineMode);
+            // The ribbon's states (configured or not) are read from the settings, so Office asks
+            // for them again.
+            InvalidateFolderContextMenu();
         }
 
         public void OnCopyTaskInUrlClick(IRibbonControl sender)
@@ -117,7 +112,7 @@ namespace Evtalix.Office.Outlook.Ui
                 // are kept. Each valid task with a non-empty id opens its own browser page.
                 selection.OfType<TaskItem>().ToList().ForEach(o =>
                                                               {
-                                                                  if (TaskAdapter.IsValidItem(o))
+                                                                  if (AddinItemsFilter.IsValidItem(o))
                                                                   {
                                                                       var task = new TaskAdapter(o);
                                                                       if (task.TaskId.IsNotEmptyId())
@@ -138,7 +133,7 @@ namespace Evtalix.Office.Outlook.Ui
             {
                 selection.OfType<TaskItem>().ToList().ForEach(o =>
                                                               {
-                                                                  if (TaskAdapter.IsValidItem(o))
+                                                                  if (AddinItemsFilter.IsValidItem(o))
                                                                   {
                                                                       var task = new TaskAdapter(o);
                                                                       // Tasks without a project id are skipped silently.
@@ -160,7 +155,7 @@ namespace Evtalix.Office.Outlook.Ui
             }
 
             EvtalixApplication.Telemetry.TrackPageView(TelemetryViews.OutlookCopyAsLink);
-            selection.OfType<object>().ToList().ForEach(CreateCopyTaskUrlRequest);
+            selection.OfType<object>().ToList().ForEach(CopyBrowserUrl);
         }
 
         public void OnCopyMessagesInBothClick(IRibbonControl sender)
@@ -200,7 +195,7 @@ namespace Evtalix.Office.Outlook.Ui
             }
 
             EvtalixApplication.Telemetry.TrackPageView(TelemetryViews.OutlookCopyAsLink);
-            selection.OfType<object>().ToList().ForEach(CreateCopyTasksInBothRequest);
+            selection.OfType<object>().ToList().ForEach(CopyTaskToClipboard);
         }
 
         public void OnCopyProjectsInBothListClick(IRibbonControl sender)
@@ -212,14 +207,14 @@ namespace Evtalix.Office.Outlook.Ui
             }
 
             EvtalixApplication.Telemetry.TrackPageView(TelemetryViews.OutlookCopyAsLink);
-            selection.OfType<object>().ToList().ForEach(CreateCopyProjectsInBothRequest);
+            selection.OfType<object>().ToList().ForEach(CopyProjectToClipboard);
         }
 
         public bool GetIsOpenTaskEnabled(IRibbonControl control)
         {
             object contextItem = GetCurrentItem(control);
             return contextItem != null
-                   && TaskAdapter.IsValidItem(contextItem)
+                   && AddinItemsFilter.IsValidItem(contextItem)
                 && GetTaskAdapter(control).TaskId.IsNotEmptyId();
         }
 
@@ -228,7 +223,7 @@ namespace Evtalix.Office.Outlook.Ui
             object contextItem = GetCurrentItem(control);
             // Unlike the task button, this does not check that a project id is present.
             return contextItem != null
-                   && TaskAdapter.IsValidItem(contextItem);
+                   && AddinItemsFilter.IsValidItem(contextItem);
         }
 
         public void OnMarkAsDoneClick(IRibbonControl sender)
@@ -323,7 +318,7 @@ namespace Evtalix.Office.Outlook.Ui
                                    // logged. The user sees no message.
                                    try
                                    {
-                                       ActivityDetails details = await (await _connection()).Ui.GetActivityDetails(task.Id);
+                                       ActivityDetails details = await (await _connection()).Ui.GetActivityDetails(task.Id.ToStringId());
                                        byte[] bytes = await details.GetDetailsAsPdf();
                                        File.WriteAllBytes(filePath, bytes);
                                        // This opens the saved file with the shell's default PDF
@@ -346,7 +341,7 @@ namespace Evtalix.Office.Outlook.Ui
             if (GetCurrentItem(sender) is TaskItem)
             {
                 EvtalixApplication.Telemetry.TrackPageView(TelemetryViews.OutlookCopyAsLink);
-                PublishEvent(new CopyAndDisplayRequest(CopyAndDisplayRequest.RequestType.Task)
+                PublishEvent(new CopyAndDisplayRequest((int)TaskTypeID.Task)
                              {
                                  Context = item,
                              });
@@ -465,44 +460,39 @@ namespace Evtalix.Office.Outlook.Ui
         public void Handle(SyncServiceProgressInfo message)
         {
             const string eventProcessing = "Event processing";
-            // The checks run in priority order: initialisation complete, then error, then
-            // progress, then service unavailable. Only the first matching branch updates the
-            // status bar.
-            if (message.InitializeCompleted)
+            // The checks run in priority order: sync complete, then error, then progress. Only
+            // the first matching branch updates the status bar.
+            if (message.Completed)
             {
-                StatusBarAdapter.NotificationPanelTitle = UiState.Ready.ToString();
+                StatusBarAdapter.NotificationPanelTitle = message.Subject ?? SyncStatus.Synced.ToString();
                 StatusBarAdapter.HideProgressPanel();
             }
-            else if (message.Exception != null)
+            else if (message.IsFailed)
             {
-                string text = $"Error during {eventProcessing}: {message.Exception.Message}";
+                string text = $"Error during {eventProcessing}: {message.ErrorMessage}";
                 StatusBarAdapter.NotificationPanelTitle = text;
-                UiState.Errored.ChangeUiState();
-                _logger.Error(message.Exception);
+                _sync = SyncStatus.Failed;
+                _logger.Error(message.ErrorMessage);
             }
-            else if (message.StsChanged)
+            else
             {
                 // Equal current and total progress counts as finished, including 0 of 0, so the
                 // panel is hidden rather than shown empty.
-                if (message.CurrentProgress == message.TotalProgress)
+                if (message.Processed == message.Total)
                 {
-                    StatusBarAdapter.NotificationPanelTitle = UiState.Ready.ToString();
+                    StatusBarAdapter.NotificationPanelTitle = SyncStatus.Synced.ToString();
                     StatusBarAdapter.HideProgressPanel();
                 }
                 else
                 {
-                    StatusBarAdapter.NotificationPanelTitle = eventProcessing;
+                    StatusBarAdapter.NotificationPanelTitle = message.Subject ?? eventProcessing;
                     // The range is set before the value so that the progress value falls inside
                     // the new range.
-                    StatusBarAdapter.ProgressRangeValue = message.TotalProgress;
-                    StatusBarAdapter.ProgressValue = message.CurrentProgress;
+                    StatusBarAdapter.ProgressRangeValue = message.Total;
+                    StatusBarAdapter.ProgressValue = message.Processed;
 
                     StatusBarAdapter.ShowProgressPanel();
                 }
-            }
-            else if (message.ServiceNotAccessible)
-            {
-                StatusBarAdapter.NotificationPanelTitle = "Unable to process events";
             }
         }
     }

@@ -25,8 +25,7 @@ using TaskItem = Microsoft.Office.Interop.Outlook.TaskItem;
 
 namespace Evtalix.Office.Outlook.Ui
 {
-    [System.Runtime.InteropServices.ComVisible(true)]
-    public abstract class ServiceRibbonViewModelBase : RibbonViewModelBase, IHandle<SettingChanged<ClientSettings>>,
+    public abstract partial class ServiceRibbonViewModelBase : RibbonViewModelBase, IHandle<SettingChanged<ClientSettings>>,
         IHandle<SyncServiceProgressInfo>, IHandle<ShowMyAssigneeFolderRequest>, IHandle<AppInitialized>
     {
         public void AddFollowUp(object sender)
@@ -170,7 +169,7 @@ namespace Evtalix.Office.Outlook.Ui
 
                     var key = new EntryKey()
                     {
-                        EntryType = EntryType.Outlook,
+                        EntryType = EntryType.Appointment,
                         EntryID = item.EntryID,
                         Subject = item.Subject,
                         Email = email
@@ -204,7 +203,7 @@ namespace Evtalix.Office.Outlook.Ui
                     var key = entryKeyProviders.Select(x => x.GetKeyFromItem(item)).FirstOrDefault(x => x != null)
                               ?? new EntryKey()
                               {
-                                  EntryType = EntryType.OutlookTask,
+                                  EntryType = EntryType.TaskItem,
                                   EntryID = item.EntryID,
                                   Subject = item.Subject,
                                   Email = email
@@ -261,7 +260,7 @@ namespace Evtalix.Office.Outlook.Ui
                     var key = entryKeyProviders.Select(x => x.GetKeyFromItem(item)).FirstOrDefault(x => x != null)
                               ?? new EntryKey()
                               {
-                                  EntryType = EntryType.OutlookMail,
+                                  EntryType = EntryType.MailItem,
                                   EntryID = item.EntryID,
                                   Subject = item.Subject,
                                   Email = email

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.Entity.Infrastructure;
 using System.Linq;
 using System.Net.Mail;
 using System.Runtime.InteropServices;
@@ -8,26 +7,17 @@ using System.Threading.Tasks;
 using System.Windows;
 using Evtalix.EasyProjects.Ui;
 using Evtalix.EasyProjects.Ui.Events;
-using Evtalix.EasyProjects.Ui.Screens;
 using Evtalix.Framework;
-using Evtalix.Framework.Data;
 using Evtalix.Framework.Events;
-using Evtalix.Framework.Exceptions;
-using Evtalix.Framework.Messages;
 using Evtalix.Framework.Settings;
-using Evtalix.Framework.Ui.Actions;
 using Evtalix.Framework.Ui.Events;
 using Evtalix.Framework.Ui.ViewModels;
 using Evtalix.Office.Common;
 using Evtalix.Office.Outlook.Adapters;
 using Evtalix.Office.Outlook.Extensions;
-using Evtalix.Office.Outlook.Managers;
-using Evtalix.Office.Outlook.Operations;
 using Evtalix.Services;
-using Evtalix.Services.Adapters;
 using Evtalix.TimeTracker.Ui;
 using Evtalix.TimeTracker.Ui.Model;
-using Evtalix.TimeTracker.Ui.Ui.Views;
 using Autofac;
 using Caliburn.Micro;
 using DevExpress.Data;
@@ -37,23 +27,21 @@ using Microsoft.Office.Interop.Outlook;
 using Microsoft.Office.Tools.Ribbon;
 using NLog;
 using NLog.Fluent;
-using OfficeReminders.Managers;
 using Folder = Microsoft.Office.Interop.Outlook.Folder;
 using IRibbonControl = Microsoft.Office.Core.IRibbonControl;
 using Task = System.Threading.Tasks.Task;
-using TaskAssignmentExplorer = Evtalix.EasyProjects.Ui.Screens.TaskAssignmentExplorer;
 using WindowsFormsHost = System.Windows.Forms.Integration.WindowsFormsHost;
+using Evtalix.Office.Outlook.OutlookIntegration;
 
 namespace Evtalix.Office.Outlook.Ui
 {
-	[ComVisible(true)]
 	public abstract partial class ServiceRibbonViewModelBase : RibbonViewModelBase
 		, IHandle<SettingChanged<ClientSettings>>
 		, IHandle<SyncServiceProgressInfo>
 		, IHandle<ShowMyAssigneeFolderRequest>
 		, IHandle<AppInitialized>
 	{
-		private bool IsInProjectsOrMyWorkFolder(IRibbonControl sender)
+		public bool IsInProjectsOrMyWorkFolder(IRibbonControl sender)
 		{
 			if (!IsDataStoreContextItems(sender))
 				return false;
@@ -64,13 +52,13 @@ namespace Evtalix.Office.Outlook.Ui
 				OutlookStore store = OlConnection.Store;
 				// Prefix match, so the Projects and MyWork roots and everything below them all
 				// count.
-				return folder.FolderPath.StartsWith(store.RootFolder.Projects.Folder.FolderPath)
-					|| folder.FolderPath.StartsWith(store.RootFolder.MyWork.Folder.FolderPath);
+				return folder.FolderPath.StartsWith(store.RootFolder.Projects.FolderPath)
+					|| folder.FolderPath.StartsWith(store.RootFolder.MyWork.FolderPath);
 			}
 			return false;
 		}
 
-		private bool IsProjectsRootFolder(IRibbonControl sender)
+		public bool IsProjectsRootFolder(IRibbonControl sender)
 		{
 			if (!IsDataStoreContextItems(sender))
 				return false;
@@ -79,12 +67,12 @@ namespace Evtalix.Office.Outlook.Ui
 			if (folder != null && OlConnection != null)
 			{
 				OutlookStore store = OlConnection.Store;
-				return folder.FolderPath == store.RootFolder.Projects.Folder.FolderPath;
+				return folder.FolderPath == store.RootFolder.Projects.FolderPath;
 			}
 			return false;
 		}
 
-		private bool IsProjectSubfolder(IRibbonControl sender)
+		public bool IsProjectSubfolder(IRibbonControl sender)
 		{
 			if (!IsDataStoreContextItems(sender))
 				return false;
@@ -94,8 +82,8 @@ namespace Evtalix.Office.Outlook.Ui
 			{
 				OutlookStore store = OlConnection.Store;
 				// The Projects root itself is excluded, so only folders below it match.
-				return folder.FolderPath != store.RootFolder.Projects.Folder.FolderPath
-					&& folder.FolderPath.StartsWith(store.RootFolder.Projects.Folder.FolderPath);
+				return folder.FolderPath != store.RootFolder.Projects.FolderPath
+					&& folder.FolderPath.StartsWith(store.RootFolder.Projects.FolderPath);
 			}
 			return false;
 		}
@@ -111,20 +99,20 @@ namespace Evtalix.Office.Outlook.Ui
 
 			var selection = context as Selection;
 			if (selection != null)
-				return selection.OfType<TaskItem>().Any(TaskAdapter.IsValidItem);
+				return selection.OfType<TaskItem>().Any(AddinItemsFilter.IsValidItem);
 
 			// A plain list is matched the same way as a Selection: one valid task is enough to
 			// return true.
 			var items = context as IList<object>;
 			if (items != null)
-				return items.OfType<TaskItem>().Any(TaskAdapter.IsValidItem);
+				return items.OfType<TaskItem>().Any(AddinItemsFilter.IsValidItem);
 
 			// A context that is neither a Selection nor a list is treated as a single item. The
 			// dynamic call binds to the IsValidItem overload that fits its runtime type.
-			return TaskAdapter.IsValidItem((dynamic)context);
+			return AddinItemsFilter.IsValidItem((dynamic)context);
 		}
 
-		private async Task SubmitTimeForSelection(IRibbonControl sender)
+		public async Task SubmitTimeForSelection(IRibbonControl sender)
 		{
 			var selection = sender.Context as Selection;
 			// An empty or non-Selection context does nothing. A mixed selection submits entries
@@ -187,7 +175,7 @@ namespace Evtalix.Office.Outlook.Ui
 					{
 						entry = new EntryKey
 						{
-							EntryType = EntryType.Task,
+							EntryType = EntryType.TaskItem,
 							EntryID = item.EntryID,
 							Subject = item.Subject,
 							Email = email
@@ -232,7 +220,7 @@ namespace Evtalix.Office.Outlook.Ui
 					{
 						entry = new EntryKey
 						{
-							EntryType = EntryType.Mail,
+							EntryType = EntryType.MailItem,
 							EntryID = item.EntryID,
 							Subject = item.Subject,
 							Email = email

@@ -8,7 +8,6 @@ using Evtalix.Framework.Ui.Events;
 using Evtalix.Model;
 using Evtalix.Office.Common;
 using Evtalix.Office.Outlook.Extensions;
-using Evtalix.Office.Services.Notifications;
 using Evtalix.Services;
 using Caliburn.Micro;
 using Evtalix.Framework;
@@ -19,16 +18,15 @@ using Evtalix.Framework.Events;
 using DataFormats = System.Windows.DataFormats;
 using Evtalix.TimeTracker.Ui;
 using Exception = System.Exception;
+using Evtalix.TimeTracker.Ui.Model;
 
 
 namespace Evtalix.Office.Outlook.Ui
 {
-    [System.Runtime.InteropServices.ComVisible(true)]
 	// ReSharper disable once PartialTypeWithSinglePart
     public abstract partial class ServiceRibbonViewModelBase :
         RibbonViewModelBase,
         IHandle<SettingChanged<ClientSettings>>,
-        IHandle<SettingChanged>,
         IHandle<SyncServiceProgressInfo>,
         IHandle<ShowMyAssigneeFolderRequest>,
         IHandle<AppInitialized>
@@ -100,7 +98,7 @@ namespace Evtalix.Office.Outlook.Ui
                 var key = sources.Select(x => x.GetKeyFromItem(item)).FirstOrDefault(x => x != null) ?? new TimeTracker.Ui.Model.EntryKey
                 {
 
-                    EntryType = EntryType.Task,
+                    EntryType = EntryType.TaskItem,
                     EntryID = item.EntryID,
                     Subject = item.Subject,
                     Email = account
@@ -164,7 +162,7 @@ namespace Evtalix.Office.Outlook.Ui
                 // provider recognises the mail.
                 var key = sources.Select(x => x.GetKeyFromItem(item)).FirstOrDefault(x => x != null) ?? new TimeTracker.Ui.Model.EntryKey
                 {
-                    EntryType = EntryType.Email,
+                    EntryType = EntryType.MailItem,
                     EntryID = item.EntryID,
                     Subject = item.Subject,
                     Email = Email

@@ -17,7 +17,6 @@ using Microsoft.Office.Interop.Outlook;
 
 namespace Evtalix.Office.Outlook.Ui
 {
-    [System.Runtime.InteropServices.ComVisible(true)]
     public abstract partial class ServiceRibbonViewModelBase : RibbonViewModelBase,IHandle<SettingChanged<ClientSettings>>,
         IHandle<SyncServiceProgressInfo>, IHandle<ShowMyAssigneeFolderRequest>, IHandle<AppInitialized>
     {
@@ -59,7 +58,7 @@ namespace Evtalix.Office.Outlook.Ui
 
                     var entryKey = new EntryKey()
                     {
-                        EntryType = EntryType.Meeting,
+                        EntryType = EntryType.Appointment,
                         EntryID = item.EntryID,
                         Subject = item.Subject,
                         Email = account
@@ -85,10 +84,10 @@ namespace Evtalix.Office.Outlook.Ui
                     }
                     // Unlike meetings, tasks let a registered provider supply the key, passing the
                     // resolved account so the provider can use it.
-                    var entryKey = timeTrackerEntryProviders.Select(x => x.GetEntryKey(item, account)).FirstOrDefault(x=>x!=null) ?? 
+                    var entryKey = timeTrackerEntryProviders.Select(x => x.GetKeyFromItem(item)).FirstOrDefault(x=>x!=null) ?? 
                         new EntryKey()
                     {
-                        EntryType = EntryType.Task,
+                        EntryType = EntryType.TaskItem,
                         EntryID = item.EntryID,
                         Subject = item.Subject,
                         Email = account
@@ -122,10 +121,10 @@ namespace Evtalix.Office.Outlook.Ui
                     var client = item.Companies ?? item.SenderName;
                     var contactEmail = item.Sender.GetAddressEntryEmail();
 
-                    var entryKey = timeTrackerEntryProviders.Select(x => x.GetEntryKey(item)).FirstOrDefault(x => x != null) ??
+                    var entryKey = timeTrackerEntryProviders.Select(x => x.GetKeyFromItem(item)).FirstOrDefault(x => x != null) ??
                         new EntryKey()
                     {
-                        EntryType = EntryType.Email,
+                        EntryType = EntryType.MailItem,
                         EntryID = item.EntryID,
                         Subject = item.Subject,
                         Email = contactEmail

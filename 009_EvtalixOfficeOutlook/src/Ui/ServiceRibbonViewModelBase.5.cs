@@ -16,13 +16,13 @@ using Evtalix.Services;
 using Caliburn.Micro;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Outlook;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.Office.Outlook.Ui
 {
-    [System.Runtime.InteropServices.ComVisibleAttribute(true)]
     public abstract partial class ServiceRibbonViewModelBase : RibbonViewModelBase, IHandle<SettingChanged<ClientSettings>>, IHandle<SyncServiceProgressInfo>, IHandle<ShowMyAssigneeFolderRequest>, IHandle<AppInitialized>
         {
-            private void OpenPanes(IRibbonControl sender, bool pressed)
+            public void OpenPanes(IRibbonControl sender, bool pressed)
             {
                 // Falls back to the explorer in the ribbon context when no application wrapper or
                 // active explorer is available.
@@ -41,7 +41,7 @@ namespace Evtalix.Office.Outlook.Ui
                 }
             }
 
-            private bool IsOptionPaneChecked(IRibbonControl control)
+            public bool IsOptionPaneChecked(IRibbonControl control)
             {
                 var settings = SettingsManager.LoadSettings<PanesSettings>("IsPaneChecked");
 
@@ -50,7 +50,7 @@ namespace Evtalix.Office.Outlook.Ui
                 return (bool) settings.GetType().GetProperty(control.Tag).GetValue(settings);
             }
 
-            private void TogglePaneOptions(IRibbonControl sender, bool pressed)
+            public void TogglePaneOptions(IRibbonControl sender, bool pressed)
             {
                 EvtalixApplication.Telemetry.TrackPageView(TelemetryViews.ToggleTaskPaneOption);
 
@@ -74,21 +74,15 @@ namespace Evtalix.Office.Outlook.Ui
                 }
 
             }
-            private async Task UpdateEasyCrmEnabled()
-            {
-                // Test of metadata to check CRM extension support
-                var conn = await _connection();
-                EasyCrmEnabled = conn.Metadata.EasyCRMSupported;
-            }
 
-            private bool EnableFindControl(IRibbonControl sender)
+            public bool EnableFindControl(IRibbonControl sender)
             {
                 // Find stays disabled until the add-in is configured and while a search is
                 // running.
-                return AddinIsConfigured(sender) && _findTask == null;
+                return GetCanSyncAll() && _findTask == null;
             }
 
-            private string GetFindSupertip(IRibbonControl sender)
+            public string GetFindSupertip(IRibbonControl sender)
             {
                 return _findTask == null
                     ? getSupertip(sender)
@@ -102,7 +96,7 @@ namespace Evtalix.Office.Outlook.Ui
             /// </summary>
             private void InvokeFind(int findNum)
             {
-                RunOnUiThread(() =>
+                PlatformProvider.Current.OnUIThread(() =>
                 {
                     _findingText = _findText;
                     _findTask = Task.Run(async () =>

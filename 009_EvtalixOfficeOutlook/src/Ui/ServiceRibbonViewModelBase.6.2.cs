@@ -14,13 +14,13 @@ namespace Evtalix.Office.Outlook.Ui
 	using Evtalix.Model.Adapters;
 	using Evtalix.Office.Common;
 	using Evtalix.Office.Outlook.Properties;
-	using Evtalix.Resrces.Interface;
 	using Evtalix.Services;
 	using Microsoft.Office.Interop.Outlook;
 	using Caliburn.Micro;
 	using Evtalix.TimeTracker.Ui.Model;
+	using Task = System.Threading.Tasks.Task;
+	using Microsoft.Office.Core;
 
-	[ComVisible(true)]
 	public abstract partial class ServiceRibbonViewModelBase : RibbonViewModelBase
 		, IHandle<SettingChanged<ClientSettings>>
 		, IHandle<SyncServiceProgressInfo>
@@ -73,40 +73,12 @@ namespace Evtalix.Office.Outlook.Ui
 			return (bool)settings.GetType().GetProperty(control.Tag).GetValue(settings);
 		}
 
-		public void TogglePaneOption(IRibbonControl sender, bool pressed)
-		{
-			EvtalixApplication.Telemetry.TrackPageView(TelemetryViews.RecentTaskSelected);
-			SettingsManager.UpdateSettings<PanesSettings>(
-				x => {
-					// Looks up by Tag with a bool return type, so a missing or non-boolean option
-					// throws instead of being written.
-					var property = x.GetType().GetProperty(sender.Tag, typeof(bool));
-					if(property == null)
-					{
-						throw new InvalidOperationException(string.Format("Boolean option {0} is unknown.", sender?.Tag));
-					}
-					property.SetValue(x, pressed);
-				}, "TogglePaneOption");
 
-			// The auto-show split button and its menu read this option, so both are invalidated to
-			// redraw with the new state.
-			if(sender?.Tag == nameof(PanesSettings.AutoShow_TaskPane))
-			{
-				RibbonUi.InvalidateControl(nameof(ILiveEvtalixAddinRibbon.buttonAutoShowSplitButton));
-				RibbonUi.InvalidateControl(nameof(ILiveEvtalixAddinRibbon.buttonAutoShowSplitButtonMenu));
-			}
-		}
-
-		public async void Handle(ShowMyAssigneeFolderRequest message)
-		{
-			var connection = await _connection();
-			EasyCrmEnabled = connection.Metadata.EasyCRMSupported;
-		}
 
 		public bool ButtonFindByIdGetEnabled(IRibbonControl sender)
 		{
 			// Disabled while a find is running, so only one search is active at a time.
-			return AddinIsConfigured(sender) && _findTask == null;
+			return GetCanSyncAll() && _findTask == null;
 		}
 
 		public string ButtonFindByIdGetSupertip(IRibbonControl sender)
@@ -122,7 +94,7 @@ namespace Evtalix.Office.Outlook.Ui
 		/// </summary>
 		public async Task FindById()
 		{
-			var task = OlConnection.Tasks.Get(_findText)?.FirstOrDefault();
+			var task = OlConnection.Tasks.Get(_findText.ToId())?.FirstOrDefault();
 			if(task != null)
 			{
 				task.Display();

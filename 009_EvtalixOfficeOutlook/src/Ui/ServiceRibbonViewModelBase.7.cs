@@ -5,8 +5,6 @@ using System.Windows;
 using Evtalix.Framework;
 using Evtalix.Framework.Licensing;
 using Evtalix.Framework.Ui;
-using Evtalix.Framework.Ui.UrlHandler;
-using Evtalix.Framework.Services;
 using Evtalix.Model;
 using Evtalix.Model.Adapters;
 using Evtalix.Office.Common;
@@ -16,9 +14,6 @@ using Evtalix.Office.Outlook.Extensions;
 using Evtalix.Office.Outlook.Properties;
 using Evtalix.Services;
 using Caliburn.Micro;
-using Evtalix.Office.Common.Settings;
-using Evtalix.Office.Common.UrlHandler;
-using Evtalix.Office.Common.UrlHandler.Logging;
 using Evtalix.Framework.Events;
 using Evtalix.Framework.Extensions;
 using Evtalix.Framework.Settings;
@@ -27,21 +22,17 @@ using Evtalix.EasyProjects.Ui.Events;
 using System.Threading.Tasks;
 using Microsoft.Office.Core;
 using System.Runtime.CompilerServices;
-using Evtalix.Federal.Common.Metadata;
-using Evtalix.Framework.Extensions.ComExtensions;
 using Microsoft.Win32;
 using NLog;
 using stdole;
-using Settings = Evtalix.Framework.Settings.Settings;
 using Evtalix.EasyProjects.Ui;
 using Microsoft.Office.Interop.Outlook;
 using Evtalix.TimeTracker.Ui;
-using Evtalix.TimeTracker.Ui.Events;
 using Evtalix.TimeTracker.Ui.Model;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.Office.Outlook.Ui
 {
-    [ComVisible(true)]
     public abstract partial class ServiceRibbonViewModelBase :
         RibbonViewModelBase,
         IHandle<SettingChanged<ClientSettings>>,
@@ -180,7 +171,7 @@ namespace Evtalix.Office.Outlook.Ui
 
         private void OpenInFrToURL(TaskItem taskItem)
         {
-            if (TaskAdapter.IsValidItem(taskItem))
+            if (AddinItemsFilter.IsValidItem(taskItem))
             {
                 var task = new TaskAdapter(taskItem, false);
                 if (task.TaskId.IsNotEmptyId())
@@ -228,7 +219,7 @@ namespace Evtalix.Office.Outlook.Ui
 
                             var entry = new EntryKey()
                             {
-                                EntryType = EntryType.OutlookEvent,
+                                EntryType = EntryType.Appointment,
                                 EntryID = item.EntryID,
                                 Subject = item.Subject,
                                 Email = email
@@ -255,7 +246,7 @@ namespace Evtalix.Office.Outlook.Ui
                             var entry = providers.Select(x => x.GetKeyFromItem(item)).FirstOrDefault(x => x != null)
                                 ?? new EntryKey()
                                 {
-                                    EntryType = EntryType.OutlookTask,
+                                    EntryType = EntryType.TaskItem,
                                     EntryID = item.EntryID,
                                     Subject = item.Subject,
                                     Email = email
@@ -308,7 +299,7 @@ namespace Evtalix.Office.Outlook.Ui
                             var entry = providers.Select(x => x.GetKeyFromItem(item)).FirstOrDefault(x => x != null) 
                                 ?? new EntryKey()
                                 {
-                                    EntryType = EntryType.OutlookMessage,
+                                    EntryType = EntryType.MailItem,
                                     EntryID = item.EntryID,
                                     Subject = item.Subject,
                                     Email = email
@@ -358,7 +349,7 @@ namespace Evtalix.Office.Outlook.Ui
 
             if (OlConnection != null)
             {
-                var rootFolder = OlConnection.Store.RootFolder.MyWork.Folder;
+                var rootFolder = OlConnection.Store.RootFolder.MyWork;
                 OlApplicationWrapper.SelectFolder(rootFolder);
             }
 
@@ -431,7 +422,7 @@ namespace Evtalix.Office.Outlook.Ui
 
         #region Title and Labels/Captions
 
-        public override string GetLabelText(string labelId)
+        public override string GetLabelText(string labelId, string tag = null)
         {
             if (ProductInfo.Current == null)
             {
@@ -470,7 +461,7 @@ namespace Evtalix.Office.Outlook.Ui
 
             return _logger.DoAndHandleAsCriticalException(
 
-                () => AddinIsConfigured(sender) && _findTask == null, "getSearchButtonEnabled", false);
+                () => GetCanSyncAll() && _findTask == null, "getSearchButtonEnabled", false);
         }
 
         public string getSearchButtonSupertip(IRibbonControl sender)
@@ -481,7 +472,7 @@ namespace Evtalix.Office.Outlook.Ui
             }
 
             return _logger.DoAndHandleAsCriticalException(
-                () => Settings.IsConfigured ? Resources.Ribbon_FindByIdSearchButtonSupertip : Resources.Ribbon_FindByIdSearchButtonSupertipNotConfiuged, "getSearchButtonSupertip", false);
+                () => !Settings.IsNotConfigured ? OlResx.Ribbon_FindByIdSearchButtonSupertip : OlResx.Ribbon_FindByIdSearchButtonSupertipNotConfiuged, "getSearchButtonSupertip", false);
         }
 
         public void findByID(IRibbonControl sender)
@@ -499,7 +490,7 @@ namespace Evtalix.Office.Outlook.Ui
                             _findingText = _findText;
                             _findTask = Task.Run(async () =>
                                 {
-                                    var userWorkFolderTaskFromCache = OlConnection.Tasks.Get(_findText)?.FirstOrDefault();
+                                    var userWorkFolderTaskFromCache = OlConnection.Tasks.Get(_findText.ToId())?.FirstOrDefault();
                                     if (userWorkFolderTaskFromCache != null)
                                     {
                                         userWorkFolderTaskFromCache.Display();

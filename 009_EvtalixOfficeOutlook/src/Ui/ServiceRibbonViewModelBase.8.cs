@@ -2,11 +2,9 @@ namespace Evtalix.Office.Outlook.Ui
 {
     using Evtalix.EasyProjects.Ui;
     using Evtalix.EasyProjects.Ui.Events;
-    using Evtalix.EasyProjects.Ui.Model;
     using Evtalix.Framework;
     using Evtalix.Framework.Settings;
     using Evtalix.Framework.Ui.Events;
-    using Evtalix.Office.Common.Interop;
     using Evtalix.Office.Outlook.Extensions;
     using Evtalix.Services;
     using Caliburn.Micro;
@@ -20,6 +18,8 @@ namespace Evtalix.Office.Outlook.Ui
     using System.Windows.Threading;
     using Evtalix.TimeTracker.Ui;
     using Evtalix.TimeTracker.Ui.Model;
+    using Task = System.Threading.Tasks.Task;
+    using Microsoft.Office.Tools.Ribbon;
 
     public abstract partial class ServiceRibbonViewModelBase : RibbonViewModelBase, IHandle<SettingChanged<ClientSettings>>, IHandle
     {
@@ -77,7 +77,7 @@ namespace Evtalix.Office.Outlook.Ui
                     }
                     var entry = new EntryKey()
                     {
-                        EntryType = EntryType.Task,
+                        EntryType = EntryType.TaskItem,
                         EntryID = taskItem.EntryID,
                         Subject = taskItem.Subject,
                         Email = email,

@@ -10,31 +10,25 @@ using Evtalix.Framework;
 using Evtalix.Framework.Events;
 using Evtalix.Framework.Extensions;
 using Evtalix.Framework.Licensing;
-using Evtalix.Framework.Logic;
 using Evtalix.Framework.Settings;
 using Evtalix.Framework.Ui.Events;
 using Evtalix.Office.Common;
 using Evtalix.Office.Outlook.Adapters;
 using Evtalix.Office.Outlook.Events;
-using Evtalix.Office.Outlook.Logic;
 using Evtalix.Office.Outlook.Properties;
-using Evtalix.Office.Outlook.Ui.Attacher;
-using Evtalix.Office.Outlook.Ui.Container.ViewModels;
-using Evtalix.Office.Outlook.Ui.Settings;
-using Evtalix.Ressources;
 using Evtalix.Services;
 using Caliburn.Micro;
 using Caliburn.Micro.Extras;
 using DevExpress.Xpf.Grid;
 using Evtalix.EasyProjects.Ui.Events;
-using Evtalix.Framework.EvtalixEvents;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Outlook;
 using Evtalix.Model;
+using Task = System.Threading.Tasks.Task;
+using Evtalix.Model.Enums;
 
 namespace Evtalix.Office.Outlook.Ui
 {
-    [ComVisible(true)]
     public abstract partial class ServiceRibbonViewModelBase : RibbonViewModelBase, 
         IHandle<SettingChanged<ClientSettings>>,
         IHandle,IHandle<SyncServiceProgressInfo>,
@@ -42,7 +36,7 @@ namespace Evtalix.Office.Outlook.Ui
         IHandle<AppInitialized>
     {
 
-        private void CreateProjectV2(IRibbonControl sender)
+        public void CreateProjectV2(IRibbonControl sender)
         {
             EvtalixApplication.Telemetry.TrackPageView(TelemetryViews.CreateProjectRootExplorer);
             var mapiFolder =
@@ -68,7 +62,7 @@ namespace Evtalix.Office.Outlook.Ui
             }
         }
 
-        private void EditProject(IRibbonControl sender)
+        public void EditProject(IRibbonControl sender)
         {
             var mapiFolder = sender?.Context as MAPIFolder;
             // Editing needs a folder context; without one nothing happens.
@@ -91,7 +85,7 @@ namespace Evtalix.Office.Outlook.Ui
                 });
         }
 
-        private void CreateProjectFromItem(IRibbonControl sender)
+        public void CreateProjectFromItem(IRibbonControl sender)
         {
             EvtalixApplication.Telemetry.TrackPageView(TelemetryViews.CreateProjectFromItem);
             var item = GetCurrentItem(sender);
@@ -120,7 +114,7 @@ namespace Evtalix.Office.Outlook.Ui
             }
         }
 
-        private void CreateFromActiveSelection(CopyAndDisplayRequest.RequestType taskType)
+        private void CreateFromActiveSelection(int taskType)
         {
             EvtalixApplication.Telemetry.TrackPageView(TelemetryViews.CreateFromSelection);
             // Disposes the selection once the requests are published; each selected item gets its
@@ -137,7 +131,7 @@ namespace Evtalix.Office.Outlook.Ui
             }
         }
 
-        private void OpenTasksFromContext(IRibbonControl sender)
+        public void OpenTasksFromContext(IRibbonControl sender)
         {
             EvtalixApplication.Telemetry.TrackPageView(TelemetryViews.ShowTaskFromContextMenu);
             var selection = sender.Context as Selection;
@@ -149,7 +143,7 @@ namespace Evtalix.Office.Outlook.Ui
             }
         }
 
-        private void OpenProjectsFromContext(IRibbonControl sender)
+        public void OpenProjectsFromContext(IRibbonControl sender)
         {
             EvtalixApplication.Telemetry.TrackPageView(TelemetryViews.ShowTaskFromRibbon);
             var selection = sender.Context as Selection;
@@ -160,7 +154,7 @@ namespace Evtalix.Office.Outlook.Ui
             }
         }
 
-        private void CreateTaskFromContext(IRibbonControl sender)
+        public void CreateTaskFromContext(IRibbonControl sender)
         {
             var selection = sender.Context as Selection;
             if (selection != null && selection.Count >= 1)
@@ -169,42 +163,42 @@ namespace Evtalix.Office.Outlook.Ui
                 // Every selected object is passed on without a type filter, so the request handler
                 // sees the item as it is.
                 selection.OfType<object>().ToList().ForEach(o =>
-                    PublishEvent(new CopyAndDisplayRequest(CopyAndDisplayRequest.RequestType.Task)
+                    PublishEvent(new CopyAndDisplayRequest((int)TaskTypeID.Task)
                     {
                         Context = o
                     }));
             }
         }
 
-        private void CreateIssueFromContext(IRibbonControl sender)
+        public void CreateIssueFromContext(IRibbonControl sender)
         {
             var selection = sender.Context as Selection;
             if (selection != null && selection.Count >= 1)
             {
                 EvtalixApplication.Telemetry.TrackPageView(TelemetryViews.CreateFromSelection);
                 selection.OfType<object>().ToList().ForEach(o =>
-                    PublishEvent(new CopyAndDisplayRequest(CopyAndDisplayRequest.RequestType.Issue)
+                    PublishEvent(new CopyAndDisplayRequest((int)TaskTypeID.Issue)
                     {
                         Context = o
                     }));
             }
         }
 
-        private void CreateRequestFromContext(IRibbonControl sender)
+        public void CreateRequestFromContext(IRibbonControl sender)
         {
             var selection = sender.Context as Selection;
             if (selection != null && selection.Count >= 1)
             {
                 EvtalixApplication.Telemetry.TrackPageView(TelemetryViews.CreateFromSelection);
                 selection.OfType<object>().ToList().ForEach(o =>
-                    PublishEvent(new CopyAndDisplayRequest(CopyAndDisplayRequest.RequestType.Request)
+                    PublishEvent(new CopyAndDisplayRequest((int)TaskTypeID.Request)
                     {
                         Context = o
                     }));
             }
         }
 
-        private void CopyMessageFromContext(IRibbonControl sender)
+        public void CopyMessageFromContext(IRibbonControl sender)
         {
             var selection = sender.Context as Selection;
             if (selection != null && selection.Count >= 1)
@@ -230,23 +224,23 @@ namespace Evtalix.Office.Outlook.Ui
             }
         }
 
-        private bool CanOpenTask(IRibbonControl control)
+        public bool CanOpenTask(IRibbonControl control)
         {
             var item = GetCurrentItem(control);
             // The task id is read from an adapter over the current item, so only valid items that
             // already carry a task id qualify.
-            return item != null && item.IsValidItem() && GetTaskAdapter(control).TaskId.IsNotEmptyId();
+            return item != null && AddinItemsFilter.IsValidItem(item) && GetTaskAdapter(control).TaskId.IsNotEmptyId();
         }
 
-        private bool IsValidCurrentItem(IRibbonControl control)
+        public bool IsValidCurrentItem(IRibbonControl control)
         {
             var item = GetCurrentItem(control);
-            return item != null && item.IsValidItem();
+            return item != null && AddinItemsFilter.IsValidItem(item);
         }
 
         private void OpenTaskInFullDetailsView(TaskItem o)
         {
-            if (o.IsValidItem())
+            if (AddinItemsFilter.IsValidItem(o))
             {
                 var adapter = new TaskAdapter(o);
                 // Items with an empty task id are skipped silently.
@@ -264,7 +258,7 @@ namespace Evtalix.Office.Outlook.Ui
             {
                 selection.TaskItems.ToList().ForEach(o =>
                 {
-                    if (o.IsValidItem())
+                    if (AddinItemsFilter.IsValidItem(o))
                     {
                         var adapter = new TaskAdapter(o);
                         // Despite the method name, this opens each selected item's project, and
@@ -280,7 +274,7 @@ namespace Evtalix.Office.Outlook.Ui
 
         private void OpenProjectInFullDetailsView(TaskItem o)
         {
-            if (o.IsValidItem())
+            if (AddinItemsFilter.IsValidItem(o))
             {
                 var adapter = new TaskAdapter(o);
                 // Items with an empty project id are skipped silently.
@@ -361,7 +355,7 @@ namespace Evtalix.Office.Outlook.Ui
             // false.
             using (var selection = OlApplicationWrapper?.GetActiveExplorerSelection())
             {
-                if (selection != null && IsItAddinTaskContextItem(selection.Items))
+                if (selection != null && IsDataStoreContextItems(selection.Items))
                 {
                     return true;
                 }

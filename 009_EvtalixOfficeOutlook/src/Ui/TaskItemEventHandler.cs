@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Evtalix.Framework;
-using Evtalix.Framework.Ui.Xaml;
 using Evtalix.Model;
 using Evtalix.Office.Outlook.Adapters;
 using Evtalix.Office.Outlook.Extensions;

@@ -7,7 +7,6 @@ using Evtalix.Office.Common;
 using Evtalix.Office.Outlook.Adapters;
 using Evtalix.Office.Outlook.Extensions;
 using Evtalix.Office.Outlook.Extensions.ComCleanup;
-using Evtalix.Office.Outlook.Services;
 using Caliburn.Micro;
 using Microsoft.Office.Interop.Outlook;
 using NLog;

@@ -1,5 +1,3 @@
-using Evtalix.Office.Outlook.TimerListeners;
-using Evtalix.Office.Outlook.Ui.Controls.RibbonItem;
 using NLog;
 using System;
 using System.Collections.Generic;
@@ -7,10 +5,8 @@ using System.Linq;
 using Brush = System.Drawing.Brush;
 using Brushes = System.Drawing.Brushes;
 using Evtalix.Office.Outlook.Events;
-using Evtalix.ExceptionHandling;
 using Evtalix.Framework.Licensing;
 using static Evtalix.Framework.EvtalixApplication;
-using Evtalix.Office.Outlook.Ui.Controls;
 
 namespace Evtalix.Office.Outlook.Ui
 {

@@ -18,6 +18,7 @@ using Evtalix.EasyProjects.Ui.LookUps;
 using Evtalix.EasyProjects.Ui.ViewModels;
 using Evtalix.Model;
 using Evtalix.Services;
+using Task = System.Threading.Tasks.Task;
 using IdExtensions = global::IdExtensions;
 
 #endregion
@@ -60,7 +61,7 @@ namespace Evtalix.Office.Outlook.ViewModels
                     return;
                 }
                 _notificationsViewModel = value;
-                OnPropertyChanged(m => m.NotificationsViewModel);
+                OnPropertyChanged(() => NotificationsViewModel);
             }
         }
 
@@ -88,7 +89,7 @@ namespace Evtalix.Office.Outlook.ViewModels
                     return;
                 }
                 _isChangedSettings = value;
-                OnPropertyChanged(m => m.IsChangedSettings);
+                OnPropertyChanged(() => IsChangedSettings);
             }
         }
 
@@ -105,7 +106,7 @@ namespace Evtalix.Office.Outlook.ViewModels
                     return;
                 }
                 _isSyncEnabled = value;
-                OnPropertyChanged(m => m.IsSyncEnabled);
+                OnPropertyChanged(() => IsSyncEnabled);
             }
         }
 
@@ -122,7 +123,7 @@ namespace Evtalix.Office.Outlook.ViewModels
                     return;
                 }
                 _postTimeEntries = value;
-                OnPropertyChanged(m => m.PostTimeEntries);
+                OnPropertyChanged(() => PostTimeEntries);
             }
         }
 
@@ -139,7 +140,7 @@ namespace Evtalix.Office.Outlook.ViewModels
                     return;
                 }
                 _postTimeEntriesOnlyForOccurredEvents = value;
-                OnPropertyChanged(m => m.PostTimeEntriesOnlyForOccurredEvents);
+                OnPropertyChanged(() => PostTimeEntriesOnlyForOccurredEvents);
             }
         }
 
@@ -156,7 +157,7 @@ namespace Evtalix.Office.Outlook.ViewModels
                     return;
                 }
                 _doNotSyncOldEvents = value;
-                OnPropertyChanged(m => m.DoNotSyncOldEvents);
+                OnPropertyChanged(() => DoNotSyncOldEvents);
             }
         }
 
@@ -173,7 +174,7 @@ namespace Evtalix.Office.Outlook.ViewModels
                     return;
                 }
                 _daysForOldEvents = value;
-                OnPropertyChanged(m => m.DaysForOldEvents);
+                OnPropertyChanged(() => DaysForOldEvents);
             }
         }
 
@@ -190,7 +191,7 @@ namespace Evtalix.Office.Outlook.ViewModels
                     return;
                 }
                 _calendarFolders = value;
-                OnPropertyChanged(m => m.CalendarFolders);
+                OnPropertyChanged(() => CalendarFolders);
             }
         }
 
@@ -207,7 +208,7 @@ namespace Evtalix.Office.Outlook.ViewModels
                     return;
                 }
                 _projectLookUp = value;
-                OnPropertyChanged(m => m.ProjectLookUp);
+                OnPropertyChanged(() => ProjectLookUp);
             }
         }
 
@@ -429,8 +430,8 @@ namespace Evtalix.Office.Outlook.ViewModels
 
                 // CanRemoveItem depends on the selection, so it is raised together with it to
                 // refresh the remove command.
-                OnPropertyChanged(m => m.CanRemoveItem);
-                OnPropertyChanged(m => m.SelectedItem);
+                OnPropertyChanged(() => CanRemoveItem);
+                OnPropertyChanged(() => SelectedItem);
             }
         }
 

@@ -18,6 +18,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
+using TaskStatus = System.Threading.Tasks.TaskStatus;
 
 namespace Evtalix.Office.Outlook.ViewModels
 {

@@ -176,6 +176,7 @@ namespace Microsoft.Office.Interop.Outlook
 		public string StoreID { get; } = ItemBase.NewId();
 		public MAPIFolder GetRootFolder() => Root;
 		internal FolderClass GetDefaultFolder(OlDefaultFolders FolderType) => Defaults.TryGetValue(FolderType, out var folder) ? folder : throw NameSpaceClass.NotFound(FolderType.ToString());
+		MAPIFolder _Store.GetDefaultFolder(OlDefaultFolders FolderType) => GetDefaultFolder(FolderType);
 	}
 
 	public class ExplorersClass : Explorers

@@ -75,6 +75,7 @@ namespace Microsoft.Office.Interop.Outlook
 		bool IsOpen { get; }
 		NameSpace Session { get; }
 		string StoreID { get; }
+		MAPIFolder GetDefaultFolder(OlDefaultFolders FolderType);
 		MAPIFolder GetRootFolder();
 	}
 

@@ -9,5 +9,8 @@ namespace Microsoft.Office.Tools.Ribbon
 	public interface RibbonButton
 	{
 		object Context { get; }
+
+		/// <summary>What the add-in set on the button to tell it apart.</summary>
+		object Tag { get; }
 	}
 }

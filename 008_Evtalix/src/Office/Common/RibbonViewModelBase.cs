@@ -93,7 +93,7 @@ namespace Evtalix.Office.Common
 		/// Nothing is published while EventAggregator is unset, so the ribbon actions then only
 		/// record telemetry. The event is queued to the UI thread without waiting for handlers.
 		/// </summary>
-		protected void PublishEvent(EventBase ev)
+		protected void PublishEvent(object ev)
 		{
 			_logger.DoWithReport(() =>
 			{

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using Evtalix.Framework;
+using Evtalix.Office.Common;
 using Microsoft.Office.Interop.Outlook;
 
 namespace Evtalix.Office.Outlook
@@ -11,6 +13,12 @@ namespace Evtalix.Office.Outlook
 	/// </summary>
 	public partial class OlApplicationWrapper
 	{
+		/// <summary>
+		/// The folders the explorers have shown (by EntryID), whose items' moves and deletes are
+		/// watched; a folder's events last as long as this reference.
+		/// </summary>
+		private readonly Dictionary<string, MAPIFolder> _shownFolders = new Dictionary<string, MAPIFolder>();
+
 		public OlApplicationWrapper(Application application)
 		{
 			Application = application;
@@ -47,6 +55,8 @@ namespace Evtalix.Office.Outlook
 
 			events.SelectionChange += () => _logger.DoAndHandleAsNonCriticalException(() =>
 				ItemSelected?.Invoke(this, Tuple.Create(explorer.Wrap(), explorer.Selection.Wrap())), "Explorer.SelectionChange");
+			WatchItemMoves(explorer.CurrentFolder);
+			events.FolderSwitch += () => WatchItemMoves(explorer.CurrentFolder);
 			events.FolderSwitch += () => idleRun(() => _logger.DoAndHandleAsNonCriticalException(() =>
 				FolderSwitchAsync?.Invoke(this, new Common.EventArgs<FolderWrapper>(explorer.CurrentFolder?.Wrap())), "Explorer.FolderSwitch"));
 			events.Close += () =>
@@ -58,6 +68,60 @@ namespace Evtalix.Office.Outlook
 				_logger.DoAndHandleAsNonCriticalException(() => ExplorerClosed?.Invoke(this, System.EventArgs.Empty), "Explorer.Close");
 				idleRun(() => ExplorerClosedAsync?.Invoke(this, System.EventArgs.Empty), "Explorer.Close");
 			};
+		}
+
+		/// <summary>
+		/// Watches the items of a folder an explorer shows: the user moves and deletes items there.
+		/// </summary>
+		private void WatchItemMoves(MAPIFolder folder)
+		{
+			if (folder == null)
+			{
+				return;
+			}
+			lock (_shownFolders)
+			{
+				if (_shownFolders.ContainsKey(folder.EntryID))
+				{
+					return;
+				}
+				_shownFolders[folder.EntryID] = folder;
+			}
+			((MAPIFolderEvents_12_Event)folder).BeforeItemMove +=
+				(object item, MAPIFolder moveTo, ref bool cancel) => OnBeforeItemMove(folder, item, moveTo, ref cancel);
+		}
+
+		/// <summary>
+		/// An add-in item (a task, or a task's calendar entry) leaving a folder: moved to its store's
+		/// Deleted Items, or deleted outright (no target), it goes out as BeforeAddinItemDelete, else
+		/// as BeforeAddinItemMove; a handler's Cancel keeps it where it is.
+		/// </summary>
+		private void OnBeforeItemMove(MAPIFolder folder, object item, MAPIFolder moveTo, ref bool cancel)
+		{
+			if (!AddinItemsFilter.IsValidItem(item) && !AddinItemsFilter.IsValidTaskCalendarEventAdapterItem(item))
+			{
+				return;
+			}
+
+			var args = new CancelMoveEventArgs<object, FolderWrapper, FolderWrapper>(item) { From = folder.Wrap(), To = moveTo?.Wrap() };
+			var cancelled = false;
+			_logger.DoAndHandleAsCriticalException(() =>
+			{
+				var deletedItems = NameSpace.GetStoreFromID(folder.StoreID).GetDefaultFolder(OlDefaultFolders.olFolderDeletedItems);
+				if (moveTo == null || moveTo.EntryID == deletedItems.EntryID)
+				{
+					BeforeAddinItemDelete?.Invoke(this, args);
+				}
+				else
+				{
+					BeforeAddinItemMove?.Invoke(this, args);
+				}
+				cancelled = args.Cancel;
+			}, "Folder.BeforeItemMove");
+			if (cancelled)
+			{
+				cancel = true;
+			}
 		}
 	}
 }
