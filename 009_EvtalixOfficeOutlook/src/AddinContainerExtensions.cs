@@ -113,7 +113,7 @@ namespace Evtalix.Office.Outlook
             builder.RegisterType<AppointmentItemEventHandler>();
             builder.RegisterType<TaskItemInlineChangesObserver>();
             builder.RegisterType<TaskItemListener>().As<IStartable>().SingleInstance();
-            builder.RegisterType<FolderEventHandler>().AutoActivate().SingleInstance();
+            builder.RegisterType<FolderEventHandler>().AsSelf().AutoActivate().SingleInstance();
             builder.RegisterType<UiHooks>().As<IStartable>().SingleInstance();
             builder.RegisterType<ItemSendHook>().AutoActivate().SingleInstance();
             builder.RegisterType<AutoActivateLicenseByMail>().AutoActivate().SingleInstance();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Threading.Tasks;
 using Caliburn.Micro;
@@ -357,6 +358,28 @@ namespace Evtalix.Office.Outlook.Ui
         public void CopyNewRequest(IRibbonControl control)
         {
             CreateFromActiveSelection((int)TaskTypeID.Request);
+        }
+
+        /// <summary>
+        /// Converts the items selected in the active explorer into a new CRM case.
+        /// </summary>
+        public void CopyNewCase(IRibbonControl control)
+        {
+            CopyTextAndNewCase();
+        }
+
+        /// <summary>
+        /// The sync button's label and image (getLabel, getImage of buttonSyncLabel, which
+        /// UpdateRibbon refreshes): synced, syncing (what is being synced) or failed.
+        /// </summary>
+        public string GetSyncLabel(IRibbonControl control)
+        {
+            return GetLabel();
+        }
+
+        public Bitmap GetSyncImage(IRibbonControl control)
+        {
+            return GetSyncImage();
         }
 
         #endregion

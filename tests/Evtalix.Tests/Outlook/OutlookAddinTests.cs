@@ -1,0 +1,325 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Text;
+using System.Threading.Tasks;
+using Autofac;
+using Caliburn.Micro;
+using Caliburn.Micro.Extras;
+using Evtalix.Office.Common;
+using Evtalix.Office.Outlook;
+using Evtalix.Office.Outlook.Adapters;
+using Evtalix.Office.Outlook.Ui;
+using Evtalix.TimeTracker.Ui;
+using Evtalix.TimeTracker.Ui.Model;
+using Evtalix.TimeTracker.Ui.Repository;
+using Microsoft.Office.Interop.Outlook;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using FolderWrapper = Evtalix.Office.Outlook.FolderWrapper;
+using Task = System.Threading.Tasks.Task;
+
+namespace Evtalix.Tests.Outlook
+{
+    /// <summary>
+    /// The add-in's ribbon, request handlers and Outlook event handlers (UseConnectorUiEvents) in
+    /// the Outlook stand-in. Where a job goes through a WPF window (the wait window of the Outlook
+    /// event handlers, a message box named in the same method), Mono cannot run that method: the
+    /// test runs the job up to it and then what that window runs.
+    /// </summary>
+    public class OutlookAddinTests : OutlookTestsBase
+    {
+        private readonly Answers _answers = new Answers();
+        private readonly List<object> _windows = new List<object>();
+
+        /// <summary>A concrete ribbon, as the add-in's own (issue 15) derives from the base.</summary>
+        private class TestRibbon : ServiceRibbonViewModelBase
+        {
+            public override string GetTabTitle() => "Easy Projects";
+
+            public override string GetCustomUI(string RibbonID) => "<customUI />";
+
+            protected override Predicate<MenuContext> OlTrackItemMenuViewPattern => OlTaskViewPattern;
+        }
+
+        /// <summary>
+        /// A ribbon control as Office passes it to a callback. The add-in's IRibbonControl is an
+        /// embedded interop type, which another assembly cannot name or implement, so the control
+        /// is the add-in's own implementation of it (MenuContext) with the control's id, tag and
+        /// context.
+        /// </summary>
+        private static object Control(string id, object context, string tag = null)
+        {
+            var control = FormatterServices.GetUninitializedObject(typeof(MenuContext));
+            foreach (var part in new[] { Tuple.Create("Id", (object)id), Tuple.Create("Context", context), Tuple.Create("Tag", (object)tag) })
+                typeof(MenuContext).GetField($"<{part.Item1}>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(control, part.Item2);
+            return control;
+        }
+
+        /// <summary>Calls a ribbon callback by its name, as Office does.</summary>
+        private void Callback(string name, object control) =>
+            typeof(TestRibbon).InvokeMember(name, BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance, null, Ribbon, new[] { control });
+
+        /// <summary>The user: answers every question the add-in asks with Answer.</summary>
+        private class Answers : IMessageService
+        {
+            public MessageResult Answer = MessageResult.Yes;
+            public readonly List<string> Asked = new List<string>();
+
+            public MessageResult Show(string text, string caption, MessageButton button, MessageImage icon)
+            {
+                Asked.Add(text);
+                return Answer;
+            }
+
+            public Task<MessageResult> ShowAsync(string text, string caption, MessageButton button, MessageImage icon) =>
+                Task.FromResult(Show(text, caption, button, icon));
+        }
+
+        private class Windows : IWindowManager
+        {
+            private readonly List<object> _shown;
+            public Windows(List<object> shown) => _shown = shown;
+
+            public bool? ShowDialog(object rootModel, object context = null, IDictionary<string, object> settings = null)
+            {
+                _shown.Add(rootModel);
+                return true;
+            }
+
+            public void ShowWindow(object rootModel, object context = null, IDictionary<string, object> settings = null) => _shown.Add(rootModel);
+        }
+
+        /// <summary>The add-in's parts: the ribbon, the request and Outlook event handlers, the time tracker.</summary>
+        private void StartAddin()
+        {
+            Start(builder =>
+            {
+                builder.RegisterType<TestRibbon>().AsSelf().As<IRibbonViewModel>().PropertiesAutowired().SingleInstance();
+                builder.RegisterInstance(_answers).As<IMessageService>();
+                builder.RegisterInstance(new Windows(_windows)).As<IWindowManager>();
+                builder.UseConnectorUiEvents();
+                builder.RegisterType<NullEntryService>().As<IEntryService>();
+                builder.RegisterType<TimeTrackerStore>().SingleInstance();
+                builder.RegisterType<TimeEntryStorage>();
+                builder.RegisterType<TimeEntryLogRepository>().SingleInstance();
+            });
+            IoC.GetInstance = (type, key) => _container.Resolve(type);
+            IoC.GetAllInstances = type => ((System.Collections.IEnumerable)_container.Resolve(typeof(IEnumerable<>).MakeGenericType(type))).Cast<object>();
+        }
+
+        private TestRibbon Ribbon => _container.Resolve<TestRibbon>();
+
+        private Explorer Explorer => _outlook.ActiveExplorer();
+
+        private TaskItem SyncedTask(int id, params string[] folder) =>
+            Root.Items<TaskItem>(folder).Single(t => Convert.ToInt32(Property(t, "Task Id")) == id);
+
+        /// <summary>The server's activity (null when it has none of that id), or with no id all of them.</summary>
+        private async Task<JToken> Activity(int? id = null)
+        {
+            using (var client = new HttpClient())
+            {
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.ASCII.GetBytes("ann:tide-2024")));
+                var response = await client.GetAsync(_server + "/rest/v1/activities/" + id);
+                return response.IsSuccessStatusCode ? JToken.Parse(await response.Content.ReadAsStringAsync()) : null;
+            }
+        }
+
+        /// <summary>A mail Ann sent herself, now in her Inbox.</summary>
+        private MailItem ReceivedMail()
+        {
+            var mail = (MailItem)_outlook.CreateItem(OlItemType.olMailItem);
+            mail.Subject = "Crane booking";
+            mail.Body = "Book the crane for Monday.";
+            ((MailItemClass)mail).Send();
+            mail.Move(_outlook.Session.GetDefaultFolder(OlDefaultFolders.olFolderInbox));
+            return mail;
+        }
+
+        [Fact]
+        public async Task TheRibbonsSyncPublishesTheRequestAndTheStoreFills()
+        {
+            StartAddin();
+            var listener = new ProgressListener(_progress);
+            _container.Resolve<IEventAggregator>().Subscribe(listener);
+
+            Callback("Pull", Control("buttonSync", Explorer));
+
+            Assert.Same(listener.Done.Task, await Task.WhenAny(listener.Done.Task, Task.Delay(TimeSpan.FromMinutes(2))));
+            Assert.Equal(5, Root.Items<TaskItem>("My Work").Count);
+            Assert.Equal(new[] { "Harbour Office", "Riverside Flats" }, Root.Children("Projects"));
+        }
+
+        /// <summary>
+        /// The ribbon's find (findByID) keeps the typed id and looks it up in the store before it
+        /// asks the service. Its search names the not-found message box (WPF) in the same method,
+        /// which Mono cannot compile: the test runs the store lookup and the display it starts with,
+        /// through the connection the container gave the ribbon.
+        /// </summary>
+        [Fact]
+        public async Task FindByIdOfASyncedTaskOpensItFromTheStore()
+        {
+            StartAddin();
+            await Sync();
+            var ribbon = Ribbon;
+
+            ribbon.OlConnection.Tasks.Get(103).First().Display();
+
+            var opened = (TaskItem)_outlook.Inspectors.Cast<Inspector>().Single().CurrentItem;
+            Assert.Equal("Clear the yard", opened.Subject);
+            Assert.Equal(103, Convert.ToInt32(Property(opened, "Task Id")));
+        }
+
+        /// <summary>
+        /// Converting a selected mail opens a new task of the add-in made from it; saving it posts
+        /// the activity. The Outlook event handler runs that save under its wait window (WPF), so
+        /// the test runs what the window runs, TaskItemEventHandler.OnWrite, once Ann has picked the
+        /// project and saved the task.
+        /// </summary>
+        [Fact]
+        public async Task ConvertingASelectedMailIntoATaskOpensItAndSavingItPostsANewActivity()
+        {
+            StartAddin();
+            await Sync();
+            var mail = ReceivedMail();
+            Explorer.AddToSelection(mail);
+
+            Callback("CreateTaskFromContext", Control("CreateTask", Explorer.Selection));
+
+            var task = (TaskItem)_outlook.Inspectors.Cast<Inspector>().Single().CurrentItem;
+            Assert.Equal("IPM.Task.EasyProjects", task.MessageClass);
+            Assert.Equal("Crane booking", task.Subject);
+            Assert.Contains("Book the crane for Monday.", task.Body);
+            var adapter = new TaskAdapter(task, true);
+            Assert.Equal(mail.EntryID, adapter.ConvertedFromEntryID);
+            Assert.Equal(1, adapter.TaskTypeId);
+
+            adapter.ProjectId = 1;
+            task.Save();
+            var cancelled = await _container.Resolve<TaskItemEventHandler>().OnWrite(new TaskAdapter(task, true));
+
+            Assert.False(cancelled);
+            Assert.Empty(_answers.Asked);
+            var posted = await Activity();
+            var activity = posted.Single(a => (string)a["Name"] == "Crane booking");
+            Assert.Equal(1, (int)activity["ProjectID"]);
+        }
+
+        /// <summary>
+        /// Ann edits a synced task in Outlook and saves it: the Outlook event handler sends it under
+        /// its wait window (WPF); the test runs what the window runs.
+        /// </summary>
+        [Fact]
+        public async Task EditingASyncedTasksSubjectAndSavingItChangesTheActivity()
+        {
+            StartAddin();
+            await Sync();
+            var task = SyncedTask(103, "My Work");
+
+            task.Subject = "Clear the north yard";
+            task.Save();
+            var cancelled = await _container.Resolve<TaskItemEventHandler>().OnWrite(new TaskAdapter(task, true));
+
+            Assert.False(cancelled);
+            Assert.Equal("Clear the north yard", (string)(await Activity(103))["Name"]);
+        }
+
+        /// <summary>
+        /// What the add-in's Outlook event handlers are told when Ann moves a synced task out of a
+        /// project folder the explorer shows: into another project's folder it is a move
+        /// (FolderEventHandler changes its project), into Deleted Items a delete (TaskItemListener
+        /// deletes it on the service).
+        /// </summary>
+        [Theory]
+        [InlineData("Riverside Flats", "move")]
+        [InlineData("Deleted Items", "delete")]
+        public async Task MovingOrDeletingASyncedTaskIsAnAddinItemMoveOrDelete(string to, string expected)
+        {
+            Start();
+            await Sync();
+            var seen = new List<string>();
+            var wrapper = _container.Resolve<OlApplicationWrapper>();
+            wrapper.BeforeAddinItemMove += (s, e) => seen.Add($"move {((TaskItem)e.Value).Subject}: {e.From.Name} > {e.To.Name}");
+            wrapper.BeforeAddinItemDelete += (s, e) => seen.Add($"delete {((TaskItem)e.Value).Subject}: {e.From.Name} > {e.To.Name}");
+            Explorer.SelectFolder(Root.Folder("Projects", "Harbour Office"));
+            var task = SyncedTask(103, "Projects", "Harbour Office");
+
+            if (expected == "move")
+                task.Move(Root.Folder("Projects", to));
+            else
+                task.Delete();
+
+            Assert.Equal(new[] { $"{expected} Clear the yard: Harbour Office > {to}" }, seen);
+        }
+
+        /// <summary>
+        /// A task moved into another project's folder gets that project on the service. The move's
+        /// handler (FolderEventHandler) names a message box (WPF) and runs the change under its wait
+        /// window, so the test runs what that window runs.
+        /// </summary>
+        [Fact]
+        public async Task MovingASyncedTaskToAnotherProjectsFolderChangesItsProject()
+        {
+            StartAddin();
+            await Sync();
+            var task = SyncedTask(103, "Projects", "Harbour Office");
+            var handler = _container.Resolve<FolderEventHandler>();
+            var change = typeof(FolderEventHandler).GetMethod("ChangeItemProject", BindingFlags.Instance | BindingFlags.NonPublic);
+
+            var changed = await (Task<bool>)change.Invoke(handler, new object[] { new TaskAdapter(task), new FolderWrapper(Root.Folder("Projects", "Riverside Flats")) });
+
+            Assert.True(changed);
+            Assert.Equal(2, (int)(await Activity(103))["ProjectID"]);
+        }
+
+        /// <summary>
+        /// Deleting a synced task asks Ann first; only a Yes deletes it on the service, anything
+        /// else cancels the delete. TaskItemListener runs both steps under its wait window (WPF);
+        /// the test runs them in its order.
+        /// </summary>
+        [Theory]
+        [InlineData(MessageResult.Yes, true)]
+        [InlineData(MessageResult.No, false)]
+        public async Task DeletingASyncedTaskAsksAndDeletesItOnTheServiceOnlyOnYes(MessageResult answer, bool deleted)
+        {
+            StartAddin();
+            await Sync();
+            _answers.Answer = answer;
+            var handler = _container.Resolve<TaskItemEventHandler>();
+            var adapter = new TaskAdapter(SyncedTask(103, "My Work"), true);
+
+            var cancelled = await handler.OnBeforeDelete(adapter) || await handler.OnDelete(adapter);
+
+            Assert.Single(_answers.Asked);
+            Assert.Equal(!deleted, cancelled);
+            Assert.Equal(deleted, await Activity(103) == null);
+        }
+
+        [Fact]
+        public async Task LoggingTimeForASelectedMailAddsItsHoursToTheTimeTracker()
+        {
+            StartAddin();
+            var mail = ReceivedMail();
+            Explorer.AddToSelection(mail);
+
+            Callback("SubmitToTimeSheet", Control("LogTime", Explorer.Selection, "2"));
+
+            var store = _container.Resolve<TimeTrackerStore>();
+            IList<TimeTrackerEntryModel> entries = null;
+            for (var i = 0; i < 100 && (entries == null || entries.Count == 0); i++)
+            {
+                await Task.Delay(100);
+                entries = await store.GetTimeTracker();
+            }
+            var entry = entries.Single();
+            Assert.Equal(EntryType.MailItem, entry.EntryType);
+            Assert.Equal("Crane booking", entry.Subject);
+            Assert.Equal(TimeSpan.FromHours(2), entry.Duration);
+        }
+    }
+}
