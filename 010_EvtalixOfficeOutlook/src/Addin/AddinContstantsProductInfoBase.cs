@@ -106,6 +106,16 @@ namespace Evtalix.Office.Outlook.Addin
             get { return "Billed #"; }
         }
 
+        public override string PropertyMilestone
+        {
+            get { return "Milestone"; }
+        }
+
+        public override string PropertyTaskKey
+        {
+            get { return "Task Key"; }
+        }
+
         /// <summary>
         /// Unlike the other names, this one is built from a localized resource, so it changes with
         /// the resource culture. English plus " #" gives, for example, "Assignee #".

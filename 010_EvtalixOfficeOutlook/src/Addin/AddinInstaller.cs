@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using Evtalix.Framework;
+using Evtalix.Framework.Ui;
 using Microsoft.VisualStudio.Tools.Applications.Deployment;
 using NLog;
 

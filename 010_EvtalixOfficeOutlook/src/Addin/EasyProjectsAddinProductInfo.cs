@@ -16,7 +16,7 @@ namespace Evtalix.Office.Outlook.Addin
             // The license file path is relative, not absolute.
             LicenseFilePath = "EvtalixSoftware\\OutlookAddin\\license.lic";
 
-            Product = LicenseProduct.Outlook;
+            Product = LicenseProduct.OutlookAddin;
             StoreDisplayName = "EasyProjects";
             ViewNameSimple = "Activities";
             ViewNameDetailed = "Activities Detailed";

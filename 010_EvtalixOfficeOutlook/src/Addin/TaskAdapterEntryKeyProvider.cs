@@ -1,3 +1,4 @@
+using Evtalix.Office.Common;
 using Evtalix.Office.Outlook.Adapters;
 using Evtalix.Services;
 using Evtalix.TimeTracker.Ui;
@@ -17,7 +18,7 @@ namespace Evtalix.Office.Outlook.Addin
         public EntryKey GetKeyFromItem(object item)
         {
             var ti = item as Microsoft.Office.Interop.Outlook.TaskItem;
-            if (ti != null && TaskAdapter.IsValidItem(ti))
+            if (ti != null && AddinItemsFilter.IsValidItem(ti))
             {
                 // All fields are copied out before the adapter is disposed at the end of the using
                 // block.
@@ -48,7 +49,7 @@ namespace Evtalix.Office.Outlook.Addin
 
                         return new EntryKey
                         {
-                            EntryType = EntryType.Message,
+                            EntryType = EntryType.MailItem,
                             EntryID = s.EntryID,
                             Subject = s.Subject,
                             Email = s.Sender.GetAddressEntryEmail(),

@@ -62,7 +62,6 @@ namespace Evtalix.Office.Outlook.Modules
                 .ExternallyOwned();
             builder.UseEpService();
 
-            builder.RegisterModule<InlineEditModule>();
 
             // All of these share one service type. Resolving IEnumerable<ITaskDetailsTabViewModel>
             // returns them in registration order, so reordering these blocks changes that

@@ -1,13 +1,14 @@
 // Stand-in for the VSTO runtime (Microsoft.Office.Tools.Outlook): the base of an Outlook add-in and the factory
 // handed to it. Outlook builds the add-in with a service provider that serves its Application, then loads it
-// (Load: Initialize, then the Startup event) and raises Shutdown when it closes (Unload).
+// (Load: Initialize, then the Startup event), asks it for its ribbon by the interface's id (the add-in as an
+// IServiceProvider) and raises Shutdown when it closes (Unload).
 using System;
 using Microsoft.Office.Core;
 using Microsoft.Office.Tools.Ribbon;
 
 namespace Microsoft.Office.Tools.Outlook
 {
-	public class OutlookAddInBase
+	public class OutlookAddInBase : IServiceProvider
 	{
 		protected OutlookAddInBase(Factory factory, IServiceProvider serviceProvider, string primaryCookie, string identifier)
 		{
@@ -32,6 +33,9 @@ namespace Microsoft.Office.Tools.Outlook
 
 		/// <summary>Outlook's part when it closes.</summary>
 		public void Unload() => Shutdown?.Invoke(this, EventArgs.Empty);
+
+		/// <summary>Outlook's part when it asks the add-in for a service (its ribbon: IRibbonExtensibility).</summary>
+		object IServiceProvider.GetService(Type serviceType) => RequestService(serviceType.GUID);
 
 		/// <summary>Runs before Startup; the add-in's generated part hooks in here.</summary>
 		protected virtual void Initialize() { }

@@ -93,7 +93,7 @@ namespace Evtalix.Tests.Outlook
             }
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             _container?.Dispose();
             if (Directory.Exists(_appData)) Directory.Delete(_appData, true);
@@ -101,17 +101,7 @@ namespace Evtalix.Tests.Outlook
 
         protected IContainer Start(Action<ContainerBuilder> more = null)
         {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _appData);
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(_appData, "local"));
-            // The inbox's first sync reads the messages of the last six months: the seed's are dated
-            // one and two days ago.
-            var seed = JObject.Parse(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Outlook", "seed.json")));
-            foreach (var message in seed["messages"])
-                message["PostDate"] = DateTime.Today.AddDays(-(int)message["MessageID"]).ToString("s");
-            var file = Path.Combine(_appData, "seed.json");
-            Directory.CreateDirectory(_appData);
-            File.WriteAllText(file, seed.ToString());
-            _server = EasyProjectsServer.Program.Start(file);
+            StartServer();
 
             var builder = new ContainerBuilder();
             builder.RegisterInstance(new EventAggregator()).As<IEventAggregator>();
@@ -128,8 +118,43 @@ namespace Evtalix.Tests.Outlook
             // The running Outlook, as the add-in's start is to give it.
             builder.RegisterInstance(new OlApplicationWrapper(_outlook));
             builder.RegisterType<OutlookService>().SingleInstance();
+            RegisterOutlookConnection(builder);
 
-            // UseOutlookConnection, less its settings tabs (their view is WPF).
+            builder.UseSync();
+            builder.AddActivitiesSync();
+            // The importers the add-in's module (010 EasyProjectsAddinModule) registers.
+            foreach (var type in new[] { typeof(InboxByMessagesImportService), typeof(CustomerImportService), typeof(ContactsImportService), typeof(CalendarEventsSyncByAllService), typeof(CalendarExportService) })
+                builder.RegisterType(type).AsImplementedInterfaces().PropertiesAutowired().SingleInstance();
+
+            more?.Invoke(builder);
+
+            SaveSignIn(_appData);
+            _container = builder.Build();
+            return _container;
+        }
+
+        /// <summary>Starts the server stand-in with the seed, the app-data folder pointed at the test's own.</summary>
+        protected void StartServer()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _appData);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(_appData, "local"));
+            // The inbox's first sync reads the messages of the last six months: the seed's are dated
+            // one and two days ago.
+            var seed = JObject.Parse(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Outlook", "seed.json")));
+            foreach (var message in seed["messages"])
+                message["PostDate"] = DateTime.Today.AddDays(-(int)message["MessageID"]).ToString("s");
+            var file = Path.Combine(_appData, "seed.json");
+            Directory.CreateDirectory(_appData);
+            File.WriteAllText(file, seed.ToString());
+            _server = EasyProjectsServer.Program.Start(file);
+        }
+
+        /// <summary>
+        /// What UseOutlookConnection registers, less its settings tabs and the linked-task pane's
+        /// view (WPF).
+        /// </summary>
+        protected static void RegisterOutlookConnection(ContainerBuilder builder)
+        {
             builder.RegisterType<OutlookConnection>().AsImplementedInterfaces().AsSelf().InstancePerLifetimeScope();
             builder.RegisterType<TaskLocator>().InstancePerLifetimeScope();
             builder.RegisterType<TaskCalendarRepository>().InstancePerLifetimeScope();
@@ -144,20 +169,10 @@ namespace Evtalix.Tests.Outlook
             builder.RegisterType<OutlookStore>();
             builder.RegisterType<EvtalixTypedSettingsProvider<PanesSettings>>().As<ISettingsProvider<PanesSettings>>();
             builder.RegisterType<EvtalixTypedSettingsProvider<CalendarSyncSettings>>().As<ISettingsProvider<CalendarSyncSettings>>();
-
-            builder.UseSync();
-            builder.AddActivitiesSync();
-            // The importers the add-in's module (010 EasyProjectsAddinModule) registers.
-            foreach (var type in new[] { typeof(InboxByMessagesImportService), typeof(CustomerImportService), typeof(ContactsImportService), typeof(CalendarEventsSyncByAllService), typeof(CalendarExportService) })
-                builder.RegisterType(type).AsImplementedInterfaces().PropertiesAutowired().SingleInstance();
-
-            more?.Invoke(builder);
-
-            var settings = new JsonSettingsProviderSeed(_appData);
-            settings.Write(_server);
-            _container = builder.Build();
-            return _container;
         }
+
+        /// <summary>Saves Ann's sign-in in the settings folder, before the container reads the settings.</summary>
+        protected void SaveSignIn(string settingsFolder) => new JsonSettingsProviderSeed(settingsFolder).Write(_server);
 
         /// <summary>Saves Ann's sign-in before the container reads the settings.</summary>
         private class JsonSettingsProviderSeed

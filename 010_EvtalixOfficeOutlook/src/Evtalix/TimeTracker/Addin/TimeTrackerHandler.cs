@@ -13,7 +13,6 @@ using Evtalix.Office.Outlook.Extensions;
 using Evtalix.Office.Outlook.Extensions.ComCleanup;
 using Evtalix.Resrces;
 using Evtalix.TimeTracker.Ui;
-using Evtalix.TimeTracker.Ui.Extensions;
 using Evtalix.TimeTracker.Ui.Model;
 using Autofac;
 using Caliburn.Micro;
@@ -21,6 +20,7 @@ using NLog;
 using MailItem = Microsoft.Office.Interop.Outlook.MailItem;
 using TaskItem = Microsoft.Office.Interop.Outlook.TaskItem;
 using AppointmentItem = Microsoft.Office.Interop.Outlook.AppointmentItem;
+using Timer = System.Timers.Timer;
 
 namespace Evtalix.TimeTracker.Addin
 {
@@ -286,7 +286,7 @@ namespace Evtalix.TimeTracker.Addin
 
             var key = new EntryKey
             {
-                EntryType = EntryType.Mail,
+                EntryType = EntryType.MailItem,
                 EntryID = mailItem.EntryID,
                 Subject = mailItem.Subject,
             };
@@ -336,7 +336,7 @@ namespace Evtalix.TimeTracker.Addin
                 {
                     key = new EntryKey
                     {
-                        EntryType = EntryType.Task,
+                        EntryType = EntryType.TaskItem,
                         EntryID = taskItem.EntryID,
                         Subject = taskItem.Subject,
                         Email = taskItem.Companies
@@ -349,7 +349,7 @@ namespace Evtalix.TimeTracker.Addin
                 {
                     key = new EntryKey
                     {
-                        EntryType = EntryType.Event,
+                        EntryType = EntryType.Appointment,
                         EntryID = appointment.EntryID,
                         Subject = appointment.Subject,
                         Email = appointment.Organizer
