@@ -26,7 +26,7 @@ namespace Evtalix.Services.EasyProjects
                 .InstancePerLifetimeScope();
 
             // What the sync services and windows ask for: the scope's connected connection.
-            builder.Register(c => c.Resolve<IConnectionManager>().GetConnection());
+            builder.Register(c => c.Resolve<IConnectionManager>().GetConnection()).ExternallyOwned();
 
             builder.RegisterType<EvtalixTypedSettingsProvider<ServiceSettings>>()
                 .As<ISettingsProvider<ServiceSettings>>();
