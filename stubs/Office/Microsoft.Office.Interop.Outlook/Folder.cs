@@ -115,7 +115,6 @@ namespace Microsoft.Office.Interop.Outlook
 				item.Stamp(nameof(MailItem.ReceivedTime), DateTime.Now);
 			}
 			lock (ItemList) ItemList.Add(item);
-			_items.OnItemAdd(item);
 			if (received) App.OnNewMail(item.EntryID);
 		}
 
@@ -123,12 +122,6 @@ namespace Microsoft.Office.Interop.Outlook
 		{
 			lock (Storage) if (Storage.Remove(item)) return;
 			lock (ItemList) ItemList.Remove(item);
-			_items.OnItemRemove();
-		}
-
-		internal void Changed(ItemBase item)
-		{
-			if (!(item is StorageItem)) _items.OnItemChange(item);
 		}
 
 		private static bool Same(string a, string b) => string.Equals(a, b, StringComparison.OrdinalIgnoreCase);

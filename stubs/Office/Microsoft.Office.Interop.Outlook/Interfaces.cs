@@ -13,9 +13,6 @@ namespace Microsoft.Office.Interop.Outlook
 	public delegate void ExplorerEvents_10_FolderSwitchEventHandler();
 	public delegate void ExplorerEvents_10_CloseEventHandler();
 	public delegate void InspectorEvents_10_CloseEventHandler();
-	public delegate void ItemsEvents_ItemAddEventHandler(object Item);
-	public delegate void ItemsEvents_ItemChangeEventHandler(object Item);
-	public delegate void ItemsEvents_ItemRemoveEventHandler();
 	public delegate void MAPIFolderEvents_12_BeforeItemMoveEventHandler(object Item, MAPIFolder MoveTo, ref bool Cancel);
 	public delegate void MAPIFolderEvents_12_BeforeFolderMoveEventHandler(MAPIFolder MoveTo, ref bool Cancel);
 	public delegate void NavigationPaneEvents_12_ModuleSwitchEventHandler(NavigationModule CurrentModule);
@@ -204,19 +201,14 @@ namespace Microsoft.Office.Interop.Outlook
 		MAPIFolder Add(string Name, object Type = null);
 	}
 
-	public interface ItemsEvents_Event
-	{
-		event ItemsEvents_ItemAddEventHandler ItemAdd;
-		event ItemsEvents_ItemChangeEventHandler ItemChange;
-		event ItemsEvents_ItemRemoveEventHandler ItemRemove;
-	}
-
 	public interface _Items : IEnumerable
 	{
 		int Count { get; }
 		dynamic Add(object Type = null);
 		Items Restrict(string Filter);
 	}
+
+	public interface ItemsEvents_Event { }
 
 	public interface Items : _Items, ItemsEvents_Event { }
 

@@ -112,8 +112,6 @@ namespace Microsoft.Office.Interop.Outlook
 			}
 		}
 
-		public Inspector GetInspector => App.InspectorList.Snapshot().FirstOrDefault(i => i.CurrentItem == this) ?? new InspectorClass(App, this);
-
 		public void Save()
 		{
 			if (EntryID != null && !Stored) throw new COMException("The item has been moved or deleted.");
@@ -122,11 +120,7 @@ namespace Microsoft.Office.Interop.Outlook
 			if (cancel) return;
 			LastModificationTime = DateTime.Now;
 			Saved = true;
-			if (EntryID != null)
-			{
-				Folder.Changed(this);
-				return;
-			}
+			if (EntryID != null) return;
 			EntryID = NewId();
 			Folder.Add(this);
 		}

@@ -45,7 +45,6 @@ namespace Microsoft.Office.Interop.Outlook
 		void Close(OlInspectorClose SaveMode);
 		void Delete();
 		void Display(object Modal = null);
-		Inspector GetInspector { get; }
 		dynamic Move(MAPIFolder DestFldr);
 		void Save();
 		void SaveAs(string Path, object Type = null);

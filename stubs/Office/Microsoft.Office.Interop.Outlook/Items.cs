@@ -1,7 +1,7 @@
 // Stand-in for the Outlook object model: the items of a folder (or a restricted set of them), with Outlook's
 // filter strings: terms "[Field] op value" (or "\"DASL name\"" for a field), joined by AND / OR; a field is a user
 // property of the item or one of its own properties, a value a number or a quoted string (a date in the local
-// format). A folder's Items raises ItemAdd, ItemChange and ItemRemove.
+// format).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -36,14 +36,6 @@ namespace Microsoft.Office.Interop.Outlook
 
 		public Items Restrict(string Filter) => new ItemsClass(_folder, List.Where(i => ItemFilter.Matches(i, Filter)).ToList());
 		public IEnumerator GetEnumerator() => List.GetEnumerator();
-
-		public event ItemsEvents_ItemAddEventHandler ItemAdd;
-		public event ItemsEvents_ItemChangeEventHandler ItemChange;
-		public event ItemsEvents_ItemRemoveEventHandler ItemRemove;
-
-		internal void OnItemAdd(object item) => ItemAdd?.Invoke(item);
-		internal void OnItemChange(object item) => ItemChange?.Invoke(item);
-		internal void OnItemRemove() => ItemRemove?.Invoke();
 
 		private List<ItemBase> List => _fixed ?? _folder.ItemList.Snapshot();
 	}
