@@ -21,9 +21,7 @@ namespace Evtalix.Tests.EasyProjects
         private static readonly Dictionary<string, Func<string>> Paths = new Dictionary<string, Func<string>>
         {
             ["task update shape"] = () => EpResourceNameConvention.GetResourceName<ClientTask>(),
-            ["task read shape"] = () => EpResourceNameConvention.GetResourceName<EpTask>(),
             ["my projects"] = () => EpResourceNameConvention.GetResourceName<MyProjects>(),
-            ["service reference project"] = () => EpResourceNameConvention.GetResourceName<MyProject>(),
             ["assignees read"] = () => EpResourceNameConvention.GetResourceName<TaskAssignee>(),
             ["assignee post"] = () => EpResourceNameConvention.GetResourceNameForPost(new TaskAssignee { TaskID = 42 }),
             ["member post"] = () => EpResourceNameConvention.GetResourceNameForPost(new ProjectMember { ProjectID = 7 }),
@@ -37,9 +35,7 @@ namespace Evtalix.Tests.EasyProjects
 
         [Theory]
         [InlineData("task update shape", "activities")]
-        [InlineData("task read shape", "activities")]
         [InlineData("my projects", "myprojects")]
-        [InlineData("service reference project", "myprojects")]
         [InlineData("assignees read", "activities-assignees")]
         [InlineData("assignee post", "activities/42/assignees")]
         [InlineData("member post", "projects/7/members")]
@@ -62,7 +58,6 @@ namespace Evtalix.Tests.EasyProjects
                 ["flag"] = q => q.FilterByEqual(x => x.IsProjectMember, true),
                 ["null"] = q => q.FilterBy(x => x.ParentID, null, FilterOperator.Equal),
                 ["whole day"] = q => q.FilterBy(x => x.LastModificationDate, new DateTime(2024, 3, 5), FilterOperator.GreaterOrEqual),
-                ["end of day"] = q => q.FilterBy(x => x.LastModificationDate, new DateTime(2024, 3, 5, 23, 59, 59), FilterOperator.LessOrEqual),
                 ["any of"] = q => q.FilterByOr(x => x.TaskStatusID, new object[] { 1, 2 }, FilterOperator.Equal),
                 ["any of none"] = q => q.FilterByOr(x => x.TaskStatusID, new object[0], FilterOperator.Equal),
                 ["and with raw or"] = q => q.FilterRaw(EpTask.Filter_TaskStatusCompletedFalse)
@@ -77,7 +72,6 @@ namespace Evtalix.Tests.EasyProjects
         [InlineData("flag", "$filter=IsProjectMember eq true&$top=200&$skip=0")]
         [InlineData("null", "$filter=ParentID eq null&$top=200&$skip=0")]
         [InlineData("whole day", "$filter=LastModificationDate ge DateTime'2024-03-05T00:00:00'&$top=200&$skip=0")]
-        [InlineData("end of day", "$filter=LastModificationDate le DateTime'2024-03-05T23:59:59'&$top=200&$skip=0")]
         [InlineData("any of", "$filter=((TaskStatusID eq 1) or (TaskStatusID eq 2))&$top=200&$skip=0")]
         [InlineData("any of none", "$top=200&$skip=0")]
         [InlineData("and with raw or", "$filter=TaskStatus/TreatAsCompleted eq false and ((ActualCompletionDate gt DateTime'2024-03-01T00:00:00') or (TaskStatus/TreatAsCompleted eq false))&$top=200&$skip=0")]

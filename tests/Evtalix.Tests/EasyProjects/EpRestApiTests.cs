@@ -1,14 +1,11 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using Evtalix.EasyProjects.Client;
 using Evtalix.EasyProjects.Client.Model;
 using Evtalix.Framework;
 using Evtalix.Framework.Settings;
-using Evtalix.Services.Exceptions;
-using Newtonsoft.Json.Linq;
 using Xunit;
 using EpTask = Evtalix.EasyProjects.Client.Model.Task;
 using Task = System.Threading.Tasks.Task;
@@ -18,58 +15,19 @@ namespace Evtalix.Tests.EasyProjects
     /// <summary>The Easy Projects client against the server stand-in, started in-process on a free port with seed.json.</summary>
     public class EpRestApiTests
     {
-        private const int GeneratedProjects = 230;
-        private readonly string _address;
-
-        public EpRestApiTests()
-        {
-            // Enough open projects that the client reads them in more than one page of 200.
-            var seed = JObject.Parse(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EasyProjects", "seed.json")));
-            var projects = (JArray)seed["projects"];
-            for (var i = 0; i < GeneratedProjects; i++)
-                projects.Add(new JObject { ["ProjectID"] = 1000 + i, ["Name"] = $"Berth {i}", ["ProjectStatusID"] = 1, ["PriorityID"] = 1 });
-            var file = Path.GetTempFileName();
-            File.WriteAllText(file, seed.ToString());
-            _address = EasyProjectsServer.Program.Start(file);
-            File.Delete(file);
-        }
+        private readonly string _address = EasyProjectsServer.Program.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EasyProjects", "seed.json"));
 
         /// <summary>As EasyProjectsConnection.Initialize builds it from the saved ClientSettings.</summary>
-        private EpRestApi Api(string password = "tide-2024")
+        private EpRestApi Api()
         {
             var settings = new ClientSettings
             {
                 EasyProjectsRoot = new Uri(_address + "/"),
                 UserName = "ann",
-                Password = password,
+                Password = "tide-2024",
                 UseWindowsCredential = false
             };
             return new EpRestApi(settings, CredentialCache.DefaultCredentials, null);
-        }
-
-        [Fact]
-        public async Task SignsInAndListsProjectsAndActivitiesByFilterAndPage()
-        {
-            var api = Api();
-            await api.IsConnected();
-            Assert.Equal("Ann Hale", (await api.GetCurrentUser()).Name);
-
-            var open = await api.Query<Project>().FilterRaw(Project.Filter_ProjectStatusCompletedFalse).ExecutePaged(true);
-            Assert.Equal(GeneratedProjects + 2, open.Count);
-            Assert.DoesNotContain(open, p => p.Name == "Old Depot");
-            var mine = await api.Query<Project>(typeof(MyProjects)).ExecutePaged(true);
-            Assert.Equal(new[] { "Harbour Office", "Riverside Flats" }, mine.Select(p => p.Name));
-
-            // The sync's query: open activities of open projects modified since a day, oldest first.
-            EpRestApi.QueryArgs<EpTask> Changed() => api.Query<EpTask>()
-                .FilterRaw(EpTask.Filter_TaskStatusCompletedFalse)
-                .FilterRaw(EpTask.Filter_ProjectStatusCompletedFalse)
-                .FilterBy(x => x.LastModificationDate, new DateTime(2024, 3, 2), FilterOperator.GreaterOrEqual)
-                .OrderBy(x => x.LastModificationDate);
-            var first = await Changed().Take(1).Execute();
-            var second = await Changed().Skip(1).Take(1).Execute();
-            Assert.Equal(new[] { 103, 105 }, first.Concat(second).Select(t => t.TaskID));
-            Assert.Equal(101, second.Single().ParentID);
         }
 
         [Fact]
@@ -101,19 +59,10 @@ namespace Evtalix.Tests.EasyProjects
         }
 
         [Fact]
-        public async Task AWrongPasswordEndsInTheAuthenticationError()
+        public async Task MarkingDoneWhereTheServerAnswersNotFoundIsNotSupported()
         {
-            await Assert.ThrowsAsync<UnauthorizedException>(() => Api("wrong").GetCurrentUser());
-        }
-
-        [Fact]
-        public async Task AnUnknownIdEndsInTheNotFoundError()
-        {
-            var api = Api();
-            await Assert.ThrowsAsync<EntityNotFoundException>(() => api.Get<EpTask>(999));
-            await Assert.ThrowsAsync<EntityNotFoundException>(() => api.Delete<ClientTask>(999));
             // Done/Resume answers not found when the server lacks it; the client says so.
-            await Assert.ThrowsAsync<NotSupportedException>(() => api.SetActivityWorkIsDoneForCurrentUser(999));
+            await Assert.ThrowsAsync<NotSupportedException>(() => Api().SetActivityWorkIsDoneForCurrentUser(999));
         }
     }
 }

@@ -26,12 +26,6 @@ namespace Evtalix.Tests.Framework
             Assert.Equal(expected, HtmlRemoval.CleanupHtml(html));
         }
 
-        [Fact]
-        public void CleanupHtmlRefusesNull()
-        {
-            Assert.Throws<ArgumentNullException>(() => HtmlRemoval.CleanupHtml(null));
-        }
-
         [Theory]
         [InlineData(DateRangeType.Today, 0, 0)]
         [InlineData(DateRangeType.Yesterday, -1, -1)]

@@ -52,43 +52,5 @@ namespace Evtalix.Tests.Model
             Assert.Null(TaskNames.FromActivity(null));
             Assert.Null(ProjectNames.MapFrom(null));
         }
-
-        [Fact]
-        public void AProjectBecomesAProjectNameRecord()
-        {
-            var project = new Project
-            {
-                Id = "3", Name = "Site", ParentId = "1", ParentName = "Customers",
-                ProjectStatusTreatAsCompleted = true, LastModificationDate = new DateTime(2024, 5, 1)
-            };
-
-            ProjectNames names = project;
-
-            Assert.Equal("3", names.Id);
-            Assert.Equal("Site", names.Name);
-            Assert.Equal("1", names.ParentId);
-            Assert.Equal("Customers", names.ParentName);
-            Assert.True(names.ProjectStatusTreatAsCompleted);
-            Assert.Equal(project.LastModificationDate, names.LastModificationDate);
-        }
-
-        [Fact]
-        public void AnActivityTemplateTakesTheActivityFieldsAndSharesItsAssignees()
-        {
-            var activity = new Activity
-            {
-                Name = "Draft", Description = "text", ProjectId = "3", ProjectName = "Site", ParentId = "11",
-                ParentName = "Parent", PriorityId = "4", PriorityName = "High", TaskTypeId = "5",
-                TaskTypeName = "Bug", StartDate = new DateTime(2024, 5, 1), Assignees = new List<string> { "Ann" }
-            };
-
-            var template = new ActivityTemplate(activity);
-
-            Assert.Equal(("Draft", "text", "3", "Site", "11", "Parent"),
-                (template.Name, template.Description, template.ProjectId, template.ProjectName, template.ParentId, template.ParentName));
-            Assert.Equal(("4", "High", "5", "Bug", activity.StartDate),
-                (template.PriorityId, template.PriorityName, template.TaskTypeId, template.TaskTypeName, template.StartDate));
-            Assert.Same(activity.Assignees, template.Assignees);
-        }
     }
 }

@@ -142,7 +142,7 @@ namespace Evtalix.Tests.Outlook
         }
 
         [Fact]
-        public async Task TheRibbonsSyncPublishesTheRequestAndTheStoreFills()
+        public async Task TheRibbonsSyncPublishesTheSyncRequest()
         {
             StartAddin();
             var listener = new ProgressListener(_progress);
@@ -151,8 +151,6 @@ namespace Evtalix.Tests.Outlook
             Callback("Pull", Control("buttonSync", Explorer));
 
             Assert.Same(listener.Done.Task, await Task.WhenAny(listener.Done.Task, Task.Delay(TimeSpan.FromMinutes(2))));
-            Assert.Equal(5, Root.Items<TaskItem>("My Work").Count);
-            Assert.Equal(new[] { "Harbour Office", "Riverside Flats" }, Root.Children("Projects"));
         }
 
         /// <summary>

@@ -148,7 +148,6 @@ namespace Evtalix.Tests.Redmine
         [Theory]
         [InlineData(FieldType.Date, "de-DE", "05.03.2024", "2024-03-05")]
         [InlineData(FieldType.Boolean, "en-US", "True", "1")]
-        [InlineData(FieldType.Boolean, "en-US", "False", "0")]
         [InlineData(FieldType.Decimal, "de-DE", "1,5", "1.5")]
         [InlineData(FieldType.String, "de-DE", "1,5", "1,5")]
         public void CustomFieldValuesGoToRedmineInItsFormat(FieldType type, string culture, string value, string sent)

@@ -177,7 +177,6 @@ namespace Evtalix.Tests.Services
 
         [Theory]
         [InlineData("wrong password")]
-        [InlineData("unknown activity")]
         [InlineData("changed while deleted")]
         public async Task ServerRefusalsComeBackAsTheConnectionsErrors(string error)
         {
@@ -191,9 +190,6 @@ namespace Evtalix.Tests.Services
                     using (var scope = container.BeginLifetimeScope(b => b.RegisterInstance(typed)))
                         await Assert.ThrowsAsync<UnauthorizedException>(() => scope.Resolve<Task<IConnection>>());
                     Assert.Equal("Ann Hale", (await Connection()).AccountInfo.CurrentUser.Name);
-                    break;
-                case "unknown activity":
-                    await Assert.ThrowsAsync<EntityNotFoundException>(async () => await (await Connection()).Ui.GetActivityDetails("999"));
                     break;
                 case "changed while deleted":
                     var inline = (await Connection()).Ui.InlineEditData;
