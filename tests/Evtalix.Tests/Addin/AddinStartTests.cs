@@ -171,5 +171,27 @@ namespace Evtalix.Tests.Addin
             Assert.Equal(5, Root.Items<TaskItem>("My Work").Count);
             Assert.Equal(new[] { "Harbour Office", "Riverside Flats" }, Root.Children("Projects"));
         }
+
+        /// <summary>
+        /// Opening a synced task of the add-in starts its timer in the time tracker
+        /// (TimeTrackerHandler with the add-in's TaskAdapterEntryKeyProvider) when time tracking is
+        /// on, as the time tracking settings tab sets it, and none when it is off.
+        /// </summary>
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public async Task OpeningASyncedTaskStartsItsTimerOnlyWhenTimeTrackingIsOn(bool on)
+        {
+            StartAddin();
+            await Sync();
+            _container.Resolve<ISettingsProvider>().UpdateSettings<TimeTrackingSettings>(x => x.IsEnabled = on);
+
+            Root.Items<TaskItem>("My Work").Single(t => t.Subject == "Clear the yard").Display();
+
+            var store = _container.Resolve<TimeTrackerStore>();
+            for (var i = 0; i < 50 && store.GetActiveEntries().Count == 0; i++)
+                await Task.Delay(100);
+            Assert.Equal(on ? new[] { "Activity Clear the yard" } : new string[0], store.GetActiveEntries().Select(e => $"{e.EntryType} {e.Subject}"));
+        }
     }
 }

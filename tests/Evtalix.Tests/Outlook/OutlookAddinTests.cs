@@ -319,5 +319,38 @@ namespace Evtalix.Tests.Outlook
             Assert.Equal("Crane booking", entry.Subject);
             Assert.Equal(TimeSpan.FromHours(2), entry.Duration);
         }
+
+        /// <summary>
+        /// Ann has deleted a view of My Work; the ribbon's reset of the folder views asks her and on
+        /// Yes (OutlookConnection's ResetFolderViewsRequest) builds the add-in's views again.
+        /// </summary>
+        [Fact]
+        public async Task TheRibbonsResetFolderViewsRestoresADeletedViewOfMyWork()
+        {
+            StartAddin();
+            await Sync();
+            var views = Root.Folder("My Work").Views;
+            views["Activities Detailed"].Delete();
+
+            Callback("ResetFolderViews", Control("ResetFolderViews", Explorer));
+
+            Assert.Single(_answers.Asked);
+            Assert.NotNull(views["Activities Detailed"]);
+        }
+
+        [Fact]
+        public async Task TheRibbonsFullReSyncReReadsATaskChangedOnTheServer()
+        {
+            StartAddin();
+            await Sync();
+            await Send(new HttpMethod("PUT"), "activities/103", "{\"Name\": \"Clear the north yard\"}");
+            var listener = new ProgressListener(_progress);
+            _container.Resolve<IEventAggregator>().Subscribe(listener);
+
+            Callback("FullReSync", Control("FullReSync", Explorer));
+
+            Assert.Same(listener.Done.Task, await Task.WhenAny(listener.Done.Task, Task.Delay(TimeSpan.FromMinutes(2))));
+            Assert.Equal("Clear the north yard", SyncedTask(103, "My Work").Subject);
+        }
     }
 }

@@ -148,5 +148,23 @@ namespace Evtalix.Tests.Outlook
                 Assert.Equal(1, (int)log["UserID"]);
             }
         }
+
+        /// <summary>
+        /// A project created through the connection as the project details window creates it
+        /// (LoadDefaultNewProject, CreateThisProject) gets its folder under Projects
+        /// (ProjectCreatedEvent, handled by OutlookConnection).
+        /// </summary>
+        [Fact]
+        public async Task AProjectCreatedThroughTheConnectionGetsItsFolderUnderProjects()
+        {
+            Start();
+            await Sync();
+            var details = await (await _container.Resolve<Task<IConnection>>()).Ui.LoadDefaultNewProject();
+            details.Project.Name = "Quay Walls";
+
+            await details.CreateThisProject();
+
+            Assert.Equal(new[] { "Harbour Office", "Quay Walls", "Riverside Flats" }, Root.Children("Projects"));
+        }
     }
 }
