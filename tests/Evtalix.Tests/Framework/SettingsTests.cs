@@ -6,6 +6,7 @@ using Evtalix.Framework;
 using Evtalix.Framework.Licensing;
 using Evtalix.Framework.Settings;
 using Evtalix.Framework.Settings.Provider;
+using Evtalix.Office.Outlook.ViewModels;
 using Xunit;
 
 namespace Evtalix.Tests.Framework
@@ -80,6 +81,20 @@ namespace Evtalix.Tests.Framework
             Assert.True(client.IgnoreSslErrors);
             Assert.Equal("en", common.Localization);
             Assert.Null(common.DateOfDismissUpdateMessage);
+        }
+
+        [Fact]
+        public void UnsavedSettingsKeepTheClassValuesAndTakeTheirDeclaredDefaultsUntilSaved()
+        {
+            var provider = BuildContainer(new EventAggregator()).Resolve<ISettingsProvider>();
+
+            Assert.Empty(provider.LoadSettings<CalendarSyncSettings>().SyncFolders);
+            Assert.True(provider.LoadSettings<ConvertToSettings>().IncludeAttachments);
+
+            provider.UpdateSettings<ConvertToSettings>(s => s.IncludeAttachments = false);
+
+            var read = BuildContainer(new EventAggregator()).Resolve<ISettingsProvider>().LoadSettings<ConvertToSettings>();
+            Assert.False(read.IncludeAttachments);
         }
     }
 }

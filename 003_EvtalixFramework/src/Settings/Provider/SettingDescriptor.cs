@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
+using Evtalix.Framework.Settings.Meta;
 
 namespace Evtalix.Framework.Settings.Provider
 {
@@ -14,7 +15,8 @@ namespace Evtalix.Framework.Settings.Provider
         {
             Property = property;
             Key = property.GetCustomAttributes(typeof(KeyAttribute), true).OfType<KeyAttribute>().FirstOrDefault()?.Key ?? property.Name;
-            DefaultValue = property.GetCustomAttributes(typeof(DefaultValueAttribute), true).OfType<DefaultValueAttribute>().FirstOrDefault()?.Value;
+            DefaultValue = property.GetCustomAttributes(typeof(DefaultValueAttribute), true).OfType<DefaultValueAttribute>().FirstOrDefault()?.Value
+                ?? property.GetCustomAttributes(typeof(SettingsPropertyAttribute), true).OfType<SettingsPropertyAttribute>().FirstOrDefault()?.DefaultValue;
             IsProtected = property.IsDefined(typeof(ProtectedStringAttribute), true);
         }
 

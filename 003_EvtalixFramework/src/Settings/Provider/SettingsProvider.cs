@@ -10,7 +10,8 @@ namespace Evtalix.Framework.Settings.Provider
 {
     /// <summary>
     /// Reads and writes settings objects as flat string pairs in an ISettingsStorage, one storage
-    /// key per settings type (its name). Properties without a stored value get their default;
+    /// key per settings type (its name). Properties without a stored value get their default, else keep
+    /// the value the settings class gives them;
     /// [ProtectedString] values are stored encrypted.
     /// </summary>
     public class SettingsProvider
@@ -48,7 +49,7 @@ namespace Evtalix.Framework.Settings.Provider
             {
                 var value = stored.TryGetValue(setting.Key, out var text)
                     ? ConvertFromStore(setting, text)
-                    : ConvertDefault(setting);
+                    : ConvertDefault(setting, settings);
                 setting.Property.SetValue(settings, value, null);
             }
 
@@ -80,7 +81,7 @@ namespace Evtalix.Framework.Settings.Provider
 
             foreach (var setting in ReadSettingMetadata(typeof(T)))
             {
-                setting.Property.SetValue(settings, ConvertDefault(setting), null);
+                setting.Property.SetValue(settings, ConvertDefault(setting, settings), null);
             }
 
             SaveSettings(settings);
@@ -128,14 +129,14 @@ namespace Evtalix.Framework.Settings.Provider
             }
         }
 
-        private static object ConvertDefault(SettingDescriptor setting)
+        private static object ConvertDefault(SettingDescriptor setting, object settings)
         {
             var type = setting.Property.PropertyType;
             var value = setting.DefaultValue;
 
             if (value == null)
             {
-                return type.IsValueType ? Activator.CreateInstance(type) : null;
+                return setting.Property.GetValue(settings, null);
             }
 
             return ConvertValue(value, type);
