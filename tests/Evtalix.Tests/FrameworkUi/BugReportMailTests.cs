@@ -14,6 +14,7 @@ using Evtalix.Framework.Settings;
 using Evtalix.Framework.Ui;
 using Evtalix.Framework.Ui.Events;
 using Evtalix.Framework.Ui.ViewModels.Common;
+using Evtalix.Framework.Ui.ViewModels.Framework;
 using NLog;
 using NLog.Config;
 using NLog.Targets;
@@ -29,7 +30,11 @@ namespace Evtalix.Tests.FrameworkUi
         private readonly Process _smtp;
         private readonly System.Text.StringBuilder _received = new System.Text.StringBuilder();
 
-        private class TestProductInfo : ProductInfo { }
+        private class TestProductInfo : ProductInfo
+        {
+            // The window's notifications panel reads the licence, kept in this file.
+            public TestProductInfo() => LicenseFilePath = "EvtalixSoftware/Tests/license.lic";
+        }
 
         public BugReportMailTests()
         {
@@ -103,6 +108,7 @@ namespace Evtalix.Tests.FrameworkUi
             builder.RegisterInstance(new TestProductInfo()).As<IProductInfo>();
             builder.UseJsonSettingsProvider();
             builder.RegisterModule<FrameworkModule>();
+            builder.WithViewModel<NotificationsViewModel>();
             builder.WithViewModel<ReportABugViewModel>();
             var container = builder.Build();
             container.Resolve<ISettingsProvider>().UpdateSettings<MailSettings>(s =>

@@ -1,14 +1,21 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
+using Autofac;
 using Caliburn.Micro;
 using Evtalix.Framework;
 using Evtalix.Framework.Licensing;
+using Evtalix.Framework.Settings;
 using Evtalix.Framework.Ui;
 using Evtalix.Framework.Ui.Helpers;
+using Evtalix.Framework.Ui.ViewModels.Common;
 using Evtalix.Framework.Ui.ViewModels.Framework;
+using Evtalix.Office.Common;
+using Evtalix.Office.Outlook.Addin;
 using Xunit;
 
 namespace Evtalix.Tests.FrameworkUi
@@ -82,6 +89,51 @@ namespace Evtalix.Tests.FrameworkUi
 
             _tab.Notificator.ClearAll();
             Assert.Empty(Panel.SpecialEvents);
+        }
+
+        /// <summary>
+        /// The licence window as ShowActivationEvent opens it: resolved alone (no parent screen) and
+        /// activated, its data bound as when its view is ready, with the product info the add-in
+        /// registers, read from the assembly the add-in base makes the entry assembly.
+        /// </summary>
+        [Fact]
+        public async Task TheLicenceWindowShowsARefusedActivationAsItsOwnNoticeAndTheProductsNameAndVersion()
+        {
+            var appData = Path.Combine(Path.GetTempPath(), "evtalix-tests-" + Guid.NewGuid().ToString("N"));
+            var entryAssembly = EvtalixApplication.GetEntryAssembly;
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", appData);
+            EvtalixApplication.GetEntryAssembly = () => typeof(EvtalixOutlookAddinBase).Assembly;
+            try
+            {
+                var builder = new ContainerBuilder();
+                builder.RegisterInstance(new EventAggregator()).As<IEventAggregator>();
+                builder.RegisterInstance(new EasyProjectsAddinProductInfo()).As<IProductInfo>();
+                builder.UseJsonSettingsProvider();
+                builder.RegisterModule<FrameworkModule>();
+                builder.WithViewModel<NotificationsViewModel>();
+                builder.WithViewModel<LicenseViewModel>();
+                using (var container = builder.Build())
+                {
+                    var address = LicensingServer.Program.Start();
+                    container.Resolve<ISettingsProvider>().UpdateSettings<CommonSettings>(s => s.LicensingServiceUrl = address);
+
+                    var licence = container.Resolve<LicenseViewModel>();
+                    ((IScreen)licence).Activate();
+                    await licence.RefreshData();
+                    licence.SerialNumber = "11111111-2222-3333-4444-555555555555";
+                    await licence.ActivateLicense();
+
+                    Assert.Equal(NotifyLevel.Error, licence.NotificationsViewModel.LastEvent.NotifyLevel);
+                    Assert.Contains("serial number", licence.NotificationsViewModel.LastEvent.Message);
+                    Assert.False(string.IsNullOrEmpty(licence.ProductName));
+                    Assert.NotEqual("0.0.0.0", licence.Version);
+                }
+            }
+            finally
+            {
+                EvtalixApplication.GetEntryAssembly = entryAssembly;
+                if (Directory.Exists(appData)) Directory.Delete(appData, true);
+            }
         }
 
         [Fact]

@@ -17,7 +17,7 @@ namespace Evtalix.Framework.Ui.ViewModels.Common
 	/// <summary>
 	/// Represents a view model for the license information.
 	/// </summary>
-	public class LicenseViewModel : ViewModelBase, ITabItem
+	public class LicenseViewModel : ViewModelBase, ITabItem, INotifyPanel
 	{
 		#region Static Fields
 

@@ -15,7 +15,7 @@ namespace Evtalix.Framework.Ui.ViewModels.Common
 	/// <summary>
 	///     Represents a view model for reporting a bug.
 	/// </summary>
-	public class ReportABugViewModel : ViewModelBase, ITabItem
+	public class ReportABugViewModel : ViewModelBase, ITabItem, INotifyPanel
 	{
 		#region Fields
 
