@@ -45,8 +45,7 @@ namespace Evtalix.Office.Outlook.Folders
         protected FolderWrapper(FolderWrapper parent, string folderName, OlDefaultFolders folderType)
         {
             Parent = parent;
-            IFolder folder = Get(folderName, folderType);
-            Set(folder);
+            Get(folderName, folderType);
         }
 
         protected FolderWrapper(FolderWrapper parent, string folderName)

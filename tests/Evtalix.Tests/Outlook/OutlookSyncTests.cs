@@ -74,6 +74,9 @@ namespace Evtalix.Tests.Outlook
             Assert.Equal(1m, Convert.ToDecimal(Property(yard, "Hours Left")));
             Assert.DoesNotContain(myWork, t => Convert.ToInt32(Property(t, "Task Id")) == 105);
             Assert.DoesNotContain(Root.Items<TaskItem>("Projects", "Riverside Flats"), t => t.Subject == "Fit the windows");
+            var projects = Root.Items<TaskItem>("Projects");
+            Assert.Equal("Clear the north yard", projects.Single(t => Convert.ToInt32(Property(t, "Task Id")) == 103).Subject);
+            Assert.DoesNotContain(projects, t => Convert.ToInt32(Property(t, "Task Id")) == 105);
         }
 
         [Fact]
