@@ -15,6 +15,7 @@ using Evtalix.Office.Outlook.Extensions;
 using Evtalix.Office.Outlook.Repositories;
 using Evtalix.Office.Outlook.Ui;
 using Evtalix.Resrces;
+using Evtalix.Services;
 using Evtalix.Services.Ui.ViewModels.Crm;
 using Caliburn.Micro;
 using Microsoft.Office.Interop.Outlook;
@@ -35,6 +36,9 @@ namespace Evtalix.Office.Outlook.Events
     private readonly ISettingsProvider _settingsProvider;
     private readonly OutlookService _outlookService;
 
+    /// <summary>The service's web addresses (set by the container).</summary>
+    public IUrlService UrlService { get; set; }
+
     public CopyAndDisplayRequestHandler(OutlookConnection outlookConnection, IWindowManager windowManager, 
       ISettingsProvider settingsProvider, OutlookService outlookService)
     {
@@ -46,7 +50,7 @@ namespace Evtalix.Office.Outlook.Events
 
     public override void Handle(CopyAndDisplayRequest message)
     {
-      // Any request type outside the three handled here throws, so adding a value to the request
+      // Any request type outside the four handled here throws, so adding a value to the request
       // enum needs a matching case.
       switch (message.Type)
       {
@@ -62,6 +66,10 @@ namespace Evtalix.Office.Outlook.Events
           var createCaseViewModel = IoC.Get<ConvertToCrmCaseViewModel>();
           _windowManager.ShowWindow(createCaseViewModel);
           break;
+        case CopyAndDisplayRequest.RequestType.Url:
+          var url = UrlHandle(message);
+          _logger.DoAndHandleAsNonCriticalException(() => System.Windows.Clipboard.SetText(url));
+          break;
         default:
           throw new ArgumentOutOfRangeException();
       }
@@ -70,6 +78,15 @@ namespace Evtalix.Office.Outlook.Events
     public void ActivityHandle(CopyAndDisplayRequest message)
     {
       CopyNewTaskAndDisplay(message.Context, message.TaskType);
+    }
+
+    /// <summary>
+    /// The browser address of the request's task, as the ribbon's Open in Browser builds it.
+    /// </summary>
+    public string UrlHandle(CopyAndDisplayRequest message)
+    {
+      var task = new TaskAdapter((TaskItem)message.Context);
+      return UrlService.GetTaskUrl(task.TaskId, task.TaskKey).ToString();
     }
 
     public void ProjectHandle(CopyAndDisplayRequest message)

@@ -103,6 +103,13 @@ namespace Evtalix.Office.Outlook.Ui
                 return items.OfType<TaskItem>().Any(AddinItemsFilter.IsValidItem);
             }
 
+            // A folder (of the folder context menus) counts when it is in the add-in's store:
+            // IsValidItem knows items only.
+            if (context is MAPIFolder folder)
+            {
+                return OlConnection != null && folder.StoreID == OlConnection.Store.StoreId;
+            }
+
             return AddinItemsFilter.IsValidItem(item);
         }
 

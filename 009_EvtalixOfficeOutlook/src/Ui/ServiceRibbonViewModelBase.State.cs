@@ -122,12 +122,13 @@ namespace Evtalix.Office.Outlook.Ui
         }
 
         /// <summary>
-        /// The add-in task the control is for, or null when its item is not one.
+        /// The task the control is for, or null when its item is no task. A plain Outlook task
+        /// gives an adapter whose add-in fields read empty (no project, no id); callers that want
+        /// the add-in's tasks only ask AddinItemsFilter.IsValidItem first.
         /// </summary>
         protected TaskAdapter GetTaskAdapter(IRibbonControl control)
         {
-            var item = GetCurrentItem(control);
-            return AddinItemsFilter.IsValidItem(item) ? new TaskAdapter((TaskItem)item) : null;
+            return GetCurrentItem(control) is TaskItem item ? new TaskAdapter(item) : null;
         }
 
         /// <summary>

@@ -286,9 +286,10 @@ namespace Evtalix.TimeTracker.Ui.ViewModels
             var teStorage = IoC.Get<TimeEntryStorage>();
             var invoice = new Invoice { InvoiceDate = DateTime.Now };
             // The invoice is inserted before naming so the store has assigned its Id; the name is
-            // set only in memory afterwards.
+            // set afterwards and saved.
             await invoiceRepository.Insert(invoice);
             invoice.Name = "Invoice #" + invoice.Id;
+            await invoiceRepository.Update(invoice);
 
             // Entries are tagged with the invoice and marked billed before saving, so the invoice
             // view finds them by InvoiceId.

@@ -10,10 +10,14 @@ using System.Threading.Tasks;
 using Autofac;
 using Caliburn.Micro;
 using Caliburn.Micro.Extras;
+using Evtalix.Framework.Events;
+using Evtalix.Framework.Settings;
 using Evtalix.Office.Common;
 using Evtalix.Office.Outlook;
 using Evtalix.Office.Outlook.Adapters;
+using Evtalix.Office.Outlook.Events;
 using Evtalix.Office.Outlook.Ui;
+using Evtalix.Services;
 using Evtalix.TimeTracker.Ui;
 using Evtalix.TimeTracker.Ui.Model;
 using Evtalix.TimeTracker.Ui.Repository;
@@ -61,8 +65,15 @@ namespace Evtalix.Tests.Outlook
         }
 
         /// <summary>Calls a ribbon callback by its name, as Office does.</summary>
-        private void Callback(string name, object control) =>
+        private object Callback(string name, object control) =>
             typeof(TestRibbon).InvokeMember(name, BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.Instance, null, Ribbon, new[] { control });
+
+        /// <summary>Keeps the messages of one type the add-in publishes.</summary>
+        private class Published<T> : IHandle<T>
+        {
+            public readonly List<T> Seen = new List<T>();
+            public void Handle(T message) => Seen.Add(message);
+        }
 
         /// <summary>The user: answers every question the add-in asks with Answer.</summary>
         private class Answers : IMessageService
@@ -320,6 +331,77 @@ namespace Evtalix.Tests.Outlook
             Assert.Equal(EntryType.MailItem, entry.EntryType);
             Assert.Equal("Crane booking", entry.Subject);
             Assert.Equal(TimeSpan.FromHours(2), entry.Duration);
+        }
+
+        [Fact]
+        public void APlainTasksContextMenuAnswersWithoutItsProjectMenu()
+        {
+            StartAddin();
+            var task = (TaskItem)_outlook.CreateItem(OlItemType.olTaskItem);
+            task.Subject = "Buy stamps";
+            task.Save();
+            Explorer.AddToSelection(task);
+
+            Assert.False((bool)Callback("GetVisible", Control("Evtalix.ProjectTaskItemContextMenu", Explorer.Selection)));
+        }
+
+        [Fact]
+        public async Task TheStoresProjectFoldersShowTheirFolderMenus()
+        {
+            StartAddin();
+            await Sync();
+
+            Assert.True((bool)Callback("GetVisible", Control("Evtalix.FolderContextMenu.Root", Root.Folder("Projects"))));
+            Assert.True((bool)Callback("GetVisible", Control("Evtalix.FolderContextMenu.Projects", Root.Folder("Projects", "Harbour Office"))));
+        }
+
+        /// <summary>
+        /// Copy Links publishes a request per selected task; its handler puts the task's address on
+        /// the clipboard (WPF's, which Mono lacks: the test reads the address its Url branch gives).
+        /// </summary>
+        [Fact]
+        public async Task CopyingTheLinksOfSelectedTasksGivesTheTasksAddress()
+        {
+            StartAddin();
+            await Sync();
+            var requests = new Published<CopyAndDisplayRequest>();
+            _container.Resolve<IEventAggregator>().Subscribe(requests);
+            Explorer.AddToSelection(SyncedTask(103, "My Work"));
+
+            Callback("OnCopyTasksInBothClick", Control("contextCopyTasksLinks", Explorer.Selection));
+
+            var request = requests.Seen.Single();
+            Assert.Equal(_server + "/TaskDetails.aspx?ID=103", _container.Resolve<CopyAndDisplayRequestHandler>().UrlHandle(request));
+        }
+
+        /// <summary>
+        /// With "Add Body As New Note When Reply" on, Ann's reply to a mail whose subject carries task
+        /// 103's id ([BV#103]) goes to the task as a note: the part above the quoted mail. The hook
+        /// starts on AppInitialized, which also reaches handlers that name WPF (Mono can't run
+        /// them): the test hands it to the add-in's hook (created with the container, as no service).
+        /// </summary>
+        [Fact]
+        public async Task AReplyToALinkedMailPostsItsNoteToTheActivity()
+        {
+            StartAddin();
+            await Sync();
+            _container.Resolve<ISettingsProvider>().UpdateSettings<ConvertToSettings>(s => s.AddPartBodyAsNewNoteWhenReply = true);
+            var hook = _container.ComponentRegistry.Registrations.Single(r => r.Activator.LimitType == typeof(ItemSendHook));
+            ((ItemSendHook)_container.ResolveComponent(hook, Enumerable.Empty<Autofac.Core.Parameter>())).Handle(new AppInitialized());
+            var reply = (MailItem)_outlook.CreateItem(OlItemType.olMailItem);
+            reply.Subject = "RE: [BV#103] Clear the yard";
+            reply.Body = "The yard is clear.\nFrom: Bob Lane\nPlease clear the yard.";
+
+            ((MailItemClass)reply).Send();
+
+            var details = await (await _container.Resolve<Task<IConnection>>()).Ui.GetActivityDetails("103");
+            var notes = (await details.Messages.All()).Select(m => m.MessageText).ToList();
+            for (var i = 0; i < 100 && !notes.Contains("The yard is clear."); i++)
+            {
+                await Task.Delay(100);
+                notes = (await details.Messages.All()).Select(m => m.MessageText).ToList();
+            }
+            Assert.Equal(new[] { "The skip comes on Friday.", "The yard is clear." }, notes);
         }
     }
 }

@@ -216,6 +216,7 @@ namespace Evtalix.Tests.TimeTracker
 
             var list = await Open<InvoicesListViewModel>();
             Assert.Equal(3.5, list.Data.Single().TotalHours, 6);
+            Assert.Equal(invoice.Invoice.Name, list.Data.Single().Name);
         }
 
         [Fact]

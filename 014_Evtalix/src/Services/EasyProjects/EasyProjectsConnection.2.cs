@@ -427,8 +427,15 @@ namespace Evtalix.Services.EasyProjects
                     InsertChilds = InsertChilds,
                     Delete = EpDeleteAttachment
                 },
-                CreateThisActivityWithAutoInserted = FunctionForCreateNewActivityWithAutoAndAssigneed,
-                UpdateActivity = () => Update(activity)
+                CreateThisActivityWithAutoInserted = FunctionForCreateNewActivityWithAutoAndAssigneed
+            };
+            // After the update the note and the files gathered for it (a reply to a linked mail, the
+            // details' Edit Note) go up as the activity's message and attachments.
+            details.UpdateActivity = async () =>
+            {
+                await Update(activity);
+                if (!string.IsNullOrEmpty(details.NewNote)) await PostMessage(activity, details.NewNote);
+                await InsertChilds(activity.Id, details.AttachsToSubmit);
             };
             details.TimeLogs = new ActivityDetails.ActivityTimeLogsData(details)
             {
@@ -477,10 +484,13 @@ namespace Evtalix.Services.EasyProjects
                 x.TaskId = activity.Id;
                 return Insert(x);
             }
-            Task InsertChilds(string id, List<Attachment> childs)
+            // The details' save and then its attachments tab hand over the same new files: each goes up once.
+            async Task InsertChilds(string id, List<Attachment> childs)
             {
-                childs.ForEach(x => x.TaskId = id);
-                return InsertAll(childs.ToArray());
+                var news = childs.Where(x => x.IsNew).ToList();
+                news.ForEach(x => x.TaskId = id);
+                await InsertAll(news.ToArray());
+                news.ForEach(x => x.IsNew = false);
             }
             Task EpDeleteAttachment(Attachment x) => Delete(x);
             Task FunctionForCreateNewActivityWithAutoAndAssigneed(Func<int, Task> afterInserted) => Insert(activity, afterInserted);
