@@ -354,8 +354,8 @@ namespace Evtalix.Framework
 
         // The UI thread is reached through Caliburn's platform provider, which the bootstrapper binds
         // to the application's dispatcher; before that, and where no WPF application runs, the
-        // default provider runs the work on the calling thread. Work asked for from the UI thread
-        // runs at once, so a caller there sees its result when the call returns.
+        // default provider runs the work on the calling thread. OnUIThread waits for the work,
+        // BeginOnUIThread only queues it, and the async forms' task ends when the work has run.
         public static void DoInApplicationDispatcher(this ILogger logger, Action action, [CallerMemberName] string caller = null)
         {
             PlatformProvider.Current.OnUIThread(() => logger.DoAndHandleAsCriticalException(action, nameof(Do)));
@@ -363,7 +363,7 @@ namespace Evtalix.Framework
 
         public static void DoInBackgroundApplicationDispatcher(this ILogger logger, Action action, [CallerMemberName] string caller = null)
         {
-            PlatformProvider.Current.OnUIThread(() => logger.DoAndHandleAsCriticalException(action, nameof(DoInBackground)));
+            PlatformProvider.Current.BeginOnUIThread(() => logger.DoAndHandleAsCriticalException(action, nameof(DoInBackground)));
         }
 
         public static bool CheckUiThreadAccess(this ILogger logger)
@@ -373,15 +373,14 @@ namespace Evtalix.Framework
 
         public static Task DoInApplicationDispatcherAsync(this ILogger logger, Action action, [CallerMemberName] string caller = null)
         {
-            PlatformProvider.Current.OnUIThread(() => logger.DoAndHandleAsCriticalException(action, nameof(DoAsync)));
-            return Task.FromResult(true);
+            return PlatformProvider.Current.OnUIThreadAsync(() => logger.DoAndHandleAsCriticalException(action, nameof(DoAsync)));
         }
 
-        public static Task DoInApplicationDispatcherAsync(this ILogger logger, Func<Task> action, [CallerMemberName] string caller = null)
+        public static async Task DoInApplicationDispatcherAsync(this ILogger logger, Func<Task> action, [CallerMemberName] string caller = null)
         {
             Task task = null;
-            PlatformProvider.Current.OnUIThread(() => task = logger.DoAndHandleAsCriticalExceptionAsync(action, nameof(DoAsync)));
-            return task;
+            await PlatformProvider.Current.OnUIThreadAsync(() => task = logger.DoAndHandleAsCriticalExceptionAsync(action, nameof(DoAsync)));
+            await task;
         }
 
         public static void TraceMemoryUsage(this ILogger logger, bool collect = false, [CallerMemberName] string caller = null)

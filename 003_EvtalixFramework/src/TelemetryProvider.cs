@@ -8,6 +8,7 @@ using System.Text;
 using System.Threading;
 using Evtalix.Framework.Events;
 using Evtalix.Framework.Licensing;
+using Microsoft.ApplicationInsights.Channel;
 using NLog;
 
 namespace Evtalix.Framework
@@ -105,6 +106,11 @@ namespace Evtalix.Framework
         }
 
         public void TrackEvent(TelemetryEvent telemetryEvent, string value = null)
+        {
+            if (DisableTracking) return;
+        }
+
+        public void Track(ITelemetry telemetry)
         {
             if (DisableTracking) return;
         }

@@ -80,6 +80,11 @@ namespace Evtalix.Model
         /// <summary>
         /// A decimal number (Integer holds whole numbers).
         /// </summary>
-        Decimal
+        Decimal,
+
+        /// <summary>
+        /// Text values picked from a list, one or several (as List).
+        /// </summary>
+        TextMultiSelection
     }
 }

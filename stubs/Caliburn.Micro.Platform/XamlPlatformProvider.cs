@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 
@@ -19,6 +20,8 @@ namespace Caliburn.Micro
         protected bool CheckAccess() => _dispatcher.CheckAccess();
 
         public void BeginOnUIThread(Action action) => _dispatcher.BeginInvoke(action);
+
+        public Task OnUIThreadAsync(Action action) => _dispatcher.InvokeAsync(action).Task;
 
         public void OnUIThread(Action action)
         {

@@ -1,6 +1,7 @@
 // Stand-in for Caliburn.Micro 2.x: the platform provider (IPlatformProvider, PlatformProvider.Current, DefaultPlatformProvider) and Execute.InDesignMode.
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 
 namespace Caliburn.Micro
 {
@@ -10,6 +11,9 @@ namespace Caliburn.Micro
         bool InDesignMode { get; }
 
         void BeginOnUIThread(Action action);
+
+        /// <summary>Runs the work on the UI thread; the task ends when it has run.</summary>
+        Task OnUIThreadAsync(Action action);
 
         void OnUIThread(Action action);
 
@@ -39,6 +43,12 @@ namespace Caliburn.Micro
         public bool InDesignMode => false;
 
         public void BeginOnUIThread(Action action) => action();
+
+        public Task OnUIThreadAsync(Action action)
+        {
+            action();
+            return Task.CompletedTask;
+        }
 
         public void OnUIThread(Action action) => action();
 

@@ -1677,7 +1677,7 @@ namespace Evtalix.Redmine.Services
 			{
 				var filteredCustomFields = customFields.Where(x => x.Visible).Select(Mapping);
 
-				if (trackerId != null)
+				if (!trackerId.IsEmptyOrNullId())
 				{
 					filteredCustomFields = filteredCustomFields.Where(x => x.TaskTypes.Contains(trackerId.Value));
 				}

@@ -25,7 +25,7 @@ namespace Evtalix.EasyProjects.Ui.Behaviours
                 return TextDataTemplate;
             // Both List and TextMultiSelection share list templates; IsMultiple alone decides
             // single or multi select.
-            if (customField.FieldTypeEnum == FieldType.List)
+            if (customField.FieldTypeEnum == FieldType.List || customField.FieldTypeEnum == FieldType.TextMultiSelection)
             {
                 if (!customField.IsMultiple)
                     return ListDataTemplate;
