@@ -239,6 +239,28 @@ namespace Evtalix.Framework.Settings
       }
     }
 
+    private bool _offlineMode;
+    [DefaultValue(false)]
+    public bool OfflineMode
+    {
+      get { return _offlineMode; }
+      set
+      {
+        if (_offlineMode == value)
+          return;
+        _offlineMode = value;
+        NotifyOfPropertyChange(nameof(OfflineMode));
+      }
+    }
+
+    /// <summary>
+    /// The names of the properties, as SettingChanged.CheckForSettings takes them.
+    /// </summary>
+    public static class Properties
+    {
+      public const string OfflineMode = nameof(ClientSettings.OfflineMode);
+    }
+
     public bool IsDefaultConnectionSettings()
     {
       // A null URL makes the whole chain null, which falls back to true. Comparison ignores case

@@ -28,6 +28,8 @@ using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.Office.Outlook.Ui
 {
+    using Properties = ClientSettings.Properties;
+
     public abstract partial class ServiceRibbonViewModelBase : RibbonViewModelBase, IHandle<SettingChanged<ClientSettings>>,
         IHandle<SyncServiceProgressInfo>,
         IHandle<ShowMyAssigneeFolderRequest>, IHandle<AppInitialized>
@@ -91,14 +93,19 @@ namespace Evtalix.Office.Outlook.Ui
         public void Handle(SettingChanged<ClientSettings> message)
         {
             // A change message without an updated setting is ignored.
-            if (message.NewValue == null)
+            if (message.UpdatedSetting == null)
             {
                 return;
             }
 
-            // The ribbon's states (configured or not) are read from the settings, so Office asks
-            // for them again.
-            InvalidateFolderContextMenu();
+            // Only a change to the offline mode setting refreshes the cached "OfflineMode"
+            // constant.
+            if (!message.CheckForSettings(Properties.OfflineMode))
+            {
+                return;
+            }
+
+            Cache.The().AddConstantToCache("OfflineMode", message.UpdatedSetting.OfflineMode);
         }
 
         public void OnCopyTaskInUrlClick(IRibbonControl sender)
