@@ -127,13 +127,14 @@ namespace Redmine.Net.Api
 
         /// <summary>
         /// Creates the object and returns it as the server saved it (with its id). A membership is
-        /// created in its project (projects/{id}/memberships.json).
+        /// created in its project (projects/{id}/memberships.json), news too (projects/{id}/news.json).
         /// </summary>
         public T CreateObject<T>(T obj) where T : class, new()
         {
             var resource = Resources[typeof(T)];
             var path = obj is ProjectMembership membership
                 ? resource.List.Replace("{project_id}", membership.Project?.Id.ToString(CultureInfo.InvariantCulture))
+                : obj is News news ? $"projects/{news.Project?.Id.ToString(CultureInfo.InvariantCulture)}/news"
                 : resource.Item;
             var root = Send(HttpMethod.Post, path + ".json", null, ToRequest(obj, resource.ItemKey));
             return root[resource.ItemKey]?.ToObject<T>(Serializer);

@@ -25,6 +25,7 @@ using Redmine.Net.Api;
 using Xunit;
 using ClientTypes = Redmine.Net.Api.Types;
 using CustomField = Evtalix.Model.CustomField;
+using Message = Evtalix.Model.Message;
 using Task = System.Threading.Tasks.Task;
 using TaskStatus = Evtalix.Model.TaskStatus;
 using User = Evtalix.Model.User;
@@ -209,6 +210,65 @@ namespace Evtalix.Tests.Redmine
                 Assert.True(colour.IsMultiple);
                 Assert.Equal(new[] { "r", "g" }, colour.AvailableValues);
                 Assert.Equal(new[] { "r=Red", "g=g" }, colour.ValuePairs.Select(x => $"{x.Key}={x.Value}"));
+            }
+        }
+
+        [Fact]
+        public async Task WithoutTheSharedApiEveryVisibleIssueFieldIsReadWhenNoTrackerIsAsked()
+        {
+            const string fields = "{\"custom_fields\":[" +
+                "{\"id\":1,\"name\":\"Size\",\"customized_type\":\"issue\",\"field_format\":\"float\",\"visible\":true,\"trackers\":[{\"id\":2,\"name\":\"Feature\"}]}," +
+                "{\"id\":5,\"name\":\"Bug only\",\"customized_type\":\"issue\",\"field_format\":\"int\",\"visible\":true,\"trackers\":[{\"id\":1,\"name\":\"Bug\"}]}," +
+                "{\"id\":7,\"name\":\"Hidden\",\"customized_type\":\"issue\",\"field_format\":\"string\",\"visible\":false,\"trackers\":[{\"id\":1,\"name\":\"Bug\"}]}" +
+                "],\"total_count\":3}";
+            using (var pages = new Pages(r => r.Url.AbsolutePath == "/custom_fields.json" ? (200, fields) : (404, "")))
+            {
+                var settings = Settings(pages.Root);
+                var shared = new SharedApiClient(settings, null);
+                var connection = new RedmineConnection(settings, new RedmineRestClient(settings, shared, null), shared, null, null, null, null);
+                var tasks = new TaskService(new AsyncLazy<RedmineManager>(() => Task.FromResult(new RedmineManager(pages.Root.AbsoluteUri, "k"))), connection, null, null, null);
+
+                var mapped = await tasks.GeIssueCustomFields(null, null);
+
+                Assert.Equal(new[] { "Size", "Bug only" }, mapped.Select(x => x.Name));
+            }
+        }
+
+        [Fact]
+        public async Task AMessagePostedOnAProjectBecomesNewsOfTheProject()
+        {
+            var documents = new Dictionary<string, string>
+            {
+                ["/users/current.json"] = "{\"user\":{\"id\":5,\"login\":\"ann\",\"firstname\":\"Ann\",\"lastname\":\"Lee\"}}",
+                ["/projects/7.json"] = "{\"project\":{\"id\":7,\"name\":\"Harbour\",\"identifier\":\"harbour\",\"status\":1}}",
+                ["/projects.json"] = "{\"projects\":[{\"id\":7,\"name\":\"Harbour\",\"identifier\":\"harbour\",\"status\":1}],\"total_count\":1,\"offset\":0,\"limit\":100}",
+                ["/trackers.json"] = "{\"trackers\":[]}",
+                ["/custom_fields.json"] = "{\"custom_fields\":[],\"total_count\":0}"
+            };
+            var posted = new List<string>();
+            (int, string) Answer(System.Net.HttpListenerRequest request)
+            {
+                if (request.HttpMethod != "POST")
+                    return documents.TryGetValue(request.Url.AbsolutePath, out var body) ? (200, body) : (404, "");
+                using (var reader = new StreamReader(request.InputStream))
+                    posted.Add($"{request.Url.AbsolutePath} {reader.ReadToEnd()}");
+                return (201, "{\"news\":{\"id\":3}}");
+            }
+
+            using (var pages = new Pages(Answer))
+            {
+                var settings = Settings(pages.Root);
+                var shared = new SharedApiClient(settings, null);
+                var connection = new RedmineConnection(settings, new RedmineRestClient(settings, shared, null), shared, null, null, null, null);
+                await connection.Connect();
+                var details = await connection.Ui.GetProjectDetails("7");
+
+                await details.Messages.Post(new Message { MessageText = "The quay opens on Monday\nBring boots.", ProjectId = 7 });
+
+                var post = Assert.Single(posted);
+                Assert.StartsWith("/projects/7/news.json ", post);
+                Assert.Contains("\"title\":\"The quay opens on Monday\"", post);
+                Assert.Contains("\"description\":\"The quay opens on Monday\\nBring boots.\"", post);
             }
         }
 

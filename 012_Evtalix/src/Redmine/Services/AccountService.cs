@@ -69,6 +69,13 @@ namespace Evtalix.Redmine.Services
             Invalidate();
         }
 
+        /// <summary>
+        /// The projects' memberships and files (ProjectService's).
+        /// </summary>
+        public ProjectMembers Members => _connection.Projects.Members;
+
+        public ProjectFiles Files => _connection.Projects.Files;
+
         public void Invalidate()
         {
             // Each cache is rebuilt as a new lazy value, so the next read after Invalidate reloads

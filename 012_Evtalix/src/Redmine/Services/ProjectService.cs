@@ -4,6 +4,7 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Evtalix.Model;
+using Evtalix.Model.Base;
 using Evtalix.Redmine.ClientModel;
 using Evtalix.Services;
 using Nito.AsyncEx;
@@ -35,7 +36,22 @@ namespace Evtalix.Redmine.Services
         {
             _restClient = restClient;
             _client = client;
+            Members = new ProjectMembers(client);
+            Messages = new ProjectMessages(client);
+            Files = new ProjectFiles();
         }
+
+        /// <summary>
+        /// The memberships of projects (RedmineConnection.3 reaches them as Account.Members).
+        /// </summary>
+        public ProjectMembers Members { get; }
+
+        public ProjectMessages Messages { get; }
+
+        /// <summary>
+        /// The files of projects (also Account.Files).
+        /// </summary>
+        public ProjectFiles Files { get; }
 
         /// <summary>
         /// A Redmine identifier from a project name: lower-case letters, digits and dashes, e.g.
@@ -88,56 +104,11 @@ namespace Evtalix.Redmine.Services
         }
 
         /// <summary>
-        /// Adds each user to the project with the role the user carries (Redmine needs one).
-        /// </summary>
-        public async Task AddMembers(string projectId, User[] users)
-        {
-            var redmine = await _client;
-            foreach (var user in users)
-            {
-                redmine.CreateObject(new ClientTypes.ProjectMembership
-                {
-                    Project = new ClientTypes.IdentifiableName { Id = projectId.ToId() },
-                    User = new ClientTypes.IdentifiableName { Id = user.Id.ToId() },
-                    Roles = user.RoleId == 0
-                        ? new List<ClientTypes.MembershipRole>()
-                        : new List<ClientTypes.MembershipRole> { new ClientTypes.MembershipRole { Id = user.RoleId } }
-                });
-            }
-        }
-
-        /// <summary>
         /// Removes the member's membership (all of its roles) from the project.
         /// </summary>
         public async Task DeleteMember(ProjectMember member)
         {
             (await _client).DeleteObject<ClientTypes.ProjectMembership>(member.Id, new NameValueCollection());
-        }
-
-        /// <summary>
-        /// The project's news, newest first.
-        /// </summary>
-        public async System.Threading.Tasks.Task<IList<Message>> GetMessages(string projectId)
-        {
-            var news = (await _client).GetTotalObjectList<ClientTypes.News>(new NameValueCollection { { "project_id", projectId } });
-
-            return news.Select(x => new Message
-                {
-                    Id = x.Id.ToStringId(),
-                    MessageText = x.Description,
-                    PostDate = x.CreatedOn.GetValueOrDefault(),
-                    ProjectId = x.Project?.Id,
-                    ProjectName = x.Project?.Name,
-                    UserId = x.Author?.Id ?? 0,
-                    UserName = x.Author?.Name
-                })
-                .OrderByDescending(x => x.PostDate)
-                .ToList();
-        }
-
-        public Task PostMessage(string projectId, string text, string title)
-        {
-            throw new NotSupportedException("The Redmine API doesn't support posting project messages");
         }
 
         public Task DeleteMessage(Message message)
@@ -169,6 +140,118 @@ namespace Evtalix.Redmine.Services
                 HasTimeTracking = modules.Contains("time_tracking"),
                 HasFileTracking = modules.Contains("files")
             };
+        }
+    }
+
+    /// <summary>
+    /// Members of projects: a user added to a project (its membership), a membership removed.
+    /// </summary>
+    public class ProjectMembers
+    {
+        private readonly AsyncLazy<RedmineManager> _client;
+
+        public ProjectMembers(AsyncLazy<RedmineManager> client)
+        {
+            _client = client;
+        }
+
+        /// <summary>
+        /// Adds the user with no role: the callers give none, and Redmine refuses a membership
+        /// without one (its answer becomes the exception).
+        /// </summary>
+        public async Task Add(string projectId, string userId)
+        {
+            (await _client).CreateObject(new ClientTypes.ProjectMembership
+            {
+                Project = new ClientTypes.IdentifiableName { Id = projectId.ToId() },
+                User = new ClientTypes.IdentifiableName { Id = userId.ToId() },
+                Roles = new List<ClientTypes.MembershipRole>()
+            });
+        }
+
+        /// <summary>
+        /// Removes the membership (all of its roles); Redmine finds it by its id alone.
+        /// </summary>
+        public async Task Remove(string projectId, string membershipId)
+        {
+            (await _client).DeleteObject<ClientTypes.ProjectMembership>(membershipId, new NameValueCollection());
+        }
+    }
+
+    /// <summary>
+    /// The messages of projects: Redmine's news of the project.
+    /// </summary>
+    public class ProjectMessages
+    {
+        private readonly AsyncLazy<RedmineManager> _client;
+
+        public ProjectMessages(AsyncLazy<RedmineManager> client)
+        {
+            _client = client;
+        }
+
+        /// <summary>
+        /// The project's news, newest first.
+        /// </summary>
+        public async System.Threading.Tasks.Task<IList<Message>> GetAllForProjectAsync(Project project)
+        {
+            var news = (await _client).GetTotalObjectList<ClientTypes.News>(new NameValueCollection { { "project_id", project.Id } });
+
+            return news.Select(x => new Message
+                {
+                    Id = x.Id.ToStringId(),
+                    MessageText = x.Description,
+                    PostDate = x.CreatedOn.GetValueOrDefault(),
+                    ProjectId = x.Project?.Id,
+                    ProjectName = x.Project?.Name,
+                    UserId = x.Author?.Id ?? 0,
+                    UserName = x.Author?.Name
+                })
+                .OrderByDescending(x => x.PostDate)
+                .ToList();
+        }
+
+        /// <summary>
+        /// Posts the message as news of its project, or changes the news it is. Redmine asks a
+        /// title of at most 60 characters: the text's first line, cut there.
+        /// </summary>
+        public async Task Upsert(Message message)
+        {
+            var title = (message.MessageText ?? string.Empty).Split('\n')[0].Trim();
+            var news = new ClientTypes.News
+            {
+                Project = new ClientTypes.IdentifiableName { Id = message.ProjectId ?? 0 },
+                Title = title.Length > 60 ? title.Substring(0, 60) : title,
+                Description = message.MessageText
+            };
+
+            var redmine = await _client;
+            if (message.Id.IsEmptyId())
+                redmine.CreateObject(news);
+            else
+                redmine.UpdateObject(message.Id, news);
+        }
+
+        public Task Delete(string id)
+        {
+            throw new NotSupportedException("The Redmine API doesn't support the removal of messages");
+        }
+    }
+
+    /// <summary>
+    /// The files of projects. The Redmine API takes attachments only on tasks: a project lists
+    /// none and none is removed, as AttachmentService answers.
+    /// </summary>
+    public class ProjectFiles
+    {
+        public System.Threading.Tasks.Task<IList<Attachment>> GetAll(string projectId)
+        {
+            return System.Threading.Tasks.Task.FromResult<IList<Attachment>>(NotSupportedList<Attachment>.GetEmpty());
+        }
+
+        public Task Delete(string id)
+        {
+            throw new NotSupportedException("The Redmine API doesn't support the removal of attachments");
         }
     }
 }

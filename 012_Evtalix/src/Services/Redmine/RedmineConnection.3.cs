@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Evtalix.Model;
 using Evtalix.Redmine.Services;
 using Newtonsoft.Json;
+using Task = System.Threading.Tasks.Task;
 
 namespace Evtalix.Services.Redmine
 {
@@ -27,7 +28,7 @@ namespace Evtalix.Services.Redmine
                 Project = projectItem,
                 Members = new ProjectDetails.ProjectMembersData
                 {
-                    Add = users => Evtalix.Projects.AddMembers(projectItem.Id, users),
+                    Add = users => Task.WhenAll(from user in users select Evtalix.Account.Members.Add(projectItem.Id, user.Id)),
                     All = () => throw new NotSupportedException("The new project doesn't have users.")
                 },
                 Messages = new MessagesData()
@@ -85,14 +86,14 @@ namespace Evtalix.Services.Redmine
                 Members = new ProjectDetails.ProjectMembersData
                 {
                     All = async () => new List<ProjectMember>(),
-                    Add = x => Evtalix.Projects.AddMembers(projectId, x),
-                    Remove = async _ => await Evtalix.Projects.DeleteMember(_)
+                    Add = x => Task.WhenAll(x.Select(i => Evtalix.Account.Members.Add(projectId, i.Id))),
+                    Remove = async _ => await Evtalix.Account.Members.Remove(projectId, _.Id)
                 },
                 Messages = new MessagesData
                 {
-                    All = async () => (await Evtalix.Projects.GetMessages(project.Id).ConfigureAwait(false)).ToArray(),
-                    Post = async item => await Evtalix.Projects.PostMessage(project.Id, item.MessageText, null).ConfigureAwait(false),
-                    Remove = async item => await Evtalix.Projects.DeleteMessage(item).ConfigureAwait(false)
+                    All = async () => (await Evtalix.Projects.Messages.GetAllForProjectAsync(project).ConfigureAwait(false)).ToArray(),
+                    Post = async item => await Evtalix.Projects.Messages.Upsert(item).ConfigureAwait(false),
+                    Remove = async item => await Evtalix.Projects.Messages.Delete(item.Id).ConfigureAwait(false)
                 }
             };
             
@@ -114,17 +115,17 @@ namespace Evtalix.Services.Redmine
             projectDetails.CustomFields = customFields;
             projectDetails.Attachments = new SubEntityData<Attachment, Project>(project)
             {
-                All = async () => (await Evtalix.Attachments.GetProjectAttachments(project.Id).ConfigureAwait(false)).ToList(),
+                All = async () => (await Evtalix.Projects.Files.GetAll(project.Id).ConfigureAwait(false)).ToList(),
                 Insert = x =>
                 {
                     throw new NotSupportedException("The Redmine API only support task attachments");
                 },
-                Delete = async x => await Evtalix.Attachments.Delete(x).ConfigureAwait(false)
+                Delete = async x => await Evtalix.Account.Files.Delete(x.Id).ConfigureAwait(false)
             };
             projectDetails.Tasks = new SubEntityData<Activity, Project>(project)
             {
-                All = async () => await Evtalix.Tasks.GetTasksInProject(project.Id),
-                Delete = async x => await Evtalix.Tasks.DeleteActivity(x)
+                All = async () => await Manager.GetTasksByProject(project),
+                Delete = async x => await Manager.UpdateProjectIdForTask(x, null)
             };
             projectDetails.PortfoliosIsSupported = false;
             projectDetails.AvailablePortfolios = new List<Portfolio>();

@@ -80,6 +80,11 @@ namespace Evtalix.Services.Redmine
 
         private Operations TasksDetails { get; set; }
 
+        /// <summary>
+        /// RedmineConnection.3 reaches a project's tasks through it.
+        /// </summary>
+        private Operations Manager => TasksDetails;
+
         public bool IsEasyRedmine { get; private set; }
 
         public System.Threading.Tasks.Task<User> CurrentUserAsync => Account.GetCurrentUser();

@@ -27,6 +27,18 @@ namespace Evtalix.Services.Redmine
 
             internal System.Threading.Tasks.Task<Activity> GetActivity(int id) => Get(id.ToStringId());
 
+            internal System.Threading.Tasks.Task<IList<Activity>> GetTasksByProject(Project project) => lr.Tasks.GetTasksInProject(project.Id);
+
+            /// <summary>
+            /// Saves the task in another project; none takes it out of its project (Redmine then
+            /// keeps the project it has).
+            /// </summary>
+            internal System.Threading.Tasks.Task UpdateProjectIdForTask(Activity activity, string projectId)
+            {
+                activity.ProjectId = projectId;
+                return lr.Tasks.UpdateActivity(activity);
+            }
+
             internal async System.Threading.Tasks.Task<ActivityDetails> GetActivityDetails(int id)
             {
                 var activity = await lr.Tasks.Get(id.ToStringId());
