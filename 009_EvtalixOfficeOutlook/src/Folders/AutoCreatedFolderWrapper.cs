@@ -42,6 +42,9 @@ namespace Evtalix.Office.Outlook.Folders
                 // and name.
                 Set(folder);
                 OnFolderCreated();
+                // The folder's list was read before OnFolderCreated added the views' fields and
+                // the message class; the caller's Set takes it from the folder returned.
+                folder.UserDefinedProperties = UserDefinedProperties;
             }
             else
             {

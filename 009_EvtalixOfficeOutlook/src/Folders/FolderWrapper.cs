@@ -45,7 +45,8 @@ namespace Evtalix.Office.Outlook.Folders
         protected FolderWrapper(FolderWrapper parent, string folderName, OlDefaultFolders folderType)
         {
             Parent = parent;
-            Get(folderName, folderType);
+            IFolder folder = Get(folderName, folderType);
+            Set(folder);
         }
 
         protected FolderWrapper(FolderWrapper parent, string folderName)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Autofac;
 using Caliburn.Micro;
@@ -6,6 +7,7 @@ using Evtalix.Framework;
 using Evtalix.Framework.Licensing;
 using Evtalix.Framework.Settings;
 using Evtalix.Framework.Settings.Provider;
+using Evtalix.Office.Outlook;
 using Evtalix.Office.Outlook.ViewModels;
 using Xunit;
 
@@ -95,6 +97,43 @@ namespace Evtalix.Tests.Framework
 
             var read = BuildContainer(new EventAggregator()).Resolve<ISettingsProvider>().LoadSettings<ConvertToSettings>();
             Assert.False(read.IncludeAttachments);
+        }
+
+        /// <summary>The app-data store, where another caller loads the add-in settings while they are saved.</summary>
+        private class LoadWhileSaving : ISettingsStorage
+        {
+            private readonly AppDataStorage _storage;
+            public ISettingsProvider Provider;
+            public AddinSettings Loaded;
+
+            public LoadWhileSaving(string folder) => _storage = new AppDataStorage(folder);
+
+            public void Save(string key, Dictionary<string, string> settings)
+            {
+                Loaded = Provider.LoadSettings<AddinSettings>();
+                _storage.Save(key, settings);
+            }
+
+            public Dictionary<string, string> Load(string key) => _storage.Load(key);
+        }
+
+        /// <summary>
+        /// A caller that loads the add-in settings while the full re-sync saves its reset sync dates
+        /// (the new store's GerOrCreateStore, which saves them later with the store's id) gets the
+        /// object being saved, so its own save keeps those dates.
+        /// </summary>
+        [Fact]
+        public void ALoadWhileTheSettingsAreSavedGetsTheObjectBeingSaved()
+        {
+            var storage = new LoadWhileSaving(_appData);
+            var provider = new EvtalixSettingsProvider(new EventAggregator(), storage, new TestProductInfo());
+            storage.Provider = provider;
+            var settings = provider.LoadSettings<AddinSettings>();
+            settings.LastSuccessfullTaskSync = DateTime.MinValue;
+
+            provider.SaveSettings(settings);
+
+            Assert.Same(settings, storage.Loaded);
         }
     }
 }

@@ -349,12 +349,18 @@ namespace Evtalix.Tests.Outlook
             Assert.NotNull(views["Activities Detailed"]);
         }
 
+        /// <summary>
+        /// The full re-sync reads every task again: a task changed on the server, and one whose items
+        /// the store lost (the repository deletes them as the sync does), which a plain sync does not
+        /// file again, nothing having changed on the server since the last one.
+        /// </summary>
         [Fact]
         public async Task TheRibbonsFullReSyncReReadsATaskChangedOnTheServer()
         {
             StartAddin();
             await Sync();
             await Send(new HttpMethod("PUT"), "activities/103", "{\"Name\": \"Clear the north yard\"}");
+            await Ribbon.OlConnection.Tasks.Delete(101);
             var listener = new ProgressListener(_progress);
             _container.Resolve<IEventAggregator>().Subscribe(listener);
 
@@ -362,6 +368,7 @@ namespace Evtalix.Tests.Outlook
 
             Assert.Same(listener.Done.Task, await Task.WhenAny(listener.Done.Task, Task.Delay(TimeSpan.FromMinutes(2))));
             Assert.Equal("Clear the north yard", SyncedTask(103, "My Work").Subject);
+            Assert.Equal("Survey the site", SyncedTask(101, "My Work").Subject);
         }
 
         [Fact]

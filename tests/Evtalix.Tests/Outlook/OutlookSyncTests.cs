@@ -16,6 +16,7 @@ using Evtalix.Framework.Licensing;
 using Evtalix.Framework.Settings;
 using Evtalix.Framework.Settings.Provider;
 using Evtalix.Framework.Ui;
+using Evtalix.Office.Common;
 using Evtalix.Office.Common.Services;
 using Evtalix.Office.Outlook;
 using Evtalix.Office.Outlook.Events;
@@ -102,13 +103,31 @@ namespace Evtalix.Tests.Outlook
             Assert.Contains(posts, p => p.HTMLBody.Contains("The skip comes on Friday.") && p.TaskSubject == "Clear the yard");
         }
 
+        /// <summary>
+        /// The store maintenance in the order a user meets it when views look wrong: My Work's views
+        /// deleted, Reset Views, then Reset Store, whose full re-sync fills the new store. The
+        /// handler of StoreReCreated that UseConnectorUiEvents registers (AddinSolutionModule) opens
+        /// the new store, which saves the add-in settings, while the re-sync saves its reset dates.
+        /// </summary>
         [Fact]
         public async Task AResetRecreatesTheStoreAndSyncsItAgain()
         {
-            Start();
+            Start(builder =>
+            {
+                builder.RegisterType<AddinSolutionModule>().AutoActivate().SingleInstance();
+                builder.RegisterType<EvtalixTypedSettingsProvider<OutlookUiSettings>>().As<ISettingsProvider<OutlookUiSettings>>();
+            });
+            IoC.GetInstance = (type, key) => _container.Resolve(type);
+            await Sync();
+            await Send(new HttpMethod("PUT"), "activities/103", "{\"Name\": \"Clear the north yard\"}");
             await Sync();
             var connection = _container.Resolve<OutlookConnection>();
             var oldStore = connection.Store.StoreId;
+            var views = Root.Folder("My Work").Views;
+            views["Activities"].Delete();
+            views["Activities Detailed"].Delete();
+            connection.Handle(new ResetFolderViewsRequest());
+            Assert.NotNull(views["Activities Detailed"]);
 
             var listener = new ProgressListener(_progress);
             _container.Resolve<IEventAggregator>().Subscribe(listener);
@@ -119,6 +138,8 @@ namespace Evtalix.Tests.Outlook
             Assert.DoesNotContain(_outlook.Session.Stores.Cast<Store>(), s => s.StoreID == oldStore);
             Assert.Equal(5, Root.Items<TaskItem>("My Work").Count);
             Assert.Equal(new[] { "Harbour Office", "Riverside Flats" }, Root.Children("Projects"));
+            Assert.Equal("Clear the north yard", Root.Items<TaskItem>("Projects", "Harbour Office").Single(t => Convert.ToInt32(Property(t, "Task Id")) == 103).Subject);
+            Assert.Equal(2, Root.Items<PostItem>("Inbox").Count);
         }
         [Fact]
         public async Task AnAppointmentInASyncedCalendarBecomesAnActivityWithItsTimeLog()

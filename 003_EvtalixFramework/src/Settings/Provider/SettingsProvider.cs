@@ -53,8 +53,9 @@ namespace Evtalix.Framework.Settings.Provider
                 setting.Property.SetValue(settings, value, null);
             }
 
-            _cache[typeof(T)] = settings;
-            return settings;
+            // A fresh read leaves the cached object in place: a caller that loads meanwhile gets the
+            // object being saved, not a copy the save misses.
+            return fresh ? settings : (T)_cache.GetOrAdd(typeof(T), settings);
         }
 
         public virtual void SaveSettings<T>(T settings) where T : new()
