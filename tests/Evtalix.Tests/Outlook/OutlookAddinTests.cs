@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using System.Text;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 using Autofac;
 using Caliburn.Micro;
 using Caliburn.Micro.Extras;
@@ -14,6 +15,7 @@ using Evtalix.Framework.Events;
 using Evtalix.Framework.Settings;
 using Evtalix.Office.Common;
 using Evtalix.Office.Outlook;
+using Evtalix.Office.Outlook.Addin.EasyProjects;
 using Evtalix.Office.Outlook.Adapters;
 using Evtalix.Office.Outlook.Events;
 using Evtalix.Office.Outlook.Ui;
@@ -371,16 +373,26 @@ namespace Evtalix.Tests.Outlook
             Assert.Equal("Survey the site", SyncedTask(101, "My Work").Subject);
         }
 
+        /// <summary>
+        /// A plain task shows the task menu without its project menu, and its Open in Browser is off
+        /// (the callback the add-in's ribbon XML names for it) while a synced task's is on.
+        /// </summary>
         [Fact]
-        public void APlainTasksContextMenuAnswersWithoutItsProjectMenu()
+        public async Task APlainTasksContextMenuAnswersWithoutItsProjectMenu()
         {
             StartAddin();
+            await Sync();
             var task = (TaskItem)_outlook.CreateItem(OlItemType.olTaskItem);
             task.Subject = "Buy stamps";
             task.Save();
             Explorer.AddToSelection(task);
+            var openInBrowser = XDocument.Parse(new EasyProjectsRibbonViewModel().GetCustomUI("Microsoft.Outlook.Explorer"))
+                .Descendants().Single(e => (string)e.Attribute("id") == "contextOpenTask");
+            var getEnabled = (string)openInBrowser.Attribute("getEnabled");
 
             Assert.False((bool)Callback("GetVisible", Control("Evtalix.ProjectTaskItemContextMenu", Explorer.Selection)));
+            Assert.False((bool)Callback(getEnabled, Control("contextOpenTask", Explorer.Selection)));
+            Assert.True((bool)Callback(getEnabled, Control("contextOpenTask", SyncedTask(103, "My Work"))));
         }
 
         [Fact]
