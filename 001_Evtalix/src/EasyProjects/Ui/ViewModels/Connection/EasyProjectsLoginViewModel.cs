@@ -152,7 +152,8 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.Connection
                 catch (WebException wex)
                 {
                     // Only ConnectFailure is reported as a wrong address; other web errors are
-                    // shown as they are, and IsSuccessfull is not changed in either case.
+                    // shown as they are, and IsSuccessfull is cleared in either case.
+                    IsSuccessfull = false;
                     if (wex.Status == WebExceptionStatus.ConnectFailure)
                     {
                         Notificator.AddSpecialMessage("The Birdview Url is incorrect.", SpecialNotify.ConnectionWarn);
