@@ -124,6 +124,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.Connection
                 }
                 catch (WebException ex)
                 {
+                    IsSuccessfull = false;
                     if (ex.Status == WebExceptionStatus.ConnectFailure)
                     {
                         Notificator.AddSpecialMessage("The Jira Url is incorrect.", SpecialNotify.UnableToConnectJiraToken);
