@@ -246,14 +246,14 @@ namespace Evtalix.EasyProjects.Ui.ViewModels
                 // first one in the list. If the list is empty, the id stays empty.
                 if (TimeEntryActivityIsSupported && entry.TimeEntryActivityId.IsEmptyId())
                 {
-                    var defaultActivity = TimeActivities.FirstOrDefault(x => x.IsDefault) ??
-                        TimeActivities.FirstOrDefault();
+                    var defaultActivity = TimeActivities?.FirstOrDefault(x => x.IsDefault) ??
+                        TimeActivities?.FirstOrDefault();
                     entry.TimeEntryActivityId = defaultActivity?.Id;
                 }
 
                 if (TimeEntryActivityIsSupported && entry.TimeEntryActivityId.IsNotEmptyId())
                 {
-                    var activity = TimeActivities
+                    var activity = TimeActivities?
                         .FirstOrDefault(x => x.Id.ToId() == entry.TimeEntryActivityId.ToId());
                     entry.TimeEntryActivityName = activity?.Name ?? string.Empty;
                 }
@@ -286,7 +286,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels
                         }
                         else
                         {
-                            var activity = TimeActivities
+                            var activity = TimeActivities?
                                 .FirstOrDefault(x => x.Id.ToId() == t.TimeEntryActivityId.ToId());
                             t.TimeEntryActivityName = activity?.Name ?? string.Empty;
                         }
@@ -422,9 +422,9 @@ namespace Evtalix.EasyProjects.Ui.ViewModels
                 // The busy ticket is held while the connection and the task details are loaded.
                 using (BusyWatcher.GetTicket())
                 {
-                    var con = await _conFunc();
                     try
                     {
+                        var con = await _conFunc();
                         var activityDetails = await con.Ui.GetActivityDetails(key.ActivityId);
                         _eventAggregator.PublishOnCurrentThread(new ShowActivityEvent
                         {
@@ -485,7 +485,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels
                                     EntryDate = item.EntryDate,
                                     TaskId = item.ActivityId.ToId(),
                                     UserId = userId.ToId(),
-                                    TimeActivityName = SelectedTimeEntryActivity?.Name,
+                                    TimeActivityName = item.TimeEntryActivityName,
                                     TimeActivityId = item.TimeEntryActivityId.ToId()
                                 };
                                 // The entry is marked as billed and saved to the store only after
