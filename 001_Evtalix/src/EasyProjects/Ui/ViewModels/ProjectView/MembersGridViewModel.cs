@@ -233,10 +233,12 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.ProjectView
                 Data = new BindableCollection<ProjectMemberRow>();
             }
 
-            // When the project has no imported member list, the count keeps its previous value. A
+            // When the project has no imported member list, the count is set to 0. A
             // count of 0 skips the name matching below.
             if (ProjectDetails.Project.Members != null)
                 AllEmbedMembersCount = ProjectDetails.Project.Members.Count;
+            else
+                AllEmbedMembersCount = 0;
 
             AvailableUsers.Clear();
             AvailableEmbedMembers.Clear();
@@ -251,7 +253,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.ProjectView
                .Apply(u =>
                 {
                     AvailableUsers.Add(u);
-                    if (u.Id == CurrentUser.Id) HasCreatorInUsers = true;
+                    if (CurrentUser != null && u.Id == CurrentUser.Id) HasCreatorInUsers = true;
 
                     if (AllEmbedMembersCount == 0) return;
 

@@ -281,7 +281,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.TaskView
 				Data = new BindableCollection<TaskAssigneeRow>(rows);
 				// IamDone and IamAssigneed come from the server's assignee list, not from the grid
 				// rows.
-				var exists = assignees.FirstOrDefault(x => x.UserId == CurrentUser.Id.ToId());
+				var exists = assignees.FirstOrDefault(x => x.UserId == CurrentUser?.Id.ToId());
 			    IamDone = exists?.WorkIsDone == true;
 				IamAssigneed = exists != null;
 			}
@@ -313,7 +313,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.TaskView
 				p =>
 				{
 					AvailableProjectMembers.Add(p);
-					if (p.UserId == CurrentUser.Id.ToId())
+					if (p.UserId == CurrentUser?.Id.ToId())
 						HasCreatorInProjectMembers = true;
 
 					// With no assignees loaded there is nothing to match against, so no member is
