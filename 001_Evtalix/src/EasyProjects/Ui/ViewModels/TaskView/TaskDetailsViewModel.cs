@@ -1351,7 +1351,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.TaskView
                     {
                         SelectedTaskStatus = ClosedTaskStatus;
                     }
-                    else if (SelectedTaskStatus.TreatAsCompleted.Value)
+                    else if (SelectedTaskStatus?.TreatAsCompleted.Value == true)
                     {
                         SelectedTaskStatus = DefaultTaskStatus;
                     }
@@ -2077,67 +2077,53 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.TaskView
 
                 await SubmitChildModelsAsync(Task.Id.ToId());
 
-                // The early returns below skip base.OnSubmitModelAsync and the IsDataChanged reset
-                // at the end of this method; any step added after them only runs when the
-                // closed-task export path is taken or for new tasks.
-                if (!SaveAllWhenTaskClosed)
+                // The export below runs only when save-all is on and this save moves the task into
+                // a completed status; the base submit and the IsDataChanged reset follow in all cases.
+                if (SaveAllWhenTaskClosed && !wasCompleted && SelectedTaskStatus?.TreatAsCompleted.Value == true)
                 {
-                    return;
-                }
-
-                if (wasCompleted)
-                {
-                    return;
-                }
-
-                // TreatAsCompleted is read with .Value, so a status where it is null throws here.
-                if (!SelectedTaskStatus.TreatAsCompleted.Value)
-                {
-                    return;
-                }
-                
-                EvtalixApplication.Telemetry.TrackMetric(TelemetryMetric.ExportTaskToPdf);
-                var showDialog = _windowManager.ShowDialog(
-                    new ConfirmationBoxViewModel
-                    {
-                        Message = EpUiResx.ConfirmationBoxViewModel_SaveIssueDetails_Message,
-                        Title = EpUiResx.ConfirmationBoxViewModel_SaveIssueDetails_Title
-                    });
-                if (showDialog == true)
-                {
-                    // The attachment folder dialog work runs on the UI dispatcher; failures are
-                    // logged and do not fail the save.
-                    _logger.DoInApplicationDispatcher(() =>
-                    {
-                        try
+                    EvtalixApplication.Telemetry.TrackMetric(TelemetryMetric.ExportTaskToPdf);
+                    var showDialog = _windowManager.ShowDialog(
+                        new ConfirmationBoxViewModel
                         {
-                            var attachmentsContainerTab = Tabs.OfType<IAttachmentContainerTabViewModel>().FirstOrDefault();
-                            var folder = attachmentsContainerTab?.SaveAll();
-                            // The PDF is written only if attachments were saved to a folder, since
-                            // that folder is the target location.
-                            if (Ui.Metadata.TaskDetailsAsPdfIsSupported && folder != null)
+                            Message = EpUiResx.ConfirmationBoxViewModel_SaveIssueDetails_Message,
+                            Title = EpUiResx.ConfirmationBoxViewModel_SaveIssueDetails_Title
+                        });
+                    if (showDialog == true)
+                    {
+                        // The attachment folder dialog work runs on the UI dispatcher; failures are
+                        // logged and do not fail the save.
+                        _logger.DoInApplicationDispatcher(() =>
+                        {
+                            try
                             {
-                                var fileName = $"{Task.TaskTypeName} {Task.Id} {Task.Name}.pdf";
-                                _logger.Info($"Exporting to PDF '{fileName}'");
-                                // PDF download and write are fire-and-forget; errors inside this
-                                // task are not caught by the surrounding try block.
-                                System.Threading.Tasks.Task.Run(async () =>
+                                var attachmentsContainerTab = Tabs.OfType<IAttachmentContainerTabViewModel>().FirstOrDefault();
+                                var folder = attachmentsContainerTab?.SaveAll();
+                                // The PDF is written only if attachments were saved to a folder, since
+                                // that folder is the target location.
+                                if (Ui.Metadata.TaskDetailsAsPdfIsSupported && folder != null)
                                 {
-                                    // The task name can contain characters invalid in file names,
-                                    // so the name is escaped before joining with the folder.
-                                    var filePath = Path.Combine(folder, fileName.EscapeForFileName());
-                                    var pdfData = await ActivityDetails.GetDetailsAsPdf();
-                                    File.WriteAllBytes(filePath, pdfData);
-                                });
-                                EvtalixApplication.Telemetry.TrackMetric(TelemetryMetric.ExportCustomTaskUsagePDF);
+                                    var fileName = $"{Task.TaskTypeName} {Task.Id} {Task.Name}.pdf";
+                                    _logger.Info($"Exporting to PDF '{fileName}'");
+                                    // PDF download and write are fire-and-forget; errors inside this
+                                    // task are not caught by the surrounding try block.
+                                    System.Threading.Tasks.Task.Run(async () =>
+                                    {
+                                        // The task name can contain characters invalid in file names,
+                                        // so the name is escaped before joining with the folder.
+                                        var filePath = Path.Combine(folder, fileName.EscapeForFileName());
+                                        var pdfData = await ActivityDetails.GetDetailsAsPdf();
+                                        File.WriteAllBytes(filePath, pdfData);
+                                    });
+                                    EvtalixApplication.Telemetry.TrackMetric(TelemetryMetric.ExportCustomTaskUsagePDF);
+                                }
                             }
-                        }
-                        catch (Exception e)
-                        {
-                            _logger.Error(e, "An error while saving all attachments and details as pdf");
+                            catch (Exception e)
+                            {
+                                _logger.Error(e, "An error while saving all attachments and details as pdf");
 
-                        }
-                    }, nameof(OnSubmitModelAsync));
+                            }
+                        }, nameof(OnSubmitModelAsync));
+                    }
                 }
             }
 
