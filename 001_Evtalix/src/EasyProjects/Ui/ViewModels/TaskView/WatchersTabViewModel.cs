@@ -316,7 +316,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.TaskView
         /// </summary>
         public async Task Watch()
         {
-            if (IamWatcher)
+            if (IamWatcher || ActivityDetails?.AccountInfo is null)
             {
                 return;
             }
