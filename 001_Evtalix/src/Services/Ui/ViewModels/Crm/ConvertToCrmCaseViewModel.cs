@@ -351,9 +351,9 @@ namespace Evtalix.Services.Ui.ViewModels.Crm
 
             this.Tabs.Apply(x => x.NotifyOfPropertyChange("IsEnabled"));
 
-            // A tab chosen earlier is kept; otherwise the first enabled tab is chosen, and
-            // SelectedTab stays null when none are enabled.
-            if (this.SelectedTab == null)
+            // An enabled tab chosen earlier is kept; otherwise the first enabled tab is chosen, and
+            // SelectedTab is null when none are enabled.
+            if (this.SelectedTab == null || !this.SelectedTab.IsEnabled)
             {
                 this.SelectedTab = this.Tabs.FirstOrDefault(x => x.IsEnabled);
             }
