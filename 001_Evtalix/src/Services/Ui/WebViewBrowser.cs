@@ -38,9 +38,9 @@ namespace Evtalix.Services.Ui
             var window = _windowFactory();
             var webView = new Microsoft.Web.WebView2.Wpf.WebView2();
             // The profile folder under LocalApplicationData keeps cookies between sign-ins. The
-            // await does not return to the UI thread, yet the window and control are made on the
-            // thread that called this.
-            var environment = await CoreWebView2Environment.CreateAsync(null, Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) +"\\Evtalix\\ZalteRex Addin", new CoreWebView2EnvironmentOptions() { AllowSingleSignOnUsingOSPrimaryAccount = true}).ConfigureAwait(false);
+            // await returns to the calling thread, where the window and control are made and
+            // used.
+            var environment = await CoreWebView2Environment.CreateAsync(null, Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) +"\\Evtalix\\ZalteRex Addin", new CoreWebView2EnvironmentOptions() { AllowSingleSignOnUsingOSPrimaryAccount = true}).ConfigureAwait(true);
 
             webView.NavigationCompleted += (sender, e) =>
             {
