@@ -72,6 +72,7 @@ namespace Evtalix.Framework.Common
             catch (Exception ex)
             {
                 _logger.Error(ex, "An error while send email");
+                throw;
             }
         }
     }

@@ -126,7 +126,7 @@ namespace Evtalix.Tests.Framework
         }
 
         [Fact]
-        public async Task MailToAMissingSmtpServerIsLoggedNotThrown()
+        public async Task MailToAMissingSmtpServerIsLoggedAndThrown()
         {
             var memory = new MemoryTarget { Layout = "${message}" };
             var config = new LoggingConfiguration();
@@ -140,7 +140,7 @@ namespace Evtalix.Tests.Framework
                 s.SmtpPort = FreePort();
             }));
 
-            await mail.Send("to@mailhost.example", "user@mailhost.example", "Feature", "An idea.", null);
+            await Assert.ThrowsAnyAsync<Exception>(() => mail.Send("to@mailhost.example", "user@mailhost.example", "Feature", "An idea.", null));
 
             Assert.Contains("An error while send email", memory.Logs);
         }
