@@ -9,14 +9,12 @@ namespace Evtalix.SimpleAvatar
     public static class AvatarImageExtender
     {
         /// <summary>
-        /// The returned Image was read from a stream that is disposed before the caller gets it.
+        /// The returned Image keeps reading from a stream over the source bytes for its lifetime.
         /// </summary>
         public static Image ToImage(this byte[] source)
         {
-            using (var ms = new MemoryStream(source))
-            {
-                return Image.FromStream(ms);
-            }
+            var ms = new MemoryStream(source);
+            return Image.FromStream(ms);
         }
 
         /// <summary>
