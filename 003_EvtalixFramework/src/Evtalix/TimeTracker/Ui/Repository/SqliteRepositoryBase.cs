@@ -108,7 +108,8 @@ namespace Evtalix.TimeTracker.Ui.Repository
             }
 
             // Reached only when CreateTableAsync failed. The table is then dropped and recreated,
-            // so its existing rows are lost; the file copy is the only way back.
+            // so its existing rows are lost; the file copy is the only way back, and a failed copy
+            // is rethrown before the drop.
             Backup(DatabaseFilePath);
 
             await conn.DropTableAsync<T>();
@@ -123,7 +124,7 @@ namespace Evtalix.TimeTracker.Ui.Repository
         {
             try
             {
-                // The early return still sits inside the try, so nothing here can stop the rebuild
+                // The early return still sits inside the try; only a failed copy stops the rebuild
                 // that follows.
                 if (SkipBackupOnDrop) return;
 
@@ -134,8 +135,8 @@ namespace Evtalix.TimeTracker.Ui.Repository
                 }
 
                 // Named to the minute; a second backup in the same minute makes File.Copy throw,
-                // and that is only logged.
-                var backupName = $"{Path.GetFileNameWithoutExtension(filePath)}_{DateTime.Now:yyyy-MM-dd_hh.mm}{Path.GetExtension(filePath)}";
+                // and that is logged and rethrown.
+                var backupName = $"{Path.GetFileNameWithoutExtension(filePath)}_{DateTime.Now:yyyy-MM-dd_HH.mm}{Path.GetExtension(filePath)}";
                 var backupPath = Path.Combine(Path.GetDirectoryName(filePath), backupName);
 
                 _logger.Debug("Making database backup to {0}...", backupPath);
@@ -147,6 +148,7 @@ namespace Evtalix.TimeTracker.Ui.Repository
             catch (Exception ex)
             {
                 _logger.Error(ex, "An error backuping db file.");
+                throw;
             }
         }
         #endregion
