@@ -140,7 +140,13 @@ namespace Evtalix.Framework
 
             var buildDate = infoVersion.Substring(value + buildVersionMetadataPrefix.Length);
             _logger.Debug($"Built on {buildDate}");
-            return DateTime.ParseExact(buildDate, "yyyy'-'MM'-'dd", System.Globalization.CultureInfo.InvariantCulture);
+            DateTime parsedDate;
+            if (!DateTime.TryParseExact(buildDate, "yyyy'-'MM'-'dd", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out parsedDate))
+            {
+                _logger.Warn("Build date string could not be parsed.");
+                return new DateTime(2016, 10, 13);
+            }
+            return parsedDate;
         }
 
         /// <summary>
