@@ -111,7 +111,11 @@ namespace Evtalix.Framework
         {
             try
             {
-                if (checkTimings)
+                if (throwException)
+                    PlatformProvider.Current.OnUIThread(checkTimings
+                        ? (Action)delegate { TraceTimings(logger, () => action.Invoke(), caller: caller); }
+                        : action);
+                else if (checkTimings)
                     DoInApplicationDispatcher(logger,
                         delegate { TraceTimings(logger, () => action.Invoke(), caller: caller); }, caller);
                 else
@@ -335,7 +339,7 @@ namespace Evtalix.Framework
             if (dispatcher.CheckAccess())
                 await logger.DoAndHandleAsCriticalExceptionAsync(action, nameof(DoAsync));
             else
-                await dispatcher.InvokeAsync(() => logger.DoAndHandleAsCriticalExceptionAsync(action, nameof(DoAsync)));
+                await await dispatcher.InvokeAsync(() => logger.DoAndHandleAsCriticalExceptionAsync(action, nameof(DoAsync)));
         }
 
         private static void DoInBackground(this Dispatcher dispatcher, Action action, ILogger logger, [CallerMemberName] string caller = null)
