@@ -36,9 +36,9 @@ namespace Evtalix.Framework
             // Style and xml blocks are removed whole, because only their tags would be dropped
             // later and their contents would stay as visible text.
             text = Regex.Replace(text, @"<style[^>]*>(.|\n)*?</style>", string.Empty, RegexOptions.IgnoreCase);
-            // The greedy .* spans from the first comment start to the last end on a line, removing
-            // any text between.
-            text = Regex.Replace(text, @"<!--.*-->", string.Empty, RegexOptions.IgnoreCase);
+            // The lazy .*? ends each comment at its own end marker, and comments may span several
+            // lines.
+            text = Regex.Replace(text, @"<!--.*?-->", string.Empty, RegexOptions.IgnoreCase | RegexOptions.Singleline);
             text = Regex.Replace(text, @"<xml>(.|\n)*?</xml>", string.Empty, RegexOptions.IgnoreCase);
 
             Regex regex = new Regex(HTML_TAG_PATTERN, RegexOptions.Singleline | RegexOptions.Compiled | RegexOptions.IgnoreCase);
