@@ -185,16 +185,15 @@ namespace Evtalix.Framework.Settings
     {
       get
       {
-        // Pointing at the product's default URL, or having no URL at all, counts as configured
-        // here.
+        // Pointing at the product's default URL, or having no URL at all, counts as not
+        // configured here.
         if (IsDefaultConnectionSettings())
-          return false;
+          return true;
 
-        // A NotConfigured service also yields false, so this property reports only incomplete
-        // credentials for a chosen service.
+        // A NotConfigured service also counts as not configured.
         if (Service == ConnectTo.NotConfigured)
         {
-          return false;
+          return true;
         }
 
         // The sign-in modes are checked in this order; API key wins over SSO, which wins over
