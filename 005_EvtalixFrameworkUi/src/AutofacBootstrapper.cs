@@ -49,9 +49,8 @@ namespace Evtalix.Framework.Ui
                 var named = Container.ResolveOptionalNamed<Lazy<UIElement>>(viewTypeName.Replace("ViewModel", "." + context));
                 if (named == null)
                 {
-                    // ResolveNamed throws when nothing is registered, so a context with neither
-                    // name never falls through to the View or Window lookup.
-                    named = Container.ResolveNamed<Lazy<UIElement>>(viewTypeName.Replace("ViewModel", context.ToString()));                
+                    // A context with neither name falls through to the View or Window lookup.
+                    named = Container.ResolveOptionalNamed<Lazy<UIElement>>(viewTypeName.Replace("ViewModel", context.ToString()));                
                 }
                 if(named != null)
                 {
