@@ -328,13 +328,14 @@ namespace Evtalix.Framework.Ui
 				// Methods that return a Task are run with Task.Run, which unwraps the inner task
 				// so its completion and faults are tracked.
 				var isAwaitedTask = returnType == typeof(Task) || (returnType.IsGenericType && returnType.IsSubclassOfRawGeneric(typeof(Task<>)));
+				var isCoroutine = typeof(IResult).IsAssignableFrom(returnType) || typeof(IEnumerable<IResult>).IsAssignableFrom(returnType) || typeof(IEnumerator<IResult>).IsAssignableFrom(returnType);
 
 				_logger.Trace(context.Method.Name + " invoke.");
 
 				EvtalixApplication.Telemetry.TrackActionInvoke(context.Target?.GetType().Name + "." + context.Method.Name + "()");
 
-				var busyTicket2 = busyWatcher?.GetTicket();	
-				object result = isAwaitedTask
+				var busyTicket2 = isCoroutine ? null : busyWatcher?.GetTicket();	
+				object result = isCoroutine ? context.Method.Invoke(context.Target, values) : isAwaitedTask
 					? Task.Run(() => (Task)context.Method.Invoke(context.Target, values))
 					: Task.Factory.StartNew(() => 
 					{
@@ -421,12 +422,13 @@ namespace Evtalix.Framework.Ui
 
 				var returnType = context.Method.ReturnType;
 				var isAwaitedTask = returnType == typeof(Task) || (returnType.IsGenericType && returnType.IsSubclassOfRawGeneric(typeof(Task<>)));
+				var isCoroutine = typeof(FrameworkContentElement.IResult).IsAssignableFrom(returnType) || typeof(IEnumerable<FrameworkContentElement.IResult>).IsAssignableFrom(returnType) || typeof(IEnumerator<FrameworkContentElement.IResult>).IsAssignableFrom(returnType);
 
 				_logger.Trace(context.Method.Name + " invoke.");
 
 				EvtalixApplication.Telemetry.TrackActionInvoke(context.Target?.GetType().Name + "." + context.Method.Name + "()");
 
-				object result = isAwaitedTask
+				object result = isCoroutine ? context.Method.Invoke(context.Target, values) : isAwaitedTask
 					? Task.Run(() => (Task)context.Method.Invoke(context.Target, values))
 					: Task.Factory.StartNew(() => context.Method.Invoke(context.Target, values));
 
