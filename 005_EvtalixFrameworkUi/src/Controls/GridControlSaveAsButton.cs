@@ -83,10 +83,9 @@ namespace Evtalix.Framework.Ui.Controls
                         string strFilename = saveFileDialog.FileName;
                         // Extension includes the leading dot. For example, "report.xlsx" gives
                         // ".xlsx", which matches the cases below.
-                        string strExtension = new FileInfo(strFilename).Extension;
-                        // The view must be a TableView. Any other view throws InvalidCastException
-                        // here, which is logged and rethrown below.
-                        TableView tableView = (TableView)GridControl.View;
+                        string strExtension = new FileInfo(strFilename).Extension.ToLowerInvariant();
+                        // Any view of the grid exports, a table or a tree list.
+                        var tableView = GridControl.View;
                         switch (strExtension)
                         {
                             case ".csv":
@@ -110,6 +109,8 @@ namespace Evtalix.Framework.Ui.Controls
                             case ".mht":
                                 tableView.ExportToMht(strFilename);
                                 break;
+                            default:
+                                return;
                         }
                         // Opens the saved file in the application associated with its extension.
                         Process.Start(strFilename);
