@@ -67,7 +67,7 @@ namespace Evtalix.Framework.Ui
 			// Enum.GetValues returns members in the order of their numeric values, not their
 			// declaration order. Aliases with the same value each produce an item.
 			var enumValues =
-				Enum.GetValues(EnumType)
+				Enum.GetValues(Nullable.GetUnderlyingType(EnumType) ?? EnumType)
 					.Cast<Enum>()
 					.Select(
 						enumValue =>

@@ -56,7 +56,7 @@ namespace Evtalix.Framework.Ui.Helpers
             // Entries follow Enum.GetValues order, which sorts by the unsigned magnitude of the
             // values, not by declaration. An enum with no members yields an empty array.
             var enumValues =
-                Enum.GetValues(t).Cast<Enum>()
+                Enum.GetValues(Nullable.GetUnderlyingType(t) ?? t).Cast<Enum>()
                     .Select(enumValue => new EnumerationMember
                         {
                             Value = enumValue,
