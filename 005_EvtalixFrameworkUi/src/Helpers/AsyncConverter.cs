@@ -79,7 +79,14 @@ namespace Evtalix.Framework.Ui.Helpers
 			{
 				// Task.Run moves even synchronous work in ConvertAsync off the UI thread. The rest
 				// of the method resumes on the captured context.
-				AsyncValue = await Task.Run(valueFunc);
+				try
+				{
+					AsyncValue = await Task.Run(valueFunc);
+				}
+				catch (Exception)
+				{
+					// A failed conversion leaves AsyncValue null.
+				}
 				// This raises the notification again regardless of the setter, so a null result
 				// still tells the binding that loading has finished.
 				if (PropertyChanged != null)
