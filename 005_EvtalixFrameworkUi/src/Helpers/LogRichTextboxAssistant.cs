@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Interop;
+using System.Runtime.InteropServices;
 using System.Windows.Media;
 using NLog;
 using Image = System.Windows.Controls.Image;
@@ -19,6 +20,10 @@ namespace Evtalix.Framework.Ui.Helpers
     public static class LogRichTextboxAssistant
     {
         private static Dictionary<LogLevel, Image> _cachedIcons;
+
+        [DllImport("gdi32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DeleteObject(IntPtr hObject);
 
         #region Attached properties
         /// <summary>
@@ -136,7 +141,16 @@ namespace Evtalix.Framework.Ui.Helpers
             {
                 using (var bitmap = icon.ToBitmap())
                 {
-                    var imageSource = Imaging.CreateBitmapSourceFromHBitmap(bitmap.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(18, 18));
+                    var hBitmap = bitmap.GetHbitmap();
+                    System.Windows.Media.Imaging.BitmapSource imageSource;
+                    try
+                    {
+                        imageSource = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromWidthAndHeight(18, 18));
+                    }
+                    finally
+                    {
+                        DeleteObject(hBitmap);
+                    }
 
                     var imageIcon = new Image();
                     imageIcon.BeginInit();
