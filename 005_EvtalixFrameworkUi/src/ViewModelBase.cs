@@ -468,7 +468,7 @@ namespace Evtalix.Framework.Ui
                     //On dedicated thread
                     await Task.Yield();
                     // OnModelBind runs on a thread-pool thread, so it must not touch UI objects.
-                    await Task.Run(OnModelBind).ConfigureAwait(false);
+                    await Task.Run(OnModelBind);
 
                     //On UI thread
                     await Task.Yield();
