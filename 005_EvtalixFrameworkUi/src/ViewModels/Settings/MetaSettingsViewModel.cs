@@ -155,12 +155,10 @@ namespace Evtalix.Framework.Ui.ViewModels.Settings
             // bool is true when any setting is changed.
             IsChangedSettings = EnumerateSettings().Max(x => x.IsChanged);
 
-            EnumerateSettings().Where(x => x.IsChanged)
+            new[] { model }.Where(x => x.IsChanged)
                 .ForEach(x =>
                 {
-                    // This loops over every changed setting, not just the one edited. A trigger
-                    // can therefore run again on a later edit of another setting while its own
-                    // property is still unsaved.
+                    // Only the edited setting's triggers run, and only while it is changed.
                     foreach (var triggerModel in TriggerModels.Where(y => y.PropertyName == x.PropertyInfo.Name))
                     {
                         OnSettingsTrigger(triggerModel);
