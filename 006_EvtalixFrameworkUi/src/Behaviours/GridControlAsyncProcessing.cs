@@ -74,14 +74,25 @@ namespace Evtalix.Framework.Ui.Behaviours
                 
             });
             
-            // The busy subscription lasts until the grid unloads.
-            gridControl.Unloaded += (c,d) =>
+            // The busy subscription lasts until the grid unloads and is made again when it loads.
+            RoutedEventHandler unloaded = null;
+            unloaded = (c,d) =>
             {
+                gridControl.Unloaded -= unloaded;
                 if (subscribe != null)
                 {
                     subscribe.Dispose();
                 }
+                RoutedEventHandler loaded = null;
+                loaded = (l, m) =>
+                {
+                    gridControl.Loaded -= loaded;
+                    if (ReferenceEquals(gridControl.DataContext, viewModel))
+                        ItemOnDataContextChanged(gridControl, dependencyPropertyChangedEventArgs);
+                };
+                gridControl.Loaded += loaded;
             };
+            gridControl.Unloaded += unloaded;
         }
     }
 }
