@@ -42,6 +42,10 @@ namespace Evtalix.Framework.Ui.Code
 		/// <inheritdoc />
 		protected override void AssociatedObjectOnDataContextChanged(object sender, DependencyPropertyChangedEventArgs dependencyPropertyChangedEventArgs)
 		{
+			if (ViewModel != null)
+			{
+				ViewModel.Print -= ViewModel_Print;
+			}
 			base.AssociatedObjectOnDataContextChanged(sender, dependencyPropertyChangedEventArgs);
 			if (ViewModel == null)
 			{
@@ -50,8 +54,7 @@ namespace Evtalix.Framework.Ui.Code
 			// The service holds one delegate, so the grid whose data context was set last supplies
 			// the preview model for all callers.
 			PrintingService.PreviewModelAction = GetLinkPreviewModel;
-			// Each data context change subscribes again without unsubscribing the previous view
-			// model.
+			// Each data context change moves the subscription to the new view model.
 			ViewModel.Print += ViewModel_Print;
 		}
 
@@ -96,17 +99,17 @@ namespace Evtalix.Framework.Ui.Code
 					// dereferences it.
 					return null;
 				}
-				// The cached grid keeps the data context it had on first use.
-				printGridControl.DataContext = AssociatedObject.DataContext;
 				printGridControl.Style = AssociatedObject.TryFindResource("gridControlStyle") as Style;
 			}
+			// The cached grid follows the current data context.
+			printGridControl.DataContext = AssociatedObject.DataContext;
 			return printGridControl;
 		}
 	}
 
 	public class StatusBarSummaryUpdate: GridControlBehaviorBase
 	{
-		public static readonly DependencyProperty CountProperty = DependencyProperty.Register("Count", typeof(int), typeof(StatusBarSummaryUpdate), new PropertyMetadata(null));
+		public static readonly DependencyProperty CountProperty = DependencyProperty.Register("Count", typeof(int), typeof(StatusBarSummaryUpdate), new PropertyMetadata(0));
 
 		/// <inheritdoc />
 		protected override void OnAttached()
