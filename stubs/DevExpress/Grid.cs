@@ -347,6 +347,20 @@ namespace DevExpress.Xpf.Grid
             link.CreateDocument(false);
             window.ShowDialog();
         }
+
+        public void ExportToCsv(string filePath) => Export.Csv(filePath, DataControl.ToTable());
+
+        public void ExportToHtml(string filePath) => Export.Html(filePath, DataControl.ToTable());
+
+        public void ExportToMht(string filePath) => Export.Mht(filePath, DataControl.ToTable());
+
+        public void ExportToPdf(string filePath) => Export.Pdf(filePath, DataControl.ToTable());
+
+        public void ExportToRtf(string filePath) => Export.Rtf(filePath, DataControl.ToTable());
+
+        public void ExportToXls(string filePath) => Export.Xls(filePath, DataControl.ToTable());
+
+        public void ExportToXlsx(string filePath) => Export.Xlsx(filePath, DataControl.ToTable());
     }
 
     public class TableView : DataViewBase
@@ -375,20 +389,6 @@ namespace DevExpress.Xpf.Grid
         public void PostEditor() => Dispatcher.BeginInvoke(new Action(() => DataControl?.Grid.CommitEdit()));
 
         public void ShowSearchPanel(bool moveFocus) => DataControl?.ShowSearch(moveFocus);
-
-        public void ExportToCsv(string filePath) => Export.Csv(filePath, DataControl.ToTable());
-
-        public void ExportToHtml(string filePath) => Export.Html(filePath, DataControl.ToTable());
-
-        public void ExportToMht(string filePath) => Export.Mht(filePath, DataControl.ToTable());
-
-        public void ExportToPdf(string filePath) => Export.Pdf(filePath, DataControl.ToTable());
-
-        public void ExportToRtf(string filePath) => Export.Rtf(filePath, DataControl.ToTable());
-
-        public void ExportToXls(string filePath) => Export.Xls(filePath, DataControl.ToTable());
-
-        public void ExportToXlsx(string filePath) => Export.Xlsx(filePath, DataControl.ToTable());
     }
 
     public class TreeListView : DataViewBase { }

@@ -50,34 +50,34 @@ namespace Evtalix.Framework.Ui.Controls
             {
                 var fileName = saveSrv.SafeFileName;
 
-                // Extension keeps the leading dot and the case as typed, so "Report.XLSX" yields
-                // ".XLSX" and matches none of the lower-case cases below.
-                var extension = new FileInfo(fileName).Extension;
+                // Extension keeps the leading dot and is lowered, so "Report.XLSX" yields
+                // ".xlsx" and matches the lower-case cases below.
+                var extension = new FileInfo(fileName).Extension.ToLowerInvariant();
                 switch (extension)
                 {
                     case ".csv":
-                        ((TableView) this.GridControl.View).ExportToCsv(fileName);
+                        this.GridControl.View.ExportToCsv(fileName);
                         break;
                     case ".xls":
-                        ((TableView)this.GridControl.View).ExportToXls(fileName);
+                        this.GridControl.View.ExportToXls(fileName);
                         break;
                     case ".xlsx":
-                        ((TableView)this.GridControl.View).ExportToXlsx(fileName);
+                        this.GridControl.View.ExportToXlsx(fileName);
                         break;
                     case ".rtf":
-                        ((TableView) this.GridControl.View).ExportToRtf(fileName);
+                        this.GridControl.View.ExportToRtf(fileName);
                         break;
                     case ".pdf":
-                        ((TableView) this.GridControl.View).ExportToPdf(fileName);
+                        this.GridControl.View.ExportToPdf(fileName);
                         break;
                     case ".html":
-                        ((TableView)this.GridControl.View).ExportToHtml(fileName);
+                        this.GridControl.View.ExportToHtml(fileName);
                         break;
                     case ".mht":
-                        ((TableView)this.GridControl.View).ExportToMht(fileName);
+                        this.GridControl.View.ExportToMht(fileName);
                         break;
                     default:
-                        break;
+                        return;
 
                 }
 
