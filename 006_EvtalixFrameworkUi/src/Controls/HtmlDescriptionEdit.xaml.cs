@@ -25,14 +25,16 @@ namespace Evtalix.Framework.Ui.Controls
             new FrameworkPropertyMetadata("", FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, TextPropertyChangedCallback));
 
         /// <summary>
-        /// Any change to Text sets this, so the next HtmlTextChanged event is swallowed instead of
+        /// A change to Text from outside the editor sets this, so the next HtmlTextChanged event is swallowed instead of
         /// being written back to Text.
         /// </summary>
         private bool skipNextChangeNotify;
 
+        private bool writingFromEditor;
+
         private static void TextPropertyChangedCallback(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs args)
         {
-            if (dependencyObject is HtmlDescriptionEdit control)
+            if (dependencyObject is HtmlDescriptionEdit control && !control.writingFromEditor)
             {
                 control.skipNextChangeNotify = true;
             }
@@ -106,7 +108,18 @@ namespace Evtalix.Framework.Ui.Controls
                         changed = false;
                         // Text and the editor belong to the UI thread, so the write goes through
                         // the dispatcher at Background priority, behind input and rendering.
-                        await this.Dispatcher.InvokeAsync(() => Text = richEditControl1.HtmlText, System.Windows.Threading.DispatcherPriority.Background);
+                        await this.Dispatcher.InvokeAsync(() =>
+                        {
+                            writingFromEditor = true;
+                            try
+                            {
+                                Text = richEditControl1.HtmlText;
+                            }
+                            finally
+                            {
+                                writingFromEditor = false;
+                            }
+                        }, System.Windows.Threading.DispatcherPriority.Background);
                     })
                         .ContinueWith((t) => {
                             if(changed) this.UpdateWithDelay();
