@@ -400,9 +400,9 @@ namespace Evtalix.Framework.Ui.Controls
                 var removedBlank = false;
                 // A selection ending in a space is shortened by that space so the closing marker
                 // goes before it. The caret is then moved one further to land after the space.
-                // Example: "word " selected for Bold gives "**word** " with the caret at 9. With
-                // an empty selection, the character just before the caret is the one tested.
-                if (selStart + selLength >= 1 && text.Substring(selStart + selLength - 1, 1) == " ")
+                // Example: "word " selected for Bold gives "**word** " with the caret at 9. An
+                // empty selection is left as it is.
+                if (selLength >= 1 && text.Substring(selStart + selLength - 1, 1) == " ")
                 {
                     selLength--;
                     removedBlank = true;
@@ -586,7 +586,7 @@ namespace Evtalix.Framework.Ui.Controls
                         {
                             line = line.Substring(removeOther.Length + 1);
                         }
-                        else if (line.StartsWith(removeOther))
+                        else if (line.StartsWith(removeOther) && !line.StartsWith(removeOther + removeOther))
                         {
                             line = line.Substring(removeOther.Length);
                         }
