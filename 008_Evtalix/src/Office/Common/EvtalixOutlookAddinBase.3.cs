@@ -223,7 +223,7 @@ namespace Evtalix.Office.Common
             return model;
         }
 
-        private void ExecuteWithMessage(Action action)
+        private void ExecuteWithMessage(System.Action action)
         {
             try
             {
