@@ -206,7 +206,7 @@ namespace Evtalix.Office.Outlook.Extensions
                 {
                     for (int y = 0; y < dib.dsBmih.biHeight; y++)
                     {
-                        int offset = y * dib.dsBmih.biWidth + x;
+                        int offset = (dib.dsBmih.biHeight - 1 - y) * dib.dsBmih.biWidth + x;
                         // Pixels with zero alpha are skipped and stay transparent from the new
                         // bitmap, and the other pixels' channel values are copied as stored.
                         if (prgb[offset].rgbReserved != 0) // alpha
