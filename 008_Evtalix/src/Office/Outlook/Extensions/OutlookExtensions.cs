@@ -140,6 +140,11 @@ namespace Evtalix.Office.Outlook.Extensions
 				}
 			}
 
+			if (!(attachment.Type == OlAttachmentType.olEmbeddeditem || attachment.Type == OlAttachmentType.olOLE || attachment.Type == OlAttachmentType.olByReference))
+			{
+				return false;
+			}
+
 			var pr_ATTACHMENT_HIDDEN = attachment.PropertyAccessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x3712001E");
 			var pr_ATTACHMENT_FLAGS = attachment.PropertyAccessor.GetProperty("http://schemas.microsoft.com/mapi/proptag/0x3713001E");
 			return (attachment.Type == OlAttachmentType.olEmbeddeditem || attachment.Type == OlAttachmentType.olOLE || attachment.Type == OlAttachmentType.olByReference)
