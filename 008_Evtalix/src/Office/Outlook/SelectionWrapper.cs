@@ -78,6 +78,10 @@ namespace Evtalix.Office.Outlook
 		public bool Equals(SelectionWrapper other)
 		{
 			// Compares EntryIDs as sets, so order and duplicates are ignored.
+			if (other == null)
+			{
+				return false;
+			}
 			return other.EntryIDs.OrderBy(x => x).Distinct().SequenceEqual(EntryIDs.OrderBy(x => x).Distinct());
 		}
 	}
