@@ -37,13 +37,13 @@ namespace Evtalix.Office.Outlook.Adapters
 		}
 
 		/// <summary>
-		/// False when there is no item or it is already resolved; only unresolved items call
-		/// Outlook.
+		/// False when there is no item; already resolved items return true and only unresolved
+		/// items call Outlook.
 		/// </summary>
 		public bool Resolve() =>
 			( Item != null )
-		 && !Item.Resolved
-		 && Item.Resolve();
+		 && ( Item.Resolved
+		 || Item.Resolve() );
 
 		public RecipientAdapter( Recipient recipientItem )
 		{
