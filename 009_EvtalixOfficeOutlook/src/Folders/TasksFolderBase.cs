@@ -289,8 +289,8 @@ namespace Evtalix.Office.Outlook.Folders {
           viewFields.Add(PercentCompleteProperty).ColumnFormat.Width = 2;
 
         // For Ep, the assignee column appears here only in all-projects folders. The other Ep
-        // folders add it earlier in the view.
-        if (!info.IsEp || isAllProjectsFlder)
+        // folders, and individual project folders of any product, add it earlier in the view.
+        if (!isIndividualProjectFolder && (!info.IsEp || isAllProjectsFlder))
           InsertColumn(folder, tableView, info.PropertyTaskAssignee, OlUserPropertyType.olText);
 
         if (info.IsRedmine && isAllProjectsFlder)
