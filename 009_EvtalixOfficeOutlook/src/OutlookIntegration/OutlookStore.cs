@@ -650,8 +650,15 @@ namespace Evtalix.Office.Outlook.OutlookIntegration
         public IFolder Update(IFolder folder)
         {
             var olFolder = OlApplicationWrapper.Instance.GetFolder(folder);
+            if (olFolder == null)
+            {
+                return null;
+            }
+
+            string entryId = null;
             try
             {
+                entryId = olFolder.EntryID;
                 if (!string.Equals(olFolder.Name, folder.Name, StringComparison.Ordinal))
                 {
                     olFolder.Name = folder.Name;
@@ -671,8 +678,8 @@ namespace Evtalix.Office.Outlook.OutlookIntegration
                 olFolder?.ReleaseComObject();
             }
 
-            // olFolder.EntryID is read after ReleaseComObject, and a null olFolder throws here.
-            return OlApplicationWrapper.Instance.GetFolderByEntryID(olFolder.EntryID, null);
+            // The EntryID was read before ReleaseComObject.
+            return OlApplicationWrapper.Instance.GetFolderByEntryID(entryId, null);
         }
 
         #endregion
