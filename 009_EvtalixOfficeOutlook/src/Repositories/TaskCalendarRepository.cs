@@ -70,10 +70,8 @@ namespace Evtalix.Office.Outlook.Repositories
             // An end before the start would make an invalid appointment, so the end becomes
             // midnight after the start day, e.g. start 3 May 10:00 gives end 4 May 00:00. A null
             // on either side compares false and keeps the entity's end.
-            if (entity.EndDate < entity.StartDate)
-                adapter.EndDate = entity.StartDate?.Date.AddDays(1);
-            else
-                adapter.EndDate = entity.EndDate;
+            var endDate = entity.EndDate < entity.StartDate ? entity.StartDate?.Date.AddDays(1) : entity.EndDate;
+            adapter.EndDate = endDate;
 
             // Stays true only when neither time field gives a value; a parsed time or a bad value
             // both turn the item into a timed one.
@@ -99,7 +97,7 @@ namespace Evtalix.Office.Outlook.Repositories
             if (entity.EndDate != null)
                 ParseAndSetCustomField(entity, _info.EndTimeCustomFieldName, time =>
                 {
-                    adapter.EndDate = entity.EndDate.Value.Date.Add(time);
+                    adapter.EndDate = endDate.Value.Date.Add(time);
                     allDay = false;
                 }, pair =>
                 {
@@ -110,7 +108,7 @@ namespace Evtalix.Office.Outlook.Repositories
                     hasErrors = true;
 
                     // Setting this forward to 23:59 to include all the day just in case
-                    adapter.EndDate = entity.EndDate.Value.AddHours(23).AddMinutes(59);
+                    adapter.EndDate = endDate.Value.AddHours(23).AddMinutes(59);
                 });
 
             // Leaves a blank line between the warnings and the activity's own description.
