@@ -154,10 +154,14 @@ namespace Evtalix.Office.Outlook
 		private void fillCalendatProjectsCache()
 		{
 			var settings = _settingsProvider.LoadSettings<CalendarSyncSettings>();
-			// With sync off the previous list is kept, not cleared.
+			// With sync off the list is cleared.
 			if (settings.EnableSync)
 			{
 				_calendarProjectsIds = settings.SyncFolders?.Select(x => x.ProjectId).ToList();
+			}
+			else
+			{
+				_calendarProjectsIds = null;
 			}
 		}
 
