@@ -66,14 +66,18 @@ namespace Evtalix.Office.Outlook.Ui
         }
 
         /// <summary>
-        /// Strips "[prefix #id]" with or without a trailing space. Here the raw prefix template is
-        /// used, not the "{id}"-substituted one, so it removes only tags that have that exact
-        /// shape.
+        /// Strips the tag GetSubjectWithId puts at the start: the prefix template with "{id}"
+        /// filled in, and the space after it. Otherwise it strips "[prefix #id]" with or without
+        /// a trailing space, with the raw prefix template.
         /// </summary>
         public static string RemoveIdFromSubject(int id, string subject)
         {
             var prefix = ProductInfo.Current.PrefixKeyIDIntoSubject;
             if (id.IsEmptyId() || subject.IsNullOrEmpty()) return subject;
+            var tag = prefix.Replace("{id}", $"{id}");
+            if (subject == tag) return string.Empty;
+            if (subject.StartsWith(tag + " ")) return subject.Substring(tag.Length + 1);
+            if (subject.StartsWith(tag + "[")) return subject.Substring(tag.Length);
             return subject.Replace($"[{prefix} #{id}] ", "").Replace($"[{prefix} #{id}]", "");
         }
 
