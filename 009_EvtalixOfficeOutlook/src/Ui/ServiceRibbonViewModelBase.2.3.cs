@@ -236,7 +236,7 @@ namespace Evtalix.Office.Outlook.Ui
         /// </summary>
         private bool GetEasyCrmEnabled()
         {
-            if (!ProductInfo.Current.IsRedmine)
+            if (ProductInfo.Current == null || !ProductInfo.Current.IsRedmine)
             {
                 return false;
             }
