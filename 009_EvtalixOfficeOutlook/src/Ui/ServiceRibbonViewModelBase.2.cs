@@ -177,7 +177,7 @@ namespace Evtalix.Office.Outlook.Ui
             {
                 // The project menu shows only when the current item has a non-empty project ID.
                 var ps = GetTaskAdapter(context);
-                return !ps.ProjectId.IsEmptyId();
+                return ps != null && !ps.ProjectId.IsEmptyId();
             }
 
             return false;
