@@ -261,11 +261,11 @@ namespace Evtalix.Office.Outlook.Ui
                     if (AddinItemsFilter.IsValidItem(o))
                     {
                         var adapter = new TaskAdapter(o);
-                        // Despite the method name, this opens each selected item's project, and
-                        // items with no project id are skipped.
-                        if (adapter.ProjectId.IsNotEmptyId())
+                        // This opens each selected item's task, and
+                        // items with no task id are skipped.
+                        if (adapter.TaskId.IsNotEmptyId())
                         {
-                            _urlService.OpenProject(adapter.ProjectId, adapter.TaskKey);
+                            _urlService.OpenTask(adapter.TaskId, adapter.TaskKey);
                         }
                     }
                 });
@@ -299,7 +299,7 @@ namespace Evtalix.Office.Outlook.Ui
         private bool CanAssignTaskTo()
         {
             
-            if (!ProductInfo.Current.IsRedmine)
+            if (ProductInfo.Current == null || !ProductInfo.Current.IsRedmine)
                 return false;
             // Cached answer for the session: once a value is stored, the metadata is not queried
             // again.
