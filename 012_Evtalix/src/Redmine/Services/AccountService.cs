@@ -940,7 +940,7 @@ namespace Evtalix.Redmine.Services
 
             if (role.Permissions != null)
             {
-                result.TasksPermission = Mapping("issue", role.Permissions);
+                result.TasksPermission = Mapping("issues", role.Permissions);
                 result.ProjectsPermission = Mapping("project", role.Permissions);
                 result.TimeLogsPermission = Mapping("time_entries", role.Permissions);
                 result.MessagesPermission = Mapping("messages", role.Permissions);
