@@ -452,7 +452,7 @@ namespace Evtalix.Redmine.Services
 			return timeLogList.Select(x => new TimeEntry
 			{
 				Id = x.Id.ToStringId(),
-				TaskId = x.Issue.Id.ToId(),
+				TaskId = (x.Issue?.Id ?? 0).ToId(),
 				Description = x.Comments,
 				Duration = x.Hours,
 				EntryDate = x.SpentOn.GetValueOrDefault(),
@@ -595,9 +595,10 @@ namespace Evtalix.Redmine.Services
 							if (margin != null)
 							{
 								result.Add(Mapping(margin, user, parents, statuses, customFields, userGroup));
-								await SetIsCurrentUserWatcherForResult(parameters, result);
 							}
 						}
+
+						await SetIsCurrentUserWatcherForResult(parameters, result);
 					}
 					else if (query == null)
 					{
@@ -1075,7 +1076,7 @@ namespace Evtalix.Redmine.Services
 				{
 					Id = x.Id.ToStringId(),
 					Note = x.Notes,
-					TaskId = x.Id.ToId(),
+					TaskId = issue.Id.ToId(),
 					ProjectId = issue.Project.Id.ToId(),
 					CreatedOn = x.CreatedOn.GetValueOrDefault(),
 					UserId = x.User.Id.ToId(),
@@ -1095,7 +1096,7 @@ namespace Evtalix.Redmine.Services
 					{
 						Id = x.Id.ToStringId(),
 						MessageText = x.Notes,
-						TaskId = x.Id.ToId(),
+						TaskId = issue.Id.ToId(),
 						ProjectId = issue.Project.Id.ToId(),
 						PostDate = x.CreatedOn.GetValueOrDefault(),
 						UserId = x.User.Id.ToId(),
@@ -1649,7 +1650,7 @@ namespace Evtalix.Redmine.Services
 					if (projectId.IsNotEmptyOrNullId())
 					{
 						var myRoles = await GetMyRoles(projectId.Value);
-						fields = fields.Where(x => (AvailabilityCustomFieldByRole(x, myRoles)) || x.Visible).Where(x => x.IsForAllProjects || x.Projects.Any(y => y.Id == projectId.Value.ToId())).ToList();
+						fields = fields.Where(x => x.Visible || (AvailabilityCustomFieldByRole(x, myRoles))).Where(x => x.IsForAllProjects || x.Projects.Any(y => y.Id == projectId.Value.ToId())).ToList();
 					}
 
 					var clientCustomFields = fields.Select(Mapping).ToList();
