@@ -236,7 +236,7 @@ namespace Evtalix.Services.EasyProjects
                                              // If creating the attachment record throws, the catch
                                              // below switches to the upload path that creates the
                                              // attachment from the file itself; any failure there
-                                             // is swallowed too.
+                                             // is logged and rethrown.
                                              newAttachment = InsertAttachment(attachment);
                                          }
                                          catch (Exception)
@@ -276,8 +276,10 @@ namespace Evtalix.Services.EasyProjects
                                                         .Wait();
                                              }
                                          }
-                                         catch (Exception)
+                                         catch (Exception ex)
                                          {
+                                             Logger.ErrorException(ex.Message, ex);
+                                             throw;
                                          }
 
                                      }
