@@ -16,6 +16,8 @@ namespace Evtalix.Services
 	{
         private IComponentContext _container;
 
+        private IDisposable _connectedSubscription;
+
         // Logger
 	    private static readonly Logger _logger = LogManager.GetCurrentClassLogger();
 
@@ -73,8 +75,10 @@ namespace Evtalix.Services
             Cache = new Office.Outlook.CacheContainer(this);
             // Reports disconnected first, so subscribers see false until the new client reports
             // its own state.
+            if (_connectedSubscription != null) _connectedSubscription.Dispose();
+            _currentUser = null;
             ConnectedSubject.OnNext(false);
-            Client.Connected.Subscribe(ConnectedSubject);
+            _connectedSubscription = Client.Connected.Subscribe(ConnectedSubject);
         }
 
 		internal IEasyProjectsClient Client { get; set; }
