@@ -217,8 +217,7 @@ namespace Evtalix.Services.EasyProjects
         protected override async Task Initialize()
         {
             var settings = Settings;
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3
-                                                   | SecurityProtocolType.Tls
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls
                                                    | SecurityProtocolType.Tls11
                                                    | SecurityProtocolType.Tls12;
             ServicePointManager.Expect100Continue = false;
