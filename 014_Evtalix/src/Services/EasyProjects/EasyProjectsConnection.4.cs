@@ -417,8 +417,6 @@ namespace Evtalix.Services.EasyProjects
         {
             try
             {
-                activity.Validate();
-
                 var updatingTask = await Client.Get<ClientTask>(activity.Id);
 
                 await Client.Put(activity.Id, await MapModelToTask(activity, updatingTask));
