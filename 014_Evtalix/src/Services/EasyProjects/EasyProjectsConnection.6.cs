@@ -196,8 +196,8 @@ namespace Evtalix.Services.EasyProjects
             var actitives = tasks.Select(taskItem => new
             {
                 taskItem,
-                actList = activities[taskItem.TaskID].First()
-            }).Where(a =>
+                actList = activities[taskItem.TaskID].FirstOrDefault()
+            }).Where(a => a.actList != null).Where(a =>
                 !(settings.IsDisplayOnlyAssigneedActivities &&
                   !(a.actList.IsCurrentUserAssignee == 1 || a.taskItem.CreatorID == currentUser.Id.ToId()))).Where(a =>
                 !settings.IsDisplayOnlyMyProjects || a.actList.IsProjectMember).Select(a => new { a.actList, a.taskItem, project = projects[a.taskItem.ProjectID] })

@@ -37,8 +37,8 @@ namespace Evtalix.Services.EasyProjects
             var activities = await taskQuery;
             var taskListData = await taskLisDataQauery;
             var customFields = await GetActivityCustomFields();
-            // Every task must have a list row with the same TaskID, because First throws on an
-            // empty group; if TaskIDs repeat, the first row wins.
+            // A task with no list row of the same TaskID is left out; if TaskIDs repeat, the first
+            // row wins.
             var activities_lookup = taskListData.ToLookup(x => x.Task_TaskID);
 
               
@@ -48,8 +48,9 @@ namespace Evtalix.Services.EasyProjects
                 .Select(taskItem => new   
                 {
                     taskItem = taskItem,
-                    actList = activities_lookup[taskItem.TaskID].First(),
+                    actList = activities_lookup[taskItem.TaskID].FirstOrDefault(),
                 })
+                .Where(a => a.actList != null)
                 .Select(a =>new {
                     a.taskItem,
                     a.actList,
