@@ -54,7 +54,17 @@ namespace Evtalix.TimeSpent.Ui
       Observable.Timer(TimeSpan.FromSeconds(180),
         TimeSpan.FromSeconds(180))
         .Subscribe(
-          l => { _storage.UpdateAll(GetActiveEntries()).Wait(); },
+          l =>
+          {
+            try
+            {
+              _storage.UpdateAll(GetActiveEntries()).Wait();
+            }
+            catch (Exception ex)
+            {
+              _logger.Error("An exception while auto saving active time entries.", ex);
+            }
+          },
           e => { _logger.Error("An exception while auto saving active time entries.", e); });
     }
 
