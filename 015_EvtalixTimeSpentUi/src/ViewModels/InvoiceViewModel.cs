@@ -124,12 +124,12 @@ namespace Evtalix.TimeSpent.Ui.ViewModels
 			return previewModel;
 		}
 
-		public void Save()
+		public async void Save()
 		{
 			// The invoice is stored before the entries. The screen closes only if both calls
 			// return without throwing.
-			_invoiceRepository.Update(Invoice);
-			_timeEntryStorage.UpdateAll(Entries);
+			await _invoiceRepository.Update(Invoice);
+			await _timeEntryStorage.UpdateAll(Entries);
 
 			TryClose();
 		}

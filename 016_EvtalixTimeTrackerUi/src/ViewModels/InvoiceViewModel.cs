@@ -136,13 +136,12 @@ namespace Evtalix.TimeTracker.Ui.ViewModels
         }
 
         /// <summary>
-        /// Writes the invoice first, then all entries; the window closes without waiting for either
-        /// write.
+        /// Writes the invoice first, then all entries; the window closes after both writes.
         /// </summary>
-        public void Save()
+        public async Task Save()
         {
-            _invoiceRepository.Update(Invoice);
-            _timeEntryStorage.UpdateAll(Entries);
+            await _invoiceRepository.Update(Invoice);
+            await _timeEntryStorage.UpdateAll(Entries);
             TryClose();
         }
 
