@@ -111,8 +111,11 @@ namespace Evtalix.TimeSpent.Ui.ViewModels
 
         public override async Task DeleteEntries()
         {
-            // Delete calls are not awaited, so RefreshData can start before they finish.
-            SelectedEntries.ForEach(e => _invoiceRepository.Delete(e));
+            // Delete calls are awaited one at a time, so RefreshData starts after they finish.
+            foreach (var e in SelectedEntries.ToList())
+            {
+                await _invoiceRepository.Delete(e);
+            }
             await RefreshData();
         }
 
