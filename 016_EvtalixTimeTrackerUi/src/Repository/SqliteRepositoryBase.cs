@@ -120,7 +120,7 @@ namespace Evtalix.TimeTracker.Ui.Repository
 
             // Reached only when creating the table threw. The file is copied before the table is
             // dropped, so the old contents survive the reset. If the copy fails, the error is
-            // logged and the reset still goes ahead.
+            // logged and rethrown, and the table is not dropped.
             Backup(DatabaseFilePath);
             await connection.DropTableAsync<T>();
             await connection.CreateTableAsync<T>();
@@ -137,11 +137,10 @@ namespace Evtalix.TimeTracker.Ui.Repository
                     _logger.Debug(String.Format("Database file to backup not exists at path {0}", filePath));
                     return;
                 }
-                // The backup name carries the date and a 12-hour clock time to the minute, for
-                // example store-1-4.db becomes store-1-4_2020-03-05_02.15.db. A second backup in
-                // the same minute, or at the same hour in the other half of the day, makes
-                // File.Copy throw. The catch below logs that and no copy is made.
-                string backupfilename = string.Format("{0}_{1:yyyy-MM-dd_hh.mm}{2}", Path.GetFileNameWithoutExtension(filePath), DateTime.Now, Path.GetExtension(filePath));
+                // The backup name carries the date and a 24-hour clock time to the minute, for
+                // example store-1-4.db becomes store-1-4_2020-03-05_14.15.db. A second backup in
+                // the same minute makes File.Copy throw. The catch below logs and rethrows that, and no copy is made.
+                string backupfilename = string.Format("{0}_{1:yyyy-MM-dd_HH.mm}{2}", Path.GetFileNameWithoutExtension(filePath), DateTime.Now, Path.GetExtension(filePath));
                 // ReSharper disable once AssignNullToNotNullAttribute
                 string backupdbpath = Path.Combine(Path.GetDirectoryName(filePath), backupfilename);
 
@@ -152,6 +151,7 @@ namespace Evtalix.TimeTracker.Ui.Repository
             catch (Exception e)
             {
                 _logger.Error(e, "An error backuping db file.");
+                throw;
             }
         }
 
@@ -163,9 +163,13 @@ namespace Evtalix.TimeTracker.Ui.Repository
             await ExecuteQuery(c => c.CreateTableAsync<T>()).ConfigureAwait(false);
             // StoreAll replaces the whole table: it drops it, recreates it and inserts the given
             // list. Entries left out of the list are lost. An empty list leaves an empty table.
-            await ExecuteQuery(c => c.DropTableAsync<T>()).ConfigureAwait(false);
-            await ExecuteQuery(c => c.CreateTableAsync<T>()).ConfigureAwait(false);
-            await ExecuteQuery(c => c.InsertAllAsync(entries)).ConfigureAwait(false);
+            var conn = await InitializeConnection().ConfigureAwait(false);
+            await conn.RunInTransactionAsync(tran =>
+            {
+                tran.DropTable<T>();
+                tran.CreateTable<T>();
+                tran.InsertAll(entries);
+            }).ConfigureAwait(false);
         }
 
         public virtual string EntityName { get; set; }
