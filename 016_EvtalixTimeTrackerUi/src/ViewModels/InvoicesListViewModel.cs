@@ -131,11 +131,11 @@ namespace Evtalix.TimeTracker.Ui.ViewModels
 
         public override async Task DeleteEntries()
         {
-            this.SelectedEntries.ForEach(e =>
+            foreach (var e in this.SelectedEntries.ToList())
             {
-                // Deletes are not awaited, so the refresh may still show removed invoices.
-                _invoiceRepository.Delete(e);
-            });
+                // Each delete completes before the refresh, so removed invoices are not shown.
+                await _invoiceRepository.Delete(e);
+            }
             await RefreshData();
         }
 
