@@ -45,9 +45,10 @@ namespace Evtalix.TimeTracker.Ui.ViewModels
             ActiveTimersViewModel = new ActiveTimersViewModel();
         }
 
-        public NotifyTrayViewModel(IEventAggregator eventAggregator)
+        public NotifyTrayViewModel(IEventAggregator eventAggregator, TimeTrackerStore store, IEntryService entryService)
         {
             _eventAggregator = eventAggregator;
+            ActiveTimersViewModel = new ActiveTimersViewModel(store, entryService);
         }
 
         protected override void OnInitialize()
