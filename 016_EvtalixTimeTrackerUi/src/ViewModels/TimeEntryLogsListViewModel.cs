@@ -114,12 +114,11 @@ namespace Evtalix.TimeTracker.Ui.ViewModels
 
         public override async Task DeleteEntries()
         {
-            this.SelectedEntries.ForEach(e =>
+            foreach (var e in this.SelectedEntries.ToList())
             {
-                // Delete is called without awaiting, so the refresh below may run before the
-                // deletions finish.
-                _timeEntryLogRepository.Delete(e);
-            });
+                // Each delete is awaited, so the refresh below runs after the deletions finish.
+                await _timeEntryLogRepository.Delete(e);
+            }
             await RefreshData();
         }
 
