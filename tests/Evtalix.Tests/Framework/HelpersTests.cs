@@ -15,6 +15,8 @@ namespace Evtalix.Tests.Framework
         [InlineData("a&nbsp;b", "a b")]
         [InlineData("<style>p {color:red}</style>text", "text")]
         [InlineData("<!-- note -->text", "text")]
+        [InlineData("one<!-- a --> two <!-- b -->three", "one two three")]
+        [InlineData("<!--[if gte mso 9]>\nhidden\n<![endif]-->text", "text")]
         [InlineData("<p>one</p>", "<br />one<br />")]
         [InlineData("<span class=\"x\">kept text</span>", "kept text")]
         [InlineData("<a href='http://x.example/' onclick='run()'>link</a>", "<a href=\"http://x.example/\">link</a>")]

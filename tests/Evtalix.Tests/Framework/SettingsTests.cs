@@ -81,6 +81,7 @@ namespace Evtalix.Tests.Framework
 
             Assert.Equal(new Uri(new TestProductInfo().DefaultServiceUrl), client.EasyProjectsRoot);
             Assert.True(client.IgnoreSslErrors);
+            Assert.True(client.IsNotConfigured);
             Assert.Equal("en", common.Localization);
             Assert.Null(common.DateOfDismissUpdateMessage);
         }

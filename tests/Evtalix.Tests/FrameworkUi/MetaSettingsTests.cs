@@ -122,5 +122,19 @@ namespace Evtalix.Tests.FrameworkUi
             Assert.True(yes == _reset.Wait(yes ? 5000 : 300), "announced");
             Assert.True((yes ? !before : before) == Provider().LoadSettings<StorageSettings>().UseIndependentStore, "saved");
         }
+
+        [Fact]
+        public async Task ADeclinedTriggerIsNotAskedAgainWhenAnotherSettingIsEdited()
+        {
+            var tab = await Open<ConvertToSettings>(Provider());
+            var settings = tab.GroupModels.SelectMany(g => g.SettingModels).ToList();
+            _answers.Next = MessageResult.No;
+
+            settings.Single(s => s.PropertyInfo.Name == nameof(ConvertToSettings.AddEmailAsAttachmentWhenReply)).Value = true;
+            var other = settings.Single(s => s.PropertyInfo.Name == nameof(ConvertToSettings.AddIdToEmailSubject));
+            other.Value = !(bool)other.Value;
+
+            Assert.Equal(1, _answers.Asked);
+        }
     }
 }
