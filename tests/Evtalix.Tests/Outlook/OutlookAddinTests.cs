@@ -375,10 +375,11 @@ namespace Evtalix.Tests.Outlook
 
         /// <summary>
         /// A plain task shows the task menu without its project menu, and its Open in Browser is off
-        /// (the callback the add-in's ribbon XML names for it) while a synced task's is on.
+        /// (the callback the add-in's ribbon XML names for it) while a synced task's is on. A
+        /// selected mail has no project menu either.
         /// </summary>
         [Fact]
-        public async Task APlainTasksContextMenuAnswersWithoutItsProjectMenu()
+        public async Task APlainTaskOrAMailsContextMenuAnswersWithoutItsProjectMenu()
         {
             StartAddin();
             await Sync();
@@ -393,6 +394,29 @@ namespace Evtalix.Tests.Outlook
             Assert.False((bool)Callback("GetVisible", Control("Evtalix.ProjectTaskItemContextMenu", Explorer.Selection)));
             Assert.False((bool)Callback(getEnabled, Control("contextOpenTask", Explorer.Selection)));
             Assert.True((bool)Callback(getEnabled, Control("contextOpenTask", SyncedTask(103, "My Work"))));
+
+            Explorer.SelectFolder(_outlook.Session.GetDefaultFolder(OlDefaultFolders.olFolderInbox));
+            Explorer.AddToSelection(ReceivedMail());
+            Assert.False((bool)Callback("GetVisible", Control("Evtalix.ProjectTaskItemContextMenu", Explorer.Selection)));
+        }
+
+        /// <summary>
+        /// Linking a mail to a task tags its subject; unlinking it gives the subject back. The
+        /// linked-task pane that calls them is WPF: the test calls the mail's link as the pane does.
+        /// </summary>
+        [Fact]
+        public void UnlinkingAMailFromATaskGivesItsSubjectBack()
+        {
+            Start();
+            var mail = ReceivedMail();
+            mail.Subject = "Order BVT kits";
+            var link = new MailItemLink(mail);
+
+            link.LinkItemWithTaskId(103);
+            Assert.NotEqual("Order BVT kits", mail.Subject);
+            link.UnlinkItemWithTaskId(103);
+
+            Assert.Equal("Order BVT kits", mail.Subject);
         }
 
         [Fact]

@@ -174,6 +174,54 @@ namespace Evtalix.Tests.Outlook
         }
 
         /// <summary>
+        /// An activity of a project whose tasks go to a synced calendar stays out of My Work; with
+        /// calendar sync turned off, its next sync files it there again.
+        /// </summary>
+        [Fact]
+        public async Task TurningCalendarSyncOffBringsItsProjectsTasksBackToMyWork()
+        {
+            Start();
+            var settings = _container.Resolve<ISettingsProvider>();
+            var calendar = _outlook.Session.GetDefaultFolder(OlDefaultFolders.olFolderCalendar);
+            settings.UpdateSettings<CalendarSyncSettings>(s =>
+            {
+                s.EnableSync = true;
+                s.SyncFolders = new List<CalendarSyncItem> { new CalendarSyncItem { FolderEntryID = calendar.EntryID, ProjectId = 1 } };
+            });
+            await Sync();
+            Assert.DoesNotContain(Root.Items<TaskItem>("My Work"), t => Convert.ToInt32(Property(t, "Task Id")) == 103);
+
+            settings.UpdateSettings<CalendarSyncSettings>(s => s.EnableSync = false);
+            await Send(new HttpMethod("PUT"), "activities/103", "{\"HoursLeft\": 1.0}");
+            await Sync();
+
+            Assert.Contains(Root.Items<TaskItem>("My Work"), t => Convert.ToInt32(Property(t, "Task Id")) == 103);
+        }
+
+        /// <summary>
+        /// An activity with dates becomes an appointment in the store's calendar, its end timed by
+        /// the End Time field. An end date before the start gives the day after the start, at that
+        /// time.
+        /// </summary>
+        [Fact]
+        public async Task AnActivityEndingBeforeItStartsGetsAnAppointmentEndingAfterItsStart()
+        {
+            Start();
+            await Send(HttpMethod.Post, "inner/customfields", "{\"FieldName\": \"EndTime\", \"DisplayName\": \"End Time\", \"FieldDataTypeID\": 0, \"EntityID\": 8}");
+            // The server lists each task's values of the custom fields: none for the others.
+            foreach (var id in new[] { 101, 102, 104, 105 })
+                await Send(new HttpMethod("PUT"), $"activities/{id}", "{\"CustomFields\": []}");
+            await Send(new HttpMethod("PUT"), "activities/103",
+                "{\"StartDate\": \"2024-05-03T10:00:00\", \"EndDate\": \"2024-05-02T00:00:00\", \"CustomFields\": [{\"Field\": {\"FieldID\": 1}, \"Value\": \"17:00\"}]}");
+
+            await Sync();
+
+            var appointment = Root.Items<AppointmentItem>("Calendar").Single();
+            Assert.Equal(new DateTime(2024, 5, 3, 10, 0, 0), appointment.Start);
+            Assert.Equal(new DateTime(2024, 5, 4, 17, 0, 0), appointment.End);
+        }
+
+        /// <summary>
         /// A project created through the connection as the project details window creates it
         /// (LoadDefaultNewProject, CreateThisProject) gets its folder under Projects
         /// (ProjectCreatedEvent, handled by OutlookConnection).
