@@ -231,6 +231,26 @@ namespace Evtalix.Tests.EasyProjectsUi
             Assert.Contains(SpecialNotify.EditingInFreeMode, Notices(project));
         }
 
+        [Fact]
+        public async Task ANewProjectWithoutImportedMembersAfterOneWithThemOffersEveryUser()
+        {
+            var container = Start();
+            var ui = (await container.Resolve<Task<IConnection>>()).Ui;
+            var members = container.Resolve<ProjectMembers>();
+            members.ProjectDetails = await ui.GetProjectDetails("1");
+            members.ProjectDetails.Project.Members = new List<string> { "Cara Lund" };
+            await Open(members);
+            Assert.Equal("Cara Lund", members.Data.Single(x => x.IsNew).UserName);
+
+            // A new project's details have no imported member list (null).
+            members.ProjectDetails = await ui.LoadDefaultNewProject();
+            await members.RefreshData();
+
+            Assert.Equal(0, members.AllEmbedMembersCount);
+            Assert.Equal(new[] { "Ann Hale", "Bob Marsh", "Cara Lund" },
+                members.AvailableUsers.Select(x => x.Name).Concat(members.Data.Select(x => x.UserName)).OrderBy(x => x));
+        }
+
         [Theory]
         [InlineData("keel-77", true)]
         [InlineData("wrong", false)]

@@ -116,6 +116,25 @@ namespace Evtalix.Tests.Redmine
             Assert.Equal("1", (await account.GetDefaultProjectStatus()).Id);
         }
 
+        [Fact]
+        public async Task ARolesIssuePermissionsGiveItsTaskRights()
+        {
+            var documents = new Dictionary<string, string>
+            {
+                ["/roles.json"] = "{\"roles\":[{\"id\":3,\"name\":\"Developer\",\"permissions\":[\"view_issues\",\"add_issues\",\"edit_issues\"]}],\"total_count\":1}",
+                ["/roles/1.json"] = "{\"role\":{\"id\":1,\"name\":\"Non member\",\"permissions\":[\"view_issues\"]}}"
+            };
+            using (var pages = new Pages(r => documents.TryGetValue(r.Url.AbsolutePath, out var body) ? (200, body) : (404, "")))
+            {
+                var account = new AccountService(new AsyncLazy<RedmineManager>(() => Task.FromResult(new RedmineManager(pages.Root.AbsoluteUri, "k"))), null);
+
+                var roles = await account.GetRoles();
+
+                Assert.Equal(new[] { "Non member False False False True", "Developer True True False True" },
+                    roles.Select(x => $"{x.Name} {x.TasksPermission.CanAdd} {x.TasksPermission.CanEdit} {x.TasksPermission.CanDelete} {x.TasksPermission.CanView}"));
+            }
+        }
+
         [Theory]
         [InlineData(1, 5, "Ann Lee", false, HomePageTab.MyWork, true)]
         [InlineData(5, 5, "Ann Lee", true, HomePageTab.Absent, true)]
@@ -230,6 +249,21 @@ namespace Evtalix.Tests.Redmine
                 var mapped = await tasks.GeIssueCustomFields(null, null);
 
                 Assert.Equal(new[] { "Size", "Bug only" }, mapped.Select(x => x.Name));
+            }
+        }
+
+        [Fact]
+        public async Task ATimeEntryLoggedOnAProjectWithoutAnIssueIsReadWithNoTask()
+        {
+            const string entries = "{\"time_entries\":[{\"id\":4,\"project\":{\"id\":7,\"name\":\"Harbour\"},\"user\":{\"id\":5,\"name\":\"Ann Lee\"}," +
+                "\"hours\":1.5,\"comments\":\"Quay meeting\",\"spent_on\":\"2024-03-05\"}],\"total_count\":1}";
+            using (var pages = new Pages(r => r.Url.AbsolutePath == "/time_entries.json" ? (200, entries) : (404, "")))
+            {
+                var tasks = new TaskService(new AsyncLazy<RedmineManager>(() => Task.FromResult(new RedmineManager(pages.Root.AbsoluteUri, "k"))), null, null, null, null);
+
+                var entry = Assert.Single(await tasks.GetTimeLogs(null, null, null));
+
+                Assert.Equal(new object[] { "4", 0, 1.5m, "Quay meeting" }, new object[] { entry.Id, entry.TaskId, entry.Duration, entry.Description });
             }
         }
 
