@@ -1,5 +1,5 @@
 // Stand-in for the Outlook object model: the Ol* enumerations the project uses, with Outlook's values.
-// OlFormatDateTime and OlFormatNumber are not here: the project holds them (009).
+// OlFormatDateTime and OlFormatNumber are not here: the project holds them (Evtalix.Office.Outlook).
 namespace Microsoft.Office.Interop.Outlook
 {
 	public enum OlAddressEntryUserType { olExchangeUserAddressEntry = 0, olExchangeRemoteUserAddressEntry = 5, olSmtpAddressEntry = 30 }

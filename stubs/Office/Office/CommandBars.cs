@@ -1,5 +1,5 @@
 // Stand-in for the Office core library (Microsoft.Office.Core): the command bar collection of an Outlook window
-// and the base interfaces of the project's own CommandBar* copies (009). The bars themselves are the project's
+// and the base interfaces of the project's own CommandBar* copies (Evtalix.Office.Outlook). The bars themselves are the project's
 // types (CommandBar, CommandBarControl...), so members that give a bar are typed dynamic here. This stand-in
 // holds no bars and no Office images: a lookup, an Add or GetImageMso fails as Office does for an unknown name.
 using System.Collections;

@@ -47,7 +47,7 @@ namespace Evtalix.Tests.Outlook
         protected IContainer _container;
         protected string _server;
 
-        /// <summary>The product names the add-in's product info gives (010, 011).</summary>
+        /// <summary>The product names the add-in's product info gives.</summary>
         private class AddinProductInfo : ProductInfo
         {
             public AddinProductInfo()
@@ -122,7 +122,7 @@ namespace Evtalix.Tests.Outlook
 
             builder.UseSync();
             builder.AddActivitiesSync();
-            // The importers the add-in's module (010 EasyProjectsAddinModule) registers.
+            // The importers the add-in's module (EasyProjectsAddinModule) registers.
             foreach (var type in new[] { typeof(InboxByMessagesImportService), typeof(CustomerImportService), typeof(ContactsImportService), typeof(CalendarEventsSyncByAllService), typeof(CalendarExportService) })
                 builder.RegisterType(type).AsImplementedInterfaces().PropertiesAutowired().SingleInstance();
 
