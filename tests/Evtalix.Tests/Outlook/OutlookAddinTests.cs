@@ -42,7 +42,7 @@ namespace Evtalix.Tests.Outlook
         private readonly Answers _answers = new Answers();
         private readonly List<object> _windows = new List<object>();
 
-        /// <summary>A concrete ribbon, as the add-in's own (issue 15) derives from the base.</summary>
+        /// <summary>A concrete ribbon, as the add-in's own derives from the base.</summary>
         private class TestRibbon : ServiceRibbonViewModelBase
         {
             public override string GetTabTitle() => "Easy Projects";
