@@ -49,14 +49,14 @@ namespace Evtalix.Office.Outlook
         /// </summary>
         public IEnumerable<T> All<T>()
         {
-            foreach (T item in ((System.Collections.IEnumerable)_folder.Resource.Items).OfType<T>())
+            foreach (T item in _folder.Resource.Items.OfType<T>())
                 yield return item;
         }
 
         public IEnumerable<T> Restrict<T>(string filter)
         {
             // The filter is passed unchanged to the folder's Restrict.
-            foreach (T item in ((System.Collections.IEnumerable)_folder.Resource.Items.Restrict(filter)).OfType<T>())
+            foreach (T item in _folder.Resource.Items.Restrict(filter).OfType<T>())
                 yield return item;
         }
 

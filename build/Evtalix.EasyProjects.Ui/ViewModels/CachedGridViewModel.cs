@@ -24,7 +24,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels
         {
             var lookUpData = await FetchLookupData();
             this.Data = lookUpData.ToBindableList();
-            ((ObservableCollection<T>)this.Data).CollectionChanged += OnDataChanged;
+            this.Data.CollectionChanged += OnDataChanged;
         }
 
         /// <summary>

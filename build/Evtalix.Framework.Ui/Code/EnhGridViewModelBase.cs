@@ -127,7 +127,7 @@ namespace Evtalix.Framework.Ui.Code
             Notificator.RegisterCommand(OpenItemCommand);
             Notificator.RegisterCommand(UpdateItemCommand);
             // The cast needs DelegateAsyncCommand to derive from DelegateCommand.
-            Notificator.RegisterCommand((DelegateCommand)DeleteItemCommand);
+            Notificator.RegisterCommand(DeleteItemCommand);
             
             // SelectedEntries stays null until this point. It is set before base.OnInitialize so
             // the base initialization already sees a collection.

@@ -42,7 +42,7 @@ namespace Evtalix.Office.Outlook.Repositories
         /// </summary>
         protected override async Task CreateMissingItems(Activity entity, IList<ITaskAdapter> items)
         {
-            if(items.Any(x => x.Id == ((EntityRef)entity).Id.ToId() && x.FolderPath.EndsWith(entity.QueryName)))
+            if(items.Any(x => x.Id == entity.Id.ToId() && x.FolderPath.EndsWith(entity.QueryName)))
             {
                 return;
             }

@@ -35,7 +35,7 @@ namespace Evtalix.Office.Outlook.Sync
             // The server ID list is fetched before switching to the dispatcher, so the network
             // call does not run inside the dispatched work.
             var mytasks = await (await _conFunc()).Sync.GetExistedTaskIds();
-            await ((ILogger)_logger).DoInApplicationDispatcherAsync(async () =>
+            await _logger.DoInApplicationDispatcherAsync(async () =>
             {
                 _logger.Info("Scanning outlook items...");
                 // IDs are de-duplicated so each missing task is deleted only once, even when

@@ -40,7 +40,7 @@ namespace Evtalix.Office.Outlook.Ui
             if (!Selection.MailItems.Any() && !Selection.TaskItems.Any()) return;
             // Inserted at the current last index, not appended, so the popup lands just before the
             // menu's final existing control, with BeginGroup drawing a separator above it.
-            var thePopup = (Microsoft.Office.Core.CommandBarPopup)currentContextMenu.Controls.Add(Microsoft.Office.Core.MsoControlType.msoControlPopup, Type.Missing, Type.Missing, (object)currentContextMenu.Controls.Count, true);
+            var thePopup = (Microsoft.Office.Core.CommandBarPopup)currentContextMenu.Controls.Add(Microsoft.Office.Core.MsoControlType.msoControlPopup, Type.Missing, Type.Missing, currentContextMenu.Controls.Count, true);
             thePopup.Tag = Toolbars.ConvertToolbarName;
             thePopup.BeginGroup = true;
             FillConvertItemPopup(thePopup);

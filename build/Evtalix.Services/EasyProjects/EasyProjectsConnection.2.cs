@@ -41,8 +41,7 @@ namespace Evtalix.Services.EasyProjects
 
             var users = (await EpAccount.GetUsers());
 
-            return attachments.Select((Func<ProjectAttachment, Attachment>)((a =>
-                                                                             MapAttachment(a, users)))).ToList();
+            return attachments.Select(a => MapAttachment(a, users)).ToList();
         }
 
         public async Task<IList<Attachment>> GetAttachmentsFromTask(int taskId)
@@ -55,8 +54,7 @@ namespace Evtalix.Services.EasyProjects
 
             var users = (await EpAccount.GetUsers());
 
-            return attachments.Select((Func<TaskAttachment, Attachment>)(a =>
-                                                                         MapAttachment(a, users))).ToList();
+            return attachments.Select(a => MapAttachment(a, users)).ToList();
         }
 
         Attachment MapAttachment(TaskAttachment a, IList<User> users)
@@ -71,7 +69,7 @@ namespace Evtalix.Services.EasyProjects
                                  UserId = a.UserID,
                                  FileType = a.FileType,
                                  FileName = a.FileName,
-                                 FileLength = (long)a.FileLength,
+                                 FileLength = a.FileLength,
                                  UserName = users.Single(u => u.Id == a.UserID.ToStringId()).Name
                              };
 
@@ -91,7 +89,7 @@ namespace Evtalix.Services.EasyProjects
                 UserId = a.UserID,
                 FileType = a.FileType,
                 FileName = a.FileName,
-                FileLength = (long)a.FileLength,
+                FileLength = a.FileLength,
                 UserName = users.Single(u => u.Id == a.UserID.ToStringId()).Name
             };
 

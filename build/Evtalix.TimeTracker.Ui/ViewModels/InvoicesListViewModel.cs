@@ -96,7 +96,7 @@ namespace Evtalix.TimeTracker.Ui.ViewModels
             var data = await _invoiceRepository.LoadAll();
             var timeEntries = await _timeEntryStorage.LoadAll();
             // GroupJoin keeps invoices with no time entries; their empty group sums to 0 hours.
-            var g = data.GroupJoin(timeEntries, invoice => (int?)invoice.InvoiceId, time => time.InvoiceId, (invoice, times) => new
+            var g = data.GroupJoin(timeEntries, invoice => invoice.InvoiceId, time => time.InvoiceId, (invoice, times) => new
             {
                 invoice,
                 times,

@@ -192,7 +192,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.ProjectView
                 }
 
                 // The cast to int matches ProjectMemberRow.UserId, which is compared as an int.
-                HasCreatorInUsers = Data.All(a => a.UserId != (int)CurrentUser.Id.ToId());
+                HasCreatorInUsers = Data.All(a => a.UserId != CurrentUser.Id.ToId());
             }
         }
 
@@ -202,7 +202,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.ProjectView
         /// </summary>
         protected override async Task OnModelBindAsync()
         {
-            CurrentUser = (User)Ui.AccountInfo.CurrentUser;
+            CurrentUser = Ui.AccountInfo.CurrentUser;
             if (CurrentUser == null) _logger.Warn($"OnModelBindAsync(): {nameof(CurrentUser)} == null");
 
             var users = (await Ui.AccountInfo.GetUsers()).Select(UserRow.MapRow).ToList();
@@ -285,7 +285,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.ProjectView
             {
                 // With this setting on, the current user's row stays in the grid but is not sent
                 // to the server.
-                willAdded = willAdded.Where(x => x.UserId != (int)CurrentUser.Id.ToId()).ToList();
+                willAdded = willAdded.Where(x => x.UserId != CurrentUser.Id.ToId()).ToList();
             }
 
             await ProjectDetails.Members.Add(willAdded.Select(a => new User
@@ -445,7 +445,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.ProjectView
             var itemRow = new ProjectMemberRow
             {
                 UserName = userRow.Name,
-                UserId = (int)userRow.Id.ToId(),
+                UserId = userRow.Id.ToId(),
                 IsNew = true,
                 RoleId = userRow.RoleId,
                 RoleName = userRow.RoleName,

@@ -338,7 +338,7 @@ public class MessagesGridViewModel : CachedGridViewModel<MessagesRow>, INotifyPa
             {
 				// The row is removed locally and the cache cleared, so the list updates without a
 				// full refetch.
-				await ActivityDetails.Messages.Remove.Invoke((Message)SelectedMessage);
+				await ActivityDetails.Messages.Remove.Invoke(SelectedMessage);
 				Data.Remove(SelectedMessage);
 				await InvalidateCache();
             }

@@ -2036,7 +2036,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.TaskView
             var singleAssigneAssigneeTab = Tabs.OfType<SingleAssigneeSlideViewModel>().FirstOrDefault();
             if (singleAssigneAssigneeTab != null)
             {
-                ActivityDetails.Activity.SingleAssignee = (User)singleAssigneAssigneeTab.SelectedAssignee;
+                ActivityDetails.Activity.SingleAssignee = singleAssigneAssigneeTab.SelectedAssignee;
             }
 
             var editNoteViewModel = Tabs.OfType<EditNoteViewModel>()?.FirstOrDefault();

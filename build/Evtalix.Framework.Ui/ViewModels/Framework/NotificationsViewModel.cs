@@ -693,7 +693,7 @@ namespace Evtalix.Framework.Ui.ViewModels.Framework
 				{
 					return;
 				}
-				base.Parent = (System.Object)value;
+				base.Parent = value;
 				OnPropertyChanged(() => Parent);
 			}
 		}
