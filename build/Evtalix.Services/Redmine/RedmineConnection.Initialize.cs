@@ -55,7 +55,7 @@ namespace Evtalix.Services.Redmine
         }
 
         /// <summary>
-        /// RedmineConnection.3 reaches the services below as Evtalix.Account, Evtalix.Projects, ...
+        /// RedmineConnection.ProjectDetails reaches the services below as Evtalix.Account, Evtalix.Projects, ...
         /// </summary>
         private RedmineConnection Evtalix => this;
 
@@ -81,7 +81,7 @@ namespace Evtalix.Services.Redmine
         private Operations TasksDetails { get; set; }
 
         /// <summary>
-        /// RedmineConnection.3 reaches a project's tasks through it.
+        /// RedmineConnection.ProjectDetails reaches a project's tasks through it.
         /// </summary>
         private Operations Manager => TasksDetails;
 

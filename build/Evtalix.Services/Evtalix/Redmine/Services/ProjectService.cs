@@ -42,7 +42,7 @@ namespace Evtalix.Redmine.Services
         }
 
         /// <summary>
-        /// The memberships of projects (RedmineConnection.3 reaches them as Account.Members).
+        /// The memberships of projects (RedmineConnection.ProjectDetails reaches them as Account.Members).
         /// </summary>
         public ProjectMembers Members { get; }
 
