@@ -77,6 +77,12 @@ namespace Evtalix.Office.Outlook.Events
 
     public void ActivityHandle(CopyAndDisplayRequest message)
     {
+      // A stored task (the ribbon's Display, Edit and Open) is shown itself, not copied.
+      if (message.Display != null)
+      {
+        ((TaskItem)message.Context).Display();
+        return;
+      }
       CopyNewTaskAndDisplay(message.Context, message.TaskType);
     }
 

@@ -348,7 +348,7 @@ namespace Evtalix.Office.Outlook.Ui
             if (GetCurrentItem(sender) is TaskItem)
             {
                 EvtalixApplication.Telemetry.TrackPageView(TelemetryViews.OutlookCopyAsLink);
-                PublishEvent(new CopyAndDisplayRequest((int)TaskTypeID.Task)
+                PublishEvent(new CopyAndDisplayRequest(CopyAndDisplayRequest.RequestType.Url)
                              {
                                  Context = item,
                              });
@@ -467,9 +467,9 @@ namespace Evtalix.Office.Outlook.Ui
         public void Handle(SyncServiceProgressInfo message)
         {
             const string eventProcessing = "Event processing";
-            // The checks run in priority order: sync complete, then error, then progress. Only
-            // the first matching branch updates the status bar.
-            if (message.Completed)
+            // The checks run in priority order: sync complete without error, then error, then
+            // progress. Only the first matching branch updates the status bar.
+            if (message.Completed && !message.IsFailed)
             {
                 StatusBarAdapter.NotificationPanelTitle = message.Subject ?? SyncStatus.Synced.ToString();
                 StatusBarAdapter.HideProgressPanel();

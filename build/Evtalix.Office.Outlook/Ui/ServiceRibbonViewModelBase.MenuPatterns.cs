@@ -220,8 +220,8 @@ namespace Evtalix.Office.Outlook.Ui
         public void MarkAsDone(IRibbonControl sender)
         {
             // A task resolved from the control is marked directly; the explorer selection is used
-            // only when none is found.
-            var task = GetTaskAdapter(sender);
+            // when several items are selected or none is found.
+            var task = (sender.Context as Selection)?.Count > 1 ? null : GetTaskAdapter(sender);
             EvtalixApplication.Telemetry.TrackPageView(TelemetryViews.OutlookMarkAsDone);
             if (task != null)
             {

@@ -18,6 +18,7 @@ using Evtalix.Office.Outlook;
 using Evtalix.Office.Outlook.Addin.EasyProjects;
 using Evtalix.Office.Outlook.Adapters;
 using Evtalix.Office.Outlook.Events;
+using Evtalix.Office.Outlook.Sync;
 using Evtalix.Office.Outlook.Ui;
 using Evtalix.Services;
 using Evtalix.TimeTracker.Ui;
@@ -108,7 +109,7 @@ namespace Evtalix.Tests.Outlook
         }
 
         /// <summary>The add-in's parts: the ribbon, the request and Outlook event handlers, the time tracker.</summary>
-        private void StartAddin()
+        private void StartAddin(Action<ContainerBuilder> more = null)
         {
             Start(builder =>
             {
@@ -120,6 +121,7 @@ namespace Evtalix.Tests.Outlook
                 builder.RegisterType<TimeTrackerStore>().SingleInstance();
                 builder.RegisterType<TimeEntryStorage>();
                 builder.RegisterType<TimeEntryLogRepository>().SingleInstance();
+                more?.Invoke(builder);
             });
             IoC.GetInstance = (type, key) => _container.Resolve(type);
             IoC.GetAllInstances = type => ((System.Collections.IEnumerable)_container.Resolve(typeof(IEnumerable<>).MakeGenericType(type))).Cast<object>();
@@ -476,6 +478,93 @@ namespace Evtalix.Tests.Outlook
                 notes = (await details.Messages.All()).Select(m => m.MessageText).ToList();
             }
             Assert.Equal(new[] { "The skip comes on Friday.", "The yard is clear." }, notes);
+        }
+
+        /// <summary>
+        /// The stored task menu's Display (like its Edit and Open) shows the synced task itself; it
+        /// makes no new task from it.
+        /// </summary>
+        [Fact]
+        public async Task TheStoredTaskMenusDisplayShowsTheSyncedTaskItself()
+        {
+            StartAddin();
+            await Sync();
+            Explorer.AddToSelection(SyncedTask(103, "My Work"));
+
+            Callback("DisplayOfflineTask", Control("contextDisplayOfflineTask", Explorer.Selection));
+
+            var opened = (TaskItem)_outlook.Inspectors.Cast<Inspector>().Single().CurrentItem;
+            Assert.Equal(103, Convert.ToInt32(Property(opened, "Task Id")));
+        }
+
+        /// <summary>
+        /// The task menu's Copy Link asks for the task's address (the clipboard is WPF's: the test
+        /// reads the address the handler's Url branch gives); it opens no copy of the task.
+        /// </summary>
+        [Fact]
+        public async Task ATasksCopyLinkAsksForItsAddressAndOpensNoCopy()
+        {
+            StartAddin();
+            await Sync();
+            var requests = new Published<CopyAndDisplayRequest>();
+            _container.Resolve<IEventAggregator>().Subscribe(requests);
+            Explorer.AddToSelection(SyncedTask(103, "My Work"));
+
+            Callback("OnTaskCopyLinkClick", Control("contextTaskCopyLink", Explorer.Selection));
+
+            Assert.Empty(_outlook.Inspectors);
+            Assert.Equal(_server + "/TaskDetails.aspx?ID=103", _container.Resolve<CopyAndDisplayRequestHandler>().UrlHandle(requests.Seen.Single()));
+        }
+
+        /// <summary>
+        /// Mark as Done of the menu for several selected tasks marks Ann's work done on each of them.
+        /// </summary>
+        [Fact]
+        public async Task MarkingSelectedTasksAsDoneMarksEachOnTheService()
+        {
+            StartAddin();
+            await Sync();
+            Explorer.AddToSelection(SyncedTask(103, "My Work"));
+            Explorer.AddToSelection(SyncedTask(101, "My Work"));
+
+            Callback("MarkAsDone", Control("contextMarkSelectedAsDone", Explorer.Selection));
+
+            var done = new List<int>();
+            for (var i = 0; i < 50 && done.Count < 2; i++)
+            {
+                await Task.Delay(100);
+                using (var client = new HttpClient())
+                {
+                    client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.ASCII.GetBytes("ann:tide-2024")));
+                    done = JArray.Parse(await client.GetStringAsync(_server + "/rest/v1/activities-assignees"))
+                        .Where(a => (int)a["ProjectMemberID"] == 1 && (bool)a["WorkIsDone"]).Select(a => (int)a["TaskID"]).OrderBy(id => id).ToList();
+                }
+            }
+            Assert.Equal(new[] { 101, 103 }, done);
+        }
+
+        private class FailingSync : QuickSyncServiceBase
+        {
+            public override Task Sync(System.Threading.CancellationToken ts) => throw new InvalidOperationException("The server went away.");
+            public override string Name => "Failing";
+            public override SyncFrequency Frequency => SyncFrequency.Everytime;
+            public override int Order => 1;
+        }
+
+        /// <summary>
+        /// A sync one of whose services failed leaves the sync button failed and the store's folders
+        /// offering Sync Again.
+        /// </summary>
+        [Fact]
+        public async Task AFailedSyncLeavesTheSyncButtonFailedAndOffersSyncAgain()
+        {
+            StartAddin(builder => builder.RegisterType<FailingSync>().As<IQuickSyncService>().PropertiesAutowired());
+            var ribbon = Ribbon;
+
+            await Sync();
+
+            Assert.Equal(ribbon.GetLabelText("Sync_Failed"), Callback("GetSyncLabel", Control("buttonSyncLabel", Explorer)));
+            Assert.True((bool)Callback("GetVisible", Control("Evtalix.ServiceContextMenu", Root.Folder("Projects"))));
         }
     }
 }
