@@ -261,7 +261,7 @@ namespace EasyProjectsServer
             var item = id == null ? null : Find(resource, id.Value);
             if (method == "POST" && id == null)
             {
-                Send(context, 200, Add(resource, Parse(body)));
+                Send(context, 200, Add(resource, WithFieldValues(Parse(body))));
             }
             else if (item == null)
             {
@@ -273,7 +273,7 @@ namespace EasyProjectsServer
             }
             else if (method == "PUT")
             {
-                item.Merge(Parse(body), new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace, MergeNullValueHandling = MergeNullValueHandling.Merge });
+                item.Merge(WithFieldValues(Parse(body)), new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace, MergeNullValueHandling = MergeNullValueHandling.Merge });
                 item[Keys[resource]] = id;
                 Touch(item);
                 Send(context, 200, item);
@@ -335,6 +335,17 @@ namespace EasyProjectsServer
             foreach (var name in new[] { "CanEdit", "CanDelete", "CanCreateTimeEntries", "CanViewMembersAndAssignees" })
                 result[name] = member;
             return result;
+        }
+
+        /// <summary>The custom field values a client sends (CustomFieldID, Field1) as the service lists them (Field, Value).</summary>
+        private static JObject WithFieldValues(JObject item)
+        {
+            foreach (var value in (item["CustomFields"] as JArray ?? new JArray()).OfType<JObject>().Where(v => v["CustomFieldID"] != null))
+            {
+                value["Field"] = new JObject { ["FieldID"] = value["CustomFieldID"] };
+                value["Value"] = value["Field1"];
+            }
+            return item;
         }
 
         private JObject Board(int taskId)

@@ -539,7 +539,7 @@ namespace Evtalix.Office.Outlook.Sync
 
             //fix appoitment StartTime & EndTime custom fields
             // CF StartTime
-            var startTimeField = act.CustomFields?.FirstOrDefault(x => string.Equals(x.Name, _productInfo.StartTimeCustomFieldName, StringComparison.OrdinalIgnoreCase));
+            var startTimeField = act.CustomFields?.FirstOrDefault(x => string.Equals(x.DisplayName, _productInfo.StartTimeCustomFieldName, StringComparison.OrdinalIgnoreCase));
 
             if (startTimeField != null && startTimeField.FieldTypeEnum == FieldType.String)
             {
@@ -550,7 +550,7 @@ namespace Evtalix.Office.Outlook.Sync
             }
 
             // CF EndTime
-            var endTimeField = act.CustomFields?.FirstOrDefault(x => string.Equals(x.Name, _productInfo.EndTimeCustomFieldName, StringComparison.OrdinalIgnoreCase));
+            var endTimeField = act.CustomFields?.FirstOrDefault(x => string.Equals(x.DisplayName, _productInfo.EndTimeCustomFieldName, StringComparison.OrdinalIgnoreCase));
 
             if (endTimeField != null && endTimeField.FieldTypeEnum == FieldType.String)
             {

@@ -281,9 +281,8 @@ namespace Evtalix.Office.Outlook.Sync
         {
             if (!cancelRunning)
             {
-                // Runs only when no earlier sync task exists or it has finished; a null _syncTask
-                // counts as running, so a timer tick skips when no sync has been started yet.
-                if (!_syncTask?.IsCompleted ?? true)
+                // Runs only when no earlier sync task exists or it has finished.
+                if (!_syncTask?.IsCompleted ?? false)
                 {
                     _logger.Trace("#{0}: Skipping sync request. Sync in progress.", Task.CurrentId);
                     // A skipped request still runs its after callback, so callers that rely on it

@@ -59,6 +59,21 @@ namespace Evtalix.Tests.Outlook
             Assert.Equal(6m, Convert.ToDecimal(Property(survey, "Hours Left")));
             Assert.Equal("Riverside Flats", Property(myWork[1], "Project"));
         }
+        /// <summary>
+        /// The quick sync timer's tick (every QuickSyncEvery) syncs when no sync has run since the
+        /// start, as after a start that needs no full re-sync.
+        /// </summary>
+        [Fact]
+        public async Task TheQuickSyncTimersTickSyncsWhenNoSyncRanBefore()
+        {
+            Start();
+            var manager = _container.Resolve<SyncManager>();
+
+            await (Task)typeof(SyncManager).GetMethod("SyncTimerOnElapsed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(manager, null);
+
+            Assert.Equal(5, Root.Items<TaskItem>("My Work").Count);
+        }
+
         [Fact]
         public async Task TheNextSyncChangesATaskChangedOnTheServerAndRemovesOneDeletedThere()
         {
@@ -170,6 +185,40 @@ namespace Evtalix.Tests.Outlook
                 var log = logs.Single(l => (int)l["TaskID"] == (int)activity["TaskID"]);
                 Assert.Equal(2m, (decimal)log["Duration"]);
                 Assert.Equal(1, (int)log["UserID"]);
+            }
+        }
+
+        /// <summary>
+        /// An exported appointment's times go to the activity's Start Time and End Time fields,
+        /// the fields the store's calendar reads them from.
+        /// </summary>
+        [Fact]
+        public async Task AnExportedAppointmentsTimesGoToTheActivitysTimeFields()
+        {
+            Start();
+            await Send(HttpMethod.Post, "inner/customfields", "{\"FieldName\": \"StartTime\", \"DisplayName\": \"Start Time\", \"FieldDataTypeID\": 0, \"EntityID\": 8}");
+            await Send(HttpMethod.Post, "inner/customfields", "{\"FieldName\": \"EndTime\", \"DisplayName\": \"End Time\", \"FieldDataTypeID\": 0, \"EntityID\": 8}");
+            foreach (var id in new[] { 101, 102, 103, 104, 105 })
+                await Send(new HttpMethod("PUT"), $"activities/{id}", "{\"CustomFields\": []}");
+            var calendar = _outlook.Session.GetDefaultFolder(OlDefaultFolders.olFolderCalendar);
+            _container.Resolve<ISettingsProvider>().UpdateSettings<CalendarSyncSettings>(s =>
+            {
+                s.EnableSync = true;
+                s.SyncFolders = new List<CalendarSyncItem> { new CalendarSyncItem { FolderEntryID = calendar.EntryID, ProjectId = 1 } };
+            });
+            var meeting = (AppointmentItem)calendar.Items.Add(OlItemType.olAppointmentItem);
+            meeting.Subject = "Quay inspection";
+            meeting.Start = DateTime.Today.AddDays(1).AddHours(9);
+            meeting.End = meeting.Start.AddHours(2);
+            meeting.Save();
+
+            await Sync();
+
+            using (var client = new HttpClient())
+            {
+                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.ASCII.GetBytes("ann:tide-2024")));
+                var activity = JArray.Parse(await client.GetStringAsync(_server + "/rest/v1/activities")).Single(a => ((string)a["Name"]).StartsWith("Quay inspection"));
+                Assert.Equal(new[] { "09:00", "11:00" }, activity["CustomFields"].OrderBy(f => (int)f["Field"]["FieldID"]).Select(f => (string)f["Value"]));
             }
         }
 

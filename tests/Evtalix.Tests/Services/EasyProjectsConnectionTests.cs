@@ -175,6 +175,23 @@ namespace Evtalix.Tests.Services
             Assert.Equal(61, read.Distinct().Count());
         }
 
+        [Fact]
+        public async Task ACustomFieldValueSavedWithTheActivityIsReadBack()
+        {
+            Start(seed =>
+            {
+                seed["inner/customfields"] = JArray.Parse("[{\"FieldID\": 1, \"FieldName\": \"EndTime\", \"DisplayName\": \"End Time\", \"FieldDataTypeID\": 0, \"EntityID\": 8}]");
+                seed["activities"][2]["CustomFields"] = new JArray();
+            });
+            var inline = (await Connection()).Ui.InlineEditData;
+            var activity = await inline.GetActivity("103");
+            activity.CustomFields.Single().Values = new[] { "17:00" };
+
+            await inline.UpdateActivity(activity);
+
+            Assert.Equal("17:00", (await inline.GetActivity("103")).CustomFields.Single().Values.Single());
+        }
+
         [Theory]
         [InlineData("wrong password")]
         [InlineData("changed while deleted")]
