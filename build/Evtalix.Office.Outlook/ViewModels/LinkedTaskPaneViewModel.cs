@@ -197,10 +197,10 @@ namespace Evtalix.Office.Outlook.ViewModels
             // Only one refresh runs at a time. A selection made while a refresh is running is only
             // recorded in LastActivityToBind and LastItemLinkToBind, and the continuation binds
             // the latest of them, so selections in between are dropped.
+            LastActivityToBind = selectedActivity;
+            LastItemLinkToBind = item;
             if (CurrentRefreshDataTask == null)
             {
-                LastActivityToBind = selectedActivity;
-                LastItemLinkToBind = item;
                 BindDetailsToActivity(selectedActivity, item);
             }
 

@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Globalization;
 using System.Net;
+using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using Autofac;
 using Caliburn.Micro;
@@ -10,11 +13,13 @@ using Caliburn.Micro.Extras;
 using Evtalix.EasyProjects.Ui.LookUps;
 using Evtalix.EasyProjects.Ui.ViewModels;
 using Evtalix.EasyProjects.Ui.ViewModels.Connection;
+using Evtalix.EasyProjects.Ui.ViewModels.Dialogs;
 using Evtalix.EasyProjects.Ui.ViewModels.GettingStarted;
 using ProjectDetailsViewModel = Evtalix.EasyProjects.Ui.ViewModels.ProjectView.ProjectDetailsViewModel;
 using TasksGridViewModel = Evtalix.EasyProjects.Ui.ViewModels.ProjectView.TasksGridViewModel;
 using Evtalix.EasyProjects.Ui.ViewModels.TaskView;
 using Evtalix.Framework;
+using Evtalix.Framework.Common;
 using Evtalix.Framework.Infrastructure;
 using Evtalix.Framework.Licensing;
 using Evtalix.Framework.Settings;
@@ -22,6 +27,8 @@ using Evtalix.Framework.Settings.Provider;
 using Evtalix.Framework.Ui;
 using Evtalix.Framework.Ui.ViewModels;
 using Evtalix.Framework.Ui.ViewModels.Framework;
+using Evtalix.Office.Outlook.Ui;
+using Evtalix.Office.Outlook.ViewModels;
 using Evtalix.Services;
 using Evtalix.Services.EasyProjects;
 using Evtalix.Services.Ui.Events;
@@ -335,6 +342,82 @@ namespace Evtalix.Tests.EasyProjectsUi
             Assert.Equal(error, page[nameof(page.ServiceWebAddress)]);
             await page.SubmitModelAsync();
             Assert.Equal(new Uri("https://YourUrl/"), Saved().EasyProjectsRoot);
+        }
+
+        [Fact]
+        public async Task AFileAddedToAProjectAndSavedTwiceGoesUpOnce()
+        {
+            var container = Start();
+            var project = container.Resolve<ProjectDetailsViewModel>();
+            project.ProjectId = 1;
+            await Open(project);
+            var file = Path.Combine(_appData, "quay-plan.txt");
+            File.WriteAllText(file, "berth 4");
+            project.AttachmentsGridViewModel.AddAttachmentFromFile(file);
+
+            // The window's Save, then Save and Close.
+            await project.SubmitModelAsync();
+            await project.SubmitModelAsync();
+
+            var details = await (await container.Resolve<Task<IConnection>>()).Ui.GetProjectDetails("1");
+            Assert.Equal("quay-plan.txt", (await details.Attachments.All()).Single().FileName);
+        }
+
+        [Fact]
+        public void TheWeeklyTimeLogsDialogOpenedMidWeekShowsThatWeeksSevenDays()
+        {
+            var firstDay = CultureInfo.CurrentUICulture.DateTimeFormat.FirstDayOfWeek;
+            var weekStart = DateTime.Today;
+            while (weekStart.DayOfWeek != firstDay)
+                weekStart = weekStart.AddDays(1);
+            var dialog = new WeeklyTimeLogsViewModel();
+
+            dialog.WeeklyFrom = weekStart.AddDays(2);
+
+            Assert.Equal(Enumerable.Range(0, 7).Select(d => weekStart.AddDays(d)), dialog.Days.Select(x => x.Date));
+        }
+
+        private class LinkedMail : PaneItemLink
+        {
+            public LinkedMail(int taskId) => SubjectId = taskId;
+            public override string Subject { get; set; }
+            public override int? SubjectId { get; }
+            public override string HTMLBody => "";
+            public override object RTFBody => "";
+            public override string Body => "";
+            public override DateTime? StartDate => null;
+            public override void Save() { }
+            public override void AsRead() { }
+        }
+
+        [Fact]
+        public async Task AMailSelectedWhileThePaneLoadsAnotherIsShownOnceTheLoadEnds()
+        {
+            var container = Start();
+            // TaskDetailsViewModel's constructor does not run under Mono (its lambdas' cache names
+            // WPF's DragEventArgs): the pane gets one with the tabs only.
+            var details = (TaskDetailsViewModel)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(TaskDetailsViewModel));
+            typeof(TaskDetailsViewModel).GetField("_tabs", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(details, container.Resolve<IEnumerable<ITaskDetailsTabViewModel>>().ToBindableList());
+            var pane = new LinkedTaskPaneViewModel(null, container.Resolve<ISoftwareService>(), container.Resolve<Func<Task<IConnection>>>(),
+                container.Resolve<IEventAggregator>(), container.Resolve<IMessageService>())
+            {
+                TaskDetailsViewModel = details,
+                NotificationsViewModel = container.Resolve<NotificationsViewModel>()
+            };
+            // The load of the first mail's task holds until the second mail is selected.
+            var second = new LinkedMail(104);
+            var selected = new ManualResetEventSlim();
+            pane.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(pane.ItemLink) && pane.ItemLink != second) selected.Wait(5000); };
+
+            pane.SelectItem(new LinkedMail(101));
+            pane.SelectItem(second);
+            selected.Set();
+
+            for (var i = 0; i < 50 && details.Task?.Id != "104"; i++)
+                await Task.Delay(100);
+            Assert.Equal("104", details.Task?.Id);
+            Assert.Same(second, pane.ItemLink);
         }
     }
 }

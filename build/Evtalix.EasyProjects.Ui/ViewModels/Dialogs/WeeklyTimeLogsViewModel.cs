@@ -306,8 +306,6 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.Dialogs
       if (AllDays == null)
         AllDays = new Dictionary<DateTime, Day>();
       
-      Days.Clear();
-
       var startDate = WeeklyFrom;
       // Steps back to the culture's first weekday. For example, with Monday as the first day, a
       // Wednesday moves back two days.
@@ -315,6 +313,8 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.Dialogs
         startDate = startDate.AddDays(-1);
       WeeklyFrom = startDate;
       WeeklyTo = startDate.AddDays(7);
+
+      Days.Clear();
       
       do
       {

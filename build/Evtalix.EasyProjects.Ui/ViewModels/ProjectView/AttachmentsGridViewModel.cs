@@ -172,6 +172,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.ProjectView
                     }
 
                     await ProjectDetails.Attachments.Insert(attachment);
+                    attachment.IsNew = false;
                 }
 
                 // Pre-added entries are cleared and the cache invalidated only after every insert
