@@ -307,6 +307,9 @@ namespace Evtalix.TimeTracker.Ui
             entry.FromEmail = key.FromEmail;
             entry.ToEmail = key.ToEmail;
             entry.LinkedId = key.LinkedId;
+            // The linked task (the time sheet's Linked Activity) until the user picks another.
+            if (string.IsNullOrEmpty(entry.ActivityId))
+                entry.ActivityId = key.LinkedId;
             entry.InspectorId = key.InspectorId;
             // An item saved while open gets its EntryID then; an empty one does not clear it.
             if (!string.IsNullOrWhiteSpace(key.EntryID))

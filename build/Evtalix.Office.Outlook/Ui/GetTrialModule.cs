@@ -33,7 +33,7 @@ namespace Evtalix.Office.Outlook.Ui
 
         public void Handle(AppInitialized message)
         {
-            if (!ProductInfo.Current.IsEp && !ProductInfo.Current.IsRedmine || !ProductInfo.Current.IsJira)
+            if (!ProductInfo.Current.IsEp && !ProductInfo.Current.IsRedmine && !ProductInfo.Current.IsJira)
             {
                 return;
             }

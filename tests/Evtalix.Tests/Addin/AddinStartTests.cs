@@ -11,17 +11,22 @@ using Autofac.Core;
 using Caliburn.Micro;
 using Caliburn.Micro.Extras;
 using Evtalix.Framework;
+using Evtalix.Framework.Core;
 using Evtalix.Framework.Events;
 using Evtalix.EasyProjects.Ui.Settings;
 using Evtalix.Framework.Infrastructure;
+using Evtalix.Framework.Licensing;
 using Evtalix.Framework.Settings;
 using Evtalix.Framework.Settings.Provider;
 using Evtalix.Framework.Ui;
+using Evtalix.Framework.Ui.Events;
+using Evtalix.Framework.Ui.ViewModels.Framework;
 using Evtalix.Office.Common;
 using Evtalix.Office.Outlook;
 using Evtalix.Office.Outlook.Addin;
 using Evtalix.Office.Outlook.Addin.EasyProjects;
 using Evtalix.Office.Outlook.Sync;
+using Evtalix.Office.Outlook.Ui;
 using Evtalix.Tests.Outlook;
 using Evtalix.TimeTracker.Addin;
 using Evtalix.TimeTracker.Ui;
@@ -46,7 +51,13 @@ namespace Evtalix.Tests.Addin
 
         private class Windows : IWindowManager
         {
-            public bool? ShowDialog(object rootModel, object context = null, IDictionary<string, object> settings = null) => true;
+            public readonly List<object> Dialogs = new List<object>();
+
+            public bool? ShowDialog(object rootModel, object context = null, IDictionary<string, object> settings = null)
+            {
+                Dialogs.Add(rootModel);
+                return true;
+            }
 
             public void ShowWindow(object rootModel, object context = null, IDictionary<string, object> settings = null) { }
         }
@@ -75,6 +86,13 @@ namespace Evtalix.Tests.Addin
                 if (registration.Services.Contains(new TypedService(typeof(IEventAggregator))))
                     registration.Activated += (sender, e) => ((IEventAggregator)e.Instance).Subscribe(_listener);
             }
+        }
+
+        private class TrialRequestListener : IHandle<OpenGetTrialActiovationRequest>
+        {
+            public int Requests;
+
+            public void Handle(OpenGetTrialActiovationRequest message) => Requests++;
         }
 
         private readonly AppInitializedListener _initialized = new AppInitializedListener();
@@ -173,6 +191,57 @@ namespace Evtalix.Tests.Addin
         }
 
         /// <summary>
+        /// On the first start of an unlicensed copy (the licence server refuses) the trial module
+        /// asks once whether to get a free trial and, on yes, asks for the trial page; the next
+        /// start asks nothing. (OutlookConnection's handler stops the delivery of AppInitialized
+        /// here, see SubscribeFirst: the module is handed it as the aggregator hands it.)
+        /// </summary>
+        [Fact]
+        public void OnTheFirstStartTheUnlicensedCopyIsOfferedATrialOnce()
+        {
+            StartAddin();
+            var windows = (Windows)_container.Resolve<IWindowManager>();
+            // Registered to start with the container only (AutoActivate), not as itself.
+            var trial = (GetTrialModule)_container.ResolveComponent(
+                _container.ComponentRegistry.Registrations.Single(r => r.Activator.LimitType == typeof(GetTrialModule)), new Parameter[0]);
+            var requests = new TrialRequestListener();
+            _container.Resolve<IEventAggregator>().Subscribe(requests);
+
+            trial.Handle(new AppInitialized());
+            trial.Handle(new AppInitialized());
+
+            Assert.Single(windows.Dialogs.OfType<ConfirmationBoxViewModel>());
+            Assert.Equal(1, requests.Requests);
+            Assert.True(_container.Resolve<ISettingsProvider>().LoadSettings<CommonSettings>().IsTrialActivationDisplayed);
+            Assert.True(_container.Resolve<Evtalix.Framework.Common.ILicenseService>().License.IsReadOnly);
+        }
+
+        private class PageListener : IHandle<ShowPageEvent>
+        {
+            public readonly List<ProductLinks> Links = new List<ProductLinks>();
+
+            public void Handle(ShowPageEvent message) => Links.Add(message.Link);
+        }
+
+        /// <summary>
+        /// The ribbon's Knowledge Base button asks for a page the add-in's product info has.
+        /// </summary>
+        [Fact]
+        public void TheKnowledgeBaseButtonAsksForAPageOfTheProduct()
+        {
+            StartAddin();
+            var ribbon = _container.Resolve<EasyProjectsRibbonViewModel>();
+            var pages = new PageListener();
+            ribbon.EventAggregator = new EventAggregator();
+            ribbon.EventAggregator.Subscribe(pages);
+
+            // By name, as Office calls it (the ribbon's IRibbonControl is an embedded interop type).
+            typeof(EasyProjectsRibbonViewModel).GetMethod("KnowledgeBase").Invoke(ribbon, new object[] { null });
+
+            Assert.Contains(pages.Links.Single(), _container.Resolve<IProductInfo>().Links.Keys);
+        }
+
+        /// <summary>
         /// Opening a synced task of the add-in starts its timer in the time tracker
         /// (TimeTrackerHandler with the add-in's TaskAdapterEntryKeyProvider) when time tracking is
         /// on, as the time tracking settings tab sets it, and none when it is off.
@@ -191,7 +260,7 @@ namespace Evtalix.Tests.Addin
             var store = _container.Resolve<TimeTrackerStore>();
             for (var i = 0; i < 50 && store.GetActiveEntries().Count == 0; i++)
                 await Task.Delay(100);
-            Assert.Equal(on ? new[] { "Activity Clear the yard" } : new string[0], store.GetActiveEntries().Select(e => $"{e.EntryType} {e.Subject}"));
+            Assert.Equal(on ? new[] { "Activity Clear the yard 103" } : new string[0], store.GetActiveEntries().Select(e => $"{e.EntryType} {e.Subject} {e.ActivityId}"));
         }
     }
 }

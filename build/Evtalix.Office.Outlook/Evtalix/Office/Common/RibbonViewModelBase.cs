@@ -79,7 +79,7 @@ namespace Evtalix.Office.Common
 		{
 			EvtalixApplication.Telemetry.TrackPageView(TelemetryViews.KnowledgeBase);
 
-			PublishEvent(new ShowPageEvent() { Link = ProductLinks.Faq });
+			PublishEvent(new ShowPageEvent() { Link = ProductLinks.KnowledgeBase });
 		}
 
 		public void SuggestAFeature(IRibbonControl sender)
