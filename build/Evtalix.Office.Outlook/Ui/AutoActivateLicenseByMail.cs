@@ -72,7 +72,7 @@ namespace Evtalix.Office.Outlook.Ui
 
                         // Scanning stops after the first mail that reached the activation prompt,
                         // so one batch shows at most one dialog.
-                        if(await CheckMailForActivate(wrapper))
+                        if(!await CheckMailForActivate(wrapper))
                         {
                             break;
                         }

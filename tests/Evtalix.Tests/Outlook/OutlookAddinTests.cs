@@ -543,6 +543,46 @@ namespace Evtalix.Tests.Outlook
             Assert.Equal(new[] { 101, 103 }, done);
         }
 
+        /// <summary>The copy's licence, unlicensed; counts the reads of its key.</summary>
+        private class CountedLicence : Evtalix.Framework.Common.ILicenseService
+        {
+            private readonly Evtalix.Framework.Core.ExtraLicense _license;
+            public int Reads;
+            public CountedLicence(string key) => _license = new Evtalix.Framework.Core.ExtraLicense { LicenseKey = key, LicenseType = Evtalix.Framework.Core.LicenseType.Limited };
+            public Evtalix.Framework.Core.ExtraLicense License { get { Reads++; return _license; } }
+            public Task Activate(string serialNumber) => throw new InvalidOperationException("Not to be activated.");
+            public void Deactivate() { }
+            public Task GetTrialLicense() => Task.CompletedTask;
+            public Task UpdateFromServer() => Task.CompletedTask;
+            public bool ShouldAutoActivation(Evtalix.Framework.AccountInfo accountInfo) => _license.IsNotLicensedVersion;
+            public Uri GetClientPortalWebUrl() => null;
+            public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged { add { } remove { } }
+        }
+
+        /// <summary>
+        /// Outlook tells of new mails in one event with their ids; a licence mail after a plain one
+        /// is still read for its serial (here the copy's own key, so no activation is offered).
+        /// </summary>
+        [Fact]
+        public async Task ALicenceMailArrivingWithAPlainMailIsReadForItsSerial()
+        {
+            var licence = new CountedLicence("0a1b2c3d-0000-0000-0000-00000000abcd");
+            StartAddin(builder => builder.RegisterInstance(licence).As<Evtalix.Framework.Common.ILicenseService>());
+            var check = _container.ComponentRegistry.Registrations.Single(r => r.Activator.LimitType == typeof(AutoActivateLicenseByMail));
+            ((AutoActivateLicenseByMail)_container.ResolveComponent(check, Enumerable.Empty<Autofac.Core.Parameter>())).Handle(new AppInitialized());
+            var plain = ReceivedMail();
+            var licenceMail = (MailItem)_outlook.CreateItem(OlItemType.olMailItem);
+            licenceMail.Subject = "Easy Projects for Outlook - Serial Number";
+            licenceMail.Body = "Your serial number: 0a1b2c3d-0000-0000-0000-00000000abcd\nEvtalix Software Online Account notification system";
+            licenceMail.Save();
+
+            typeof(ApplicationClass).GetMethod("OnNewMail", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(_outlook, new object[] { plain.EntryID + "," + licenceMail.EntryID });
+
+            for (var i = 0; i < 50 && licence.Reads == 0; i++)
+                await Task.Delay(100);
+            Assert.Equal(1, licence.Reads);
+        }
+
         private class FailingSync : QuickSyncServiceBase
         {
             public override Task Sync(System.Threading.CancellationToken ts) => throw new InvalidOperationException("The server went away.");
