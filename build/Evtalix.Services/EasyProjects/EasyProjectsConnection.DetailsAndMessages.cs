@@ -298,12 +298,12 @@ namespace Evtalix.Services.EasyProjects
 			var users = await _users;
 			var projectMembers = await GetMembers(projectId);
 
-			// Left join of all users against project members; users who are not members yield null
-			// entries, and only member records are selected.
+			// Join of all users against project members; users who are not members yield no
+			// entry, and only member records are selected.
 			return from usrs in users
 				   join members in projectMembers
 						on usrs.Id equals members.UserId.ToStringId() into ms
-				   from members in ms.DefaultIfEmpty()
+				   from members in ms
 				   select members;
 		}
 

@@ -363,6 +363,53 @@ namespace Evtalix.Tests.EasyProjectsUi
             Assert.Equal("quay-plan.txt", (await details.Attachments.All()).Single().FileName);
         }
 
+        /// <summary>
+        /// The folder menu's New Sub-Project opens a new project with the folder's project as its
+        /// parent (DisplayRequestHandler names a message box: the test opens the window's view model
+        /// as it does); the window loads and its save creates the project.
+        /// </summary>
+        [Fact]
+        public async Task ANewSubProjectFromAProjectsFolderOpensAndIsCreated()
+        {
+            var container = Start();
+            var project = container.Resolve<ProjectDetailsViewModel>();
+            project.TemplateProject = new ProjectDetailsViewModel.ProjectTemplate { ParentId = 1 };
+            await Open(project);
+
+            project.Name = "Quay wall";
+            await project.SubmitModelAsync();
+
+            var ui = (await container.Resolve<Task<IConnection>>()).Ui;
+            Assert.Equal("Quay wall", (await ui.GetProjectDetails(project.ProjectId.ToString())).Project.Name);
+        }
+
+        /// <summary>
+        /// A new task's Assignees tab offers the members of the task's project (Cara is none of
+        /// Harbour Office's), and the task is created with the one picked, as the details window
+        /// submits its tabs once the task is inserted.
+        /// </summary>
+        [Fact]
+        public async Task ANewTasksAssigneesTabOffersItsProjectsMembersAndAssignsThePickedOne()
+        {
+            var container = Start();
+            var ui = (await container.Resolve<Task<IConnection>>()).Ui;
+            var details = await ui.LoadDefaultNewActivity();
+            details.Activity.ProjectId = "1";
+            details.Activity.Name = "Moor the barge";
+            var assignees = container.Resolve<IEnumerable<ITaskDetailsTabViewModel>>().OfType<MembersGridViewModel>().Single();
+            assignees.Metadata = ui.Metadata;
+            assignees.ActivityDetails = details;
+            await Open(assignees);
+
+            Assert.Equal(new[] { "Ann Hale", "Bob Marsh" }, assignees.AvailableProjectMembers.Select(x => x.UserName));
+            var bob = assignees.AvailableProjectMembers.Single(x => x.UserName == "Bob Marsh");
+            assignees.Data.Add(new TaskAssigneeRow { ProjectMemberId = bob.Id.ToId(), UserId = bob.UserId, UserName = bob.UserName, IsNew = true });
+            await details.CreateThisActivityWithAutoInserted(async id => { assignees.TaskId = id; await assignees.SubmitModelAsync(); });
+
+            var created = await ui.GetActivityDetails(details.Activity.Id);
+            Assert.Equal("Bob Marsh", (await created.Assignees.All()).Single().UserName);
+        }
+
         [Fact]
         public void TheWeeklyTimeLogsDialogOpenedMidWeekShowsThatWeeksSevenDays()
         {

@@ -357,7 +357,7 @@ namespace Evtalix.EasyProjects.Ui.ViewModels.ProjectView
             SelectedProjectStatus = ProjectStatuses.SingleOrDefault(p => p.Id == ProjectDetails.Project.ProjectStatusId);
             if (ProjectDetails.Project.ParentId.IsNotEmptyId())
             {
-                SelectedProject = ProjectDetails.AvailableParents.SingleOrDefault(p => p.Id == ProjectDetails.Project.ParentId);
+                SelectedProject = ProjectDetails.AvailableParents?.SingleOrDefault(p => p.Id == ProjectDetails.Project.ParentId);
             }
 
             this.AttachmentsGridViewModel.ProjectDetails = ProjectDetails;
