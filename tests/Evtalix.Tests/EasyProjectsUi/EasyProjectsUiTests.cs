@@ -20,12 +20,14 @@ using TasksGridViewModel = Evtalix.EasyProjects.Ui.ViewModels.ProjectView.TasksG
 using Evtalix.EasyProjects.Ui.ViewModels.TaskView;
 using Evtalix.Framework;
 using Evtalix.Framework.Common;
+using Evtalix.Framework.Core;
 using Evtalix.Framework.Infrastructure;
 using Evtalix.Framework.Licensing;
 using Evtalix.Framework.Settings;
 using Evtalix.Framework.Settings.Provider;
 using Evtalix.Framework.Ui;
 using Evtalix.Framework.Ui.ViewModels;
+using Evtalix.Framework.Ui.ViewModels.Common;
 using Evtalix.Framework.Ui.ViewModels.Framework;
 using Evtalix.Office.Outlook.Ui;
 using Evtalix.Office.Outlook.ViewModels;
@@ -329,6 +331,27 @@ namespace Evtalix.Tests.EasyProjectsUi
 
             Assert.False(wizard.IsActive);
             Assert.Equal("ann", Saved().UserName);
+        }
+
+        /// <summary>
+        /// The licence tab's Get Trial asks the licence service, which refuses (its stand-in always
+        /// does): the tab shows the refusal as a notice, and the copy stays unlicensed.
+        /// </summary>
+        [Fact]
+        public async Task TheLicenceTabShowsARefusedTrialAndTheCopyStaysUnlicensed()
+        {
+            var container = Start(signedIn: false);
+            var address = LicensingServer.Program.Start();
+            container.Resolve<ISettingsProvider>().UpdateSettings<CommonSettings>(s => s.LicensingServiceUrl = address);
+            var licence = await Open(new LicenseDetailViewModel(container.Resolve<IProductInfo>(), container.Resolve<IWebBrowserService>(),
+                container.Resolve<ISettingsProvider>(), container.Resolve<ILicenseService>()) { NotificationsViewModel = container.Resolve<NotificationsViewModel>() });
+
+            licence.GetTrialCommand.Execute(null);
+
+            for (var i = 0; i < 50 && licence.NotificationsViewModel.LastEvent == null; i++)
+                await Task.Delay(100);
+            Assert.Equal(NotifyLevel.Error, licence.NotificationsViewModel.LastEvent?.NotifyLevel);
+            Assert.True(container.Resolve<ILicenseService>().License.IsReadOnly);
         }
 
         [Theory]
