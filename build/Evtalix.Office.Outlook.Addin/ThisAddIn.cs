@@ -60,6 +60,8 @@ namespace Evtalix.Office.Outlook.Addin
             RegisterServices(builder);
             RegisterViews(builder);
             _container = builder.Build();
+            // The language chosen in the settings (the Customize tab), before any view is made.
+            LocalizingModule.Localize(_container.Resolve<Evtalix.Framework.Settings.ISettingsProvider>(), System.Globalization.CultureInfo.CurrentUICulture);
 
             StartCaliburn(_container);
             PublishAppInitialized(_container);
