@@ -59,6 +59,7 @@ namespace Evtalix.Tests.Outlook
             Assert.Equal(6m, Convert.ToDecimal(Property(survey, "Hours Left")));
             Assert.Equal("Riverside Flats", Property(myWork[1], "Project"));
         }
+
         /// <summary>
         /// The quick sync timer's tick (every QuickSyncEvery) syncs when no sync has run since the
         /// start, as after a start that needs no full re-sync.
