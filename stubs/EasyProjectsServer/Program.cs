@@ -122,9 +122,10 @@ namespace EasyProjectsServer
                 return;
             }
 
-            if (path == "rest/v1/authentication")
+            if (path == "rest/v1/authentication" && method == "POST")
             {
-                var known = FindUser(query["username"].FirstOrDefault(), query["password"].FirstOrDefault()) != null;
+                var form = Query(Encoding.UTF8.GetString(body).Replace('+', ' '));
+                var known = FindUser(form["username"].FirstOrDefault(), form["password"].FirstOrDefault()) != null;
                 Send(context, known ? 200 : 401, null);
                 return;
             }

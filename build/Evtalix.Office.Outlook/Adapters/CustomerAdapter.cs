@@ -89,8 +89,8 @@ namespace Evtalix.Office.Outlook.Adapters
 
 		public string Address2
 		{
-			// This returns the combined OtherAddress text, not the second half on its own.
-			get { return ContactItem.OtherAddress; }
+			// The second line as set here; OtherAddress holds both lines joined.
+			get { return _address2; }
 			set
 			{
 				_address2 = value;

@@ -186,9 +186,9 @@ namespace Evtalix.Office.Outlook.Sync
             _syncTimer.AutoReset = false;
             _syncTimer.Elapsed += (sender, args) =>
             {
-                // Re-enabling here happens even when settings disabled quick sync while the run
-                // was in progress.
-                SyncTimerOnElapsed().ContinueWith(t => _syncTimer.Enabled = true);
+                // Re-enabled from the current settings, so quick sync disabled while the run was
+                // in progress stays off.
+                SyncTimerOnElapsed().ContinueWith(t => _syncTimer.Enabled = _settingManager.LoadSettings<AddinSettings>("Start").IsQuickSyncEnabled);
             };
 
             _syncTimer.Enabled = settings.IsQuickSyncEnabled;
@@ -209,10 +209,9 @@ namespace Evtalix.Office.Outlook.Sync
             Task.Run(() =>
             {
                 // Setting synci to 5 makes the next run a multiple of every frequency, so a manual
-                // request includes all enabled services.
-                synci = GetSyncFreqValue(SyncFrequency.Sometime);
-
-                StartSync(null, ts => Sync(ts, message.Progress), cancelRunning: true);
+                // request includes all enabled services; it is set in before, once the cancelled
+                // run has counted itself.
+                StartSync(null, ts => Sync(ts, message.Progress), null, () => synci = GetSyncFreqValue(SyncFrequency.Sometime), cancelRunning: true);
             });
         }
 
@@ -225,10 +224,9 @@ namespace Evtalix.Office.Outlook.Sync
 
             if (message.OldValue.IsSyncQueries != message.NewValue.IsSyncQueries)
             {
-                synci = GetSyncFreqValue(SyncFrequency.Sometime);
                 // A change of IsSyncQueries starts a full run at once, cancelling any run in
-                // progress.
-                StartSync(null, null, null, null, true);
+                // progress; synci is set in before, once the cancelled run has counted itself.
+                StartSync(null, null, null, () => synci = GetSyncFreqValue(SyncFrequency.Sometime), true);
             }
         }
 
@@ -352,12 +350,12 @@ namespace Evtalix.Office.Outlook.Sync
             {
                 after?.Invoke();
 
-            }, token).ContinueWith(task =>
+            }, token, TaskContinuationOptions.LazyCancellation, TaskScheduler.Current).ContinueWith(task =>
             {
                 tokenSource?.Dispose();
 
                 tokenSource = null;
-            }, token);
+            }, token, TaskContinuationOptions.LazyCancellation, TaskScheduler.Current);
 
             _logger.Trace("#{0}: sync task created.", _syncTask.Id);
 

@@ -195,17 +195,19 @@ namespace Evtalix.Services.EasyProjects
 			// A task type id of 0 is passed as null to the visibility update.
 			UpdateCustomFieldVisibilityForTaskType(activity.CustomFields, activity.TaskTypeId.ToId() != 0 ? (TaskTypeID?)activity.TaskTypeId.ToId() : null);
 
-			// Changing the task type reloads the statuses for that type and always resets the
-			// status to the type's default, overwriting any status the user picked.
+			// Changing the task type reloads the statuses for that type and resets the status to
+			// the type's default, overwriting any status the user picked; a type with no default
+			// status keeps the current one.
 			activity.IfChanged(p => p.TaskTypeId).Do(async x =>
 			{
 				details.AvailableTaskStatuses = await GetTaskStatuses(x.TaskTypeId.ToId());
 
 				var defaultTastStatus = await AccountInfo.DefaultTaskStatus(x.TaskTypeId);
-				// defaultTastStatus is dereferenced without a null check, unlike the null-guarded
-				// lookup at creation.
-				details.Activity.TaskStatusId = defaultTastStatus.Id;
-				details.Activity.TaskStatusName = defaultTastStatus.Name;
+				if (defaultTastStatus != null)
+				{
+					details.Activity.TaskStatusId = defaultTastStatus.Id;
+					details.Activity.TaskStatusName = defaultTastStatus.Name;
+				}
 
 				UpdateCustomFieldVisibilityForTaskType(activity.CustomFields, x.TaskTypeId.ToId() != 0 ? (TaskTypeID?)x.TaskTypeId.ToId() : null);
 			});
@@ -380,10 +382,9 @@ namespace Evtalix.Services.EasyProjects
 					message.ProjectName = projectName.Name;
 					message.ProjectLink = _urlService.GetProjectUrl(message.ProjectId.Value).ToString();
 
-					if (message.PriorityId.IsEmptyId())
+					// With no default priority the message keeps its empty priority.
+					if (message.PriorityId.IsEmptyId() && defaultPriority != null)
 					{
-						// defaultPriority is dereferenced without a null check here, unlike in the
-						// loaders above.
 						message.PriorityId = defaultPriority.Id;
 						message.PriorityName = defaultPriority.Name;
 					}

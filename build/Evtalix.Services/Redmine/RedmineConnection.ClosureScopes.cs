@@ -79,11 +79,11 @@ namespace Evtalix.Services.Redmine
             internal async void LoadTaskVersions(Evtalix.Model.Activity item)
             {
                 // Item1 holds the project's versions, and only the open ones are offered; a null
-                // list stays null and does not become empty. Item2 sets both the task type name
+                // list stays null and does not become empty. Item2 sets both the version name
                 // and the version id, and when it is null both are cleared.
                 System.ValueTuple<System.Collections.Generic.IList<Evtalix.Model.ItemVersion>, Evtalix.Model.ItemVersion> valueTuple = await this.scope.connection.Account.GetItemVersions(item.ProjectId);
                 this.details.AvailableTaskVersions = ((valueTuple.Item1 != null) ? System.Linq.Enumerable.ToList<Evtalix.Model.ItemVersion>(System.Linq.Enumerable.Where<Evtalix.Model.ItemVersion>(valueTuple.Item1, (Evtalix.Model.ItemVersion y) => y.IsOpen)) : null);
-                this.details.Activity.TaskTypeName = (valueTuple.Item2?.Name);
+                this.details.Activity.TaskVersionName = (valueTuple.Item2?.Name);
                 this.details.Activity.TaskVersionId = ((valueTuple.Item2 == null) ? null : new int?((valueTuple.Item2.Id).ToId()));
             }
 

@@ -59,6 +59,13 @@ namespace Evtalix.Tests.EasyProjects
         }
 
         [Fact]
+        public async Task AuthenticatesWithTheCredentialsPostedNotInTheAddress()
+        {
+            // The stand-in reads them from the posted form only.
+            Assert.Equal("", await Api().Authenticate("ann", "tide-2024"));
+        }
+
+        [Fact]
         public async Task MarkingDoneWhereTheServerAnswersNotFoundIsNotSupported()
         {
             // Done/Resume answers not found when the server lacks it; the client says so.

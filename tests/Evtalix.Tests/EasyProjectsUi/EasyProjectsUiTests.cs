@@ -238,6 +238,8 @@ namespace Evtalix.Tests.EasyProjectsUi
             Assert.Equal("Survey the site", project.TasksGridViewModel.Data.Single().Name);
             Assert.False(project.IsEnabled);
             Assert.Contains(SpecialNotify.EditingInFreeMode, Notices(project));
+            // The server's descriptions are HTML: the description opens in the HTML editor.
+            Assert.Equal(Evtalix.Framework.Ui.Code.TypeOfRichText.HTML, project.DescriptionViewModel.TypeOfRichText);
         }
 
         [Fact]

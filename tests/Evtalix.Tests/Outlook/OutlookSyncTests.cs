@@ -75,6 +75,122 @@ namespace Evtalix.Tests.Outlook
             Assert.Equal(5, Root.Items<TaskItem>("My Work").Count);
         }
 
+        /// <summary>A sync service whose sync is the test's, to hold a run or see that it ran.</summary>
+        private class TestSyncService : IQuickSyncService
+        {
+            private readonly Func<System.Threading.CancellationToken, Task> _sync;
+            public TestSyncService(SyncFrequency frequency, Func<System.Threading.CancellationToken, Task> sync)
+            {
+                Frequency = frequency;
+                _sync = sync;
+            }
+
+            public ISettingsProvider SettingsProvider { get; set; }
+            public OutlookConnection _outlookConnection { get; set; }
+            public AddinSettings AddinSettings => null;
+            public Task Sync(System.Threading.CancellationToken ts) => _sync(ts);
+            public bool IsEnabled => true;
+            public string Name => "Test";
+            public SyncFrequency Frequency { get; }
+            public int Order => 0;
+        }
+
+        /// <summary>Calls or reads an internal member of the sync manager.</summary>
+        private static object Internal(SyncManager manager, string name, params object[] args)
+        {
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            return typeof(SyncManager).GetField(name, flags)?.GetValue(manager) ?? typeof(SyncManager).GetMethod(name, flags).Invoke(manager, args);
+        }
+
+        /// <summary>
+        /// A sync started while another runs cancels it and begins only once the cancelled run has
+        /// ended; until then the cancelled run's task is not complete.
+        /// </summary>
+        [Fact]
+        public async Task ASyncStartedWhileAnotherRunsBeginsAfterTheCancelledRunEnds()
+        {
+            Start();
+            var manager = _container.Resolve<SyncManager>();
+            var began = new TaskCompletionSource<bool>();
+            var release = new TaskCompletionSource<bool>();
+            bool firstEnded = false, secondSawItEnded = false;
+            Func<System.Threading.CancellationToken, Task> first = async ts => { began.SetResult(true); await release.Task; firstEnded = true; };
+            Func<System.Threading.CancellationToken, Task> second = ts => { secondSawItEnded = firstEnded; return Task.CompletedTask; };
+
+            var firstRun = (Task)Internal(manager, "StartSync", null, first, null, null, true);
+            await began.Task;
+            var secondRun = (Task)Internal(manager, "StartSync", null, second, null, null, true);
+
+            Assert.False(firstRun.IsCompleted);
+            release.SetResult(true);
+            await secondRun;
+            Assert.True(secondSawItEnded);
+        }
+
+        /// <summary>
+        /// Quick sync turned off in the settings while a timer-driven sync runs stays off: the timer
+        /// is not enabled again when that run ends.
+        /// </summary>
+        [Fact]
+        public async Task QuickSyncTurnedOffDuringATimedSyncStaysOff()
+        {
+            var entered = new TaskCompletionSource<bool>();
+            var release = new TaskCompletionSource<bool>();
+            Start(builder => builder.RegisterInstance(new TestSyncService(SyncFrequency.Everytime, async ts => { entered.TrySetResult(true); await release.Task; })).As<IQuickSyncService>());
+            var manager = _container.Resolve<SyncManager>();
+            var timer = (System.Timers.Timer)Internal(manager, "_syncTimer");
+
+            timer.Interval = 1;
+            await entered.Task;
+            _container.Resolve<ISettingsProvider>().UpdateSettings<AddinSettings>(s => s.IsQuickSyncEnabled = false);
+            release.SetResult(true);
+            await (Task)Internal(manager, "_syncTask");
+            // The run's continuation that sets the timer again follows it at once.
+            await Task.Delay(200);
+
+            Assert.False(timer.Enabled);
+        }
+
+        /// <summary>
+        /// A sync request, or a change of the setting to sync queries, made while a sync runs
+        /// cancels that run and syncs with every service, the ones synced only every fifth run
+        /// (SyncFrequency.Sometime) too.
+        /// </summary>
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public async Task ASyncRequestedDuringASyncSyncsTheLessFrequentServicesToo(bool bySyncQueries)
+        {
+            var held = new TaskCompletionSource<bool>();
+            var secondRun = new TaskCompletionSource<bool>();
+            var sometimeSynced = false;
+            Start(builder =>
+            {
+                // Holds the first run until the request cancels it.
+                builder.RegisterInstance(new TestSyncService(SyncFrequency.Everytime, ts =>
+                {
+                    var cancelled = new TaskCompletionSource<bool>();
+                    ts.Register(() => cancelled.SetResult(true));
+                    if (held.TrySetResult(true)) return cancelled.Task;
+                    secondRun.TrySetResult(true);
+                    return Task.CompletedTask;
+                })).As<IQuickSyncService>();
+                builder.RegisterInstance(new TestSyncService(SyncFrequency.Sometime, ts => { sometimeSynced = true; return Task.CompletedTask; })).As<IQuickSyncService>();
+            });
+            var manager = _container.Resolve<SyncManager>();
+
+            Internal(manager, "SyncTimerOnElapsed");
+            await held.Task;
+            if (bySyncQueries)
+                _container.Resolve<ISettingsProvider>().UpdateSettings<AddinSettings>(s => s.IsSyncQueries = true);
+            else
+                _container.Resolve<IEventAggregator>().PublishOnCurrentThread(new SyncRequest());
+            Assert.Same(secondRun.Task, await Task.WhenAny(secondRun.Task, Task.Delay(TimeSpan.FromMinutes(2))));
+            await (Task)Internal(manager, "_syncTask");
+
+            Assert.True(sometimeSynced);
+        }
+
         [Fact]
         public async Task TheNextSyncChangesATaskChangedOnTheServerAndRemovesOneDeletedThere()
         {

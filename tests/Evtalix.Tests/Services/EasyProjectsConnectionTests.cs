@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Threading;
 using System.Threading.Tasks;
 using Autofac;
 using Caliburn.Micro;
@@ -73,6 +74,20 @@ namespace Evtalix.Tests.Services
         }
 
         private static IEnumerable<string> Ids(IEnumerable<EntityRef> items) => items.Select(x => x.Id).OrderBy(x => x);
+
+        /// <summary>Runs posted work at once; keeps what an async void handler started under it throws until it ends.</summary>
+        private class CatchingContext : SynchronizationContext
+        {
+            public readonly TaskCompletionSource<Exception> Ended = new TaskCompletionSource<Exception>();
+            private Exception _thrown;
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                try { d(state); } catch (Exception e) { _thrown = e; }
+            }
+
+            public override void OperationCompleted() => Ended.TrySetResult(_thrown);
+        }
 
         [Fact]
         public async Task ConnectsAsTheSavedUserAndReadsTheAccount()
@@ -190,6 +205,43 @@ namespace Evtalix.Tests.Services
             await inline.UpdateActivity(activity);
 
             Assert.Equal("17:00", (await inline.GetActivity("103")).CustomFields.Single().Values.Single());
+        }
+
+        [Fact]
+        public async Task ANewActivityKeepsItsStatusWhenItsTypeHasNoOpenStatus()
+        {
+            Start(seed =>
+            {
+                ((JArray)seed["inner/TaskTypes"]).Add(JObject.Parse("{\"TaskTypeID\": 2, \"Name\": \"Milestone\"}"));
+                ((JArray)seed["taskstatuses"]).Add(JObject.Parse("{\"TaskStatusID\": 3, \"Name\": \"Reached\", \"InternalTaskStatusID\": 1, \"TaskTypeID\": 2}"));
+            });
+            var details = await (await Connection()).Ui.LoadDefaultNewActivity();
+
+            // The type's change handler is async void: the context sees its end and what it throws.
+            var context = new CatchingContext();
+            SynchronizationContext.SetSynchronizationContext(context);
+            details.Activity.TaskTypeId = "2";
+            SynchronizationContext.SetSynchronizationContext(null);
+
+            Assert.Null(await context.Ended.Task);
+            Assert.Equal("Reached", details.AvailableTaskStatuses.Single().Name);
+            Assert.Equal("Open", details.Activity.TaskStatusName);
+        }
+
+        [Fact]
+        public async Task AProjectMessageLoadsWithNoPriorityWhenNoneIsTheDefault()
+        {
+            Start(seed =>
+            {
+                seed["priority"][0]["InternalPriorityID"] = 2;
+                ((JArray)seed["messages"]).Add(JObject.Parse("{\"MessageID\": 2, \"ProjectID\": 1, \"UserID\": 1, \"MessageText\": \"Crane booked.\", \"PostDate\": \"2024-03-02T10:00:00\"}"));
+            });
+            var details = await (await Connection()).Ui.GetProjectDetails("1");
+
+            var message = (await details.Messages.All()).Single();
+
+            Assert.Equal("Crane booked.", message.MessageText);
+            Assert.Null(message.PriorityName);
         }
 
         [Theory]

@@ -31,9 +31,9 @@ namespace Evtalix.Framework.Ui.Behaviours.Converters
       object parameter,
       System.Globalization.CultureInfo culture)
     {
-      // Returns TrueValue whether the incoming flag is true or false, as in radio-button groups
-      // where only checking writes back.
-      return TrueValue;
+      // Only checking writes TrueValue back, as in radio-button groups; unchecking leaves the
+      // source to the option that was checked.
+      return Equals(value, true) ? TrueValue : System.Windows.Data.Binding.DoNothing;
     }
 
     public Enum TrueValue { get; set; }

@@ -6,7 +6,7 @@ using System.Windows.Controls;
 namespace Evtalix.Framework.Ui.Views.Common
 {
     /// <summary>Interaction logic for HelpView.xaml</summary>
-    public partial class HelpView : Window
+    public partial class HelpView : Controls.Window
     {
         #region Constructors
 

@@ -35,7 +35,7 @@ namespace Evtalix.EasyProjects.Client
 
             try
             {
-                RestRequest request = new RestRequest("authentication", Method.Get);
+                RestRequest request = new RestRequest("authentication", Method.Post);
                 request.AddParameter("username", username)
                        .AddParameter("password", password);
 

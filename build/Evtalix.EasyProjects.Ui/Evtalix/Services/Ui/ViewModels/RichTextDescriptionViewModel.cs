@@ -162,12 +162,12 @@ namespace Evtalix.Services.Ui.ViewModels
 
         protected override void OnModelBind()
         {
-            // Each description format picks a different editor type as written here; the editor
-            // type is only forced when the format is Undefined and no editor is chosen yet.
-            if (Ui.Metadata.DesctiptionFormat == DesctiptionFormat.ForceMarkDown) SelectTextEditor(TypeOfRichText.RichText);
+            // A forced description format picks the editor of that format; with Any, the rich
+            // text editor is chosen only when no editor is chosen yet.
+            if (Ui.Metadata.DesctiptionFormat == DesctiptionFormat.ForceMarkDown) SelectTextEditor(TypeOfRichText.MarkDown);
             else if (Ui.Metadata.DesctiptionFormat == DesctiptionFormat.ForceTextile) SelectTextEditor(TypeOfRichText.Textile);
-            else if (Ui.Metadata.DesctiptionFormat == DesctiptionFormat.ForceHtml) SelectTextEditor(TypeOfRichText.MarkDown);
-            else if (Ui.Metadata.DesctiptionFormat == DesctiptionFormat.ForceText) SelectTextEditor(TypeOfRichText.HTML);
+            else if (Ui.Metadata.DesctiptionFormat == DesctiptionFormat.ForceHtml) SelectTextEditor(TypeOfRichText.HTML);
+            else if (Ui.Metadata.DesctiptionFormat == DesctiptionFormat.ForceText) SelectTextEditor(TypeOfRichText.RichText);
             else if (TypeOfRichText == TypeOfRichText.None &&
                      Ui.Metadata.DesctiptionFormat == DesctiptionFormat.Any)
                 SelectTextEditor(TypeOfRichText.RichText);
