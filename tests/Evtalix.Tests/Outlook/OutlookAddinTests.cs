@@ -432,11 +432,14 @@ namespace Evtalix.Tests.Outlook
         }
 
         /// <summary>
-        /// Copy Links publishes a request per selected task; its handler puts the task's address on
-        /// the clipboard (WPF's, which Mono lacks: the test reads the address its Url branch gives).
+        /// Copy Links (a request per selected task) and the task menu's Copy Link ask for the task's
+        /// address; the handler puts it on the clipboard (WPF's, which Mono lacks: the test reads the
+        /// address its Url branch gives) and opens no copy of the task.
         /// </summary>
-        [Fact]
-        public async Task CopyingTheLinksOfSelectedTasksGivesTheTasksAddress()
+        [Theory]
+        [InlineData("OnCopyTasksInBothClick", "contextCopyTasksLinks")]
+        [InlineData("OnTaskCopyLinkClick", "contextTaskCopyLink")]
+        public async Task CopyingATasksLinkGivesItsAddressAndOpensNoCopy(string callback, string control)
         {
             StartAddin();
             await Sync();
@@ -444,10 +447,10 @@ namespace Evtalix.Tests.Outlook
             _container.Resolve<IEventAggregator>().Subscribe(requests);
             Explorer.AddToSelection(SyncedTask(103, "My Work"));
 
-            Callback("OnCopyTasksInBothClick", Control("contextCopyTasksLinks", Explorer.Selection));
+            Callback(callback, Control(control, Explorer.Selection));
 
-            var request = requests.Seen.Single();
-            Assert.Equal(_server + "/TaskDetails.aspx?ID=103", _container.Resolve<CopyAndDisplayRequestHandler>().UrlHandle(request));
+            Assert.Empty(_outlook.Inspectors);
+            Assert.Equal(_server + "/TaskDetails.aspx?ID=103", _container.Resolve<CopyAndDisplayRequestHandler>().UrlHandle(requests.Seen.Single()));
         }
 
         /// <summary>
@@ -495,25 +498,6 @@ namespace Evtalix.Tests.Outlook
 
             var opened = (TaskItem)_outlook.Inspectors.Cast<Inspector>().Single().CurrentItem;
             Assert.Equal(103, Convert.ToInt32(Property(opened, "Task Id")));
-        }
-
-        /// <summary>
-        /// The task menu's Copy Link asks for the task's address (the clipboard is WPF's: the test
-        /// reads the address the handler's Url branch gives); it opens no copy of the task.
-        /// </summary>
-        [Fact]
-        public async Task ATasksCopyLinkAsksForItsAddressAndOpensNoCopy()
-        {
-            StartAddin();
-            await Sync();
-            var requests = new Published<CopyAndDisplayRequest>();
-            _container.Resolve<IEventAggregator>().Subscribe(requests);
-            Explorer.AddToSelection(SyncedTask(103, "My Work"));
-
-            Callback("OnTaskCopyLinkClick", Control("contextTaskCopyLink", Explorer.Selection));
-
-            Assert.Empty(_outlook.Inspectors);
-            Assert.Equal(_server + "/TaskDetails.aspx?ID=103", _container.Resolve<CopyAndDisplayRequestHandler>().UrlHandle(requests.Seen.Single()));
         }
 
         /// <summary>
